@@ -444,9 +444,9 @@ public class RALSAVO_Boss_01 : RALSAVO_BasicBoss
         if (CYREVIO_Mgr.Profile.GetCurrentLevelState() == LevelState.Accessible)
         {
             // Companion levels are set to 1 only when the level state is Accessible.
-            CYREVIO_Mgr.Profile.CompanionsLvl[(int)CompanionType.JoeBlitz] = 1;
-            CYREVIO_Mgr.Profile.CompanionsLvl[(int)CompanionType.Jacquotte] = 1;
-            CYREVIO_Mgr.Profile.CompanionsLvl[(int)CompanionType.Al] = 1;
+            CYREVIO_Mgr.Profile.CompanionsLvl[(int)TypeOfCompanion.Taupe] = 1;
+            CYREVIO_Mgr.Profile.CompanionsLvl[(int)TypeOfCompanion.Doc] = 1;
+            CYREVIO_Mgr.Profile.CompanionsLvl[(int)TypeOfCompanion.Sonar] = 1;
         }
 
 		_killed = true;

@@ -295,7 +295,7 @@ public class RALSAVO_CompanionPanel : MonoBehaviour
         _lightoffButton.gameObject.SetActiveRecursively( false );
 
         // Sonar Target Button
-        if( _type == (int)RALSAVO_GlobalEnums.ECompanionType.Sonar  )
+        if( _type == (int)TypeOfCompanion.Sonar  )
         {
             var lSonar  = _companion.GetComponent<RALSAVO_Sonar>();
             
@@ -306,7 +306,7 @@ public class RALSAVO_CompanionPanel : MonoBehaviour
             _sonarTargetButton.gameObject.SetActiveRecursively( false );
         
         // Digging Button
-        if( _type == (int)RALSAVO_GlobalEnums.ECompanionType.Mole  )
+        if( _type == (int)TypeOfCompanion.Taupe  )
         {
             _mole    = _companion.GetComponent<RALSAVO_Mole>();
             
@@ -455,7 +455,7 @@ public class RALSAVO_CompanionPanel : MonoBehaviour
             {
                 if( _companion.UpdatedLightRange > 0f )
                 {
-                    if( _type == (int)RALSAVO_GlobalEnums.ECompanionType.Sonar )
+                    if( _type == (int)TypeOfCompanion.Sonar )
                     {
                         _sonarHelper.active = true;
                     }
@@ -1111,7 +1111,7 @@ public class RALSAVO_CompanionPanel : MonoBehaviour
         Vector3    lFinalPosition      = lBuildingPosition;
         lFinalPosition.y               = _circleSelection.transform.position.y;
         
-        if( _type == (int)RALSAVO_GlobalEnums.ECompanionType.Sonar )
+        if( _type == (int)TypeOfCompanion.Sonar )
         {
             _sonarHelper.active         = true;
             _sonarHelper.transform.position = lFinalPosition;

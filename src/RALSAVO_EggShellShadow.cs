@@ -156,7 +156,7 @@ public class RALSAVO_EggShellShadow : RALSAVO_BasicShadow
 		
 		// The hatched shadow takes over this shell's path, speed and wave id, so it carries on
 		// where the egg was.
-		RALSAVO_BasicShadow shadow = RALSAVO_WavesSequencer.Instance.CreateShadow(ShadowToSpawn, level_, transform.position + vSpawnOffset, Quaternion.identity, _waveId);
+		RALSAVO_BasicShadow shadow = RALSAVO_WavesSequencer.Instance.CreateShadow(ShadowToSpawn, level_, transform.position + vSpawnOffset, Quaternion.identity, _waveId, SplineCustomValue, false);
 		SteerForPathSimplified _steerPath = shadow.GetComponent<SteerForPathSimplified>();
 		_steerPath.Path = GetComponent<SteerForPathSimplified>().Path;
 		shadow.Speed = Speed;

@@ -418,7 +418,7 @@ public class RALSAVO_MapManager : MonoBehaviour
 
     // Camera
     bool _cameraIsTransitioning = false;
-    public IEnumerator CameraTransitionTo(Vector3 pos_, MapCamState state_, float velocity_, bool instant_)
+    public IEnumerator CameraTransitionTo(Vector3 pos_, MapCamState state_, float velocity_, bool instant_ = false)
     {
         // A second transition asked for while one runs is dropped, not queued.
         if (_cameraIsTransitioning)

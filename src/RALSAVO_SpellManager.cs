@@ -2,7 +2,6 @@
 
 using UnityEngine;
 using System.Collections;
-using CYREVIO_Mgr;
 
 using System;
 using System.Collections.Generic;

@@ -11,6 +11,8 @@ public class RALSAVO_UIButton : UIButton
 	[SerializeField]
 	bool	_delegateEvenIfDisabled  = true;
 	
+	public bool Started { get; private set; }	// true once Start has run
+	
 	public override void Start()
     {	
 		base.Start();
@@ -18,6 +20,7 @@ public class RALSAVO_UIButton : UIButton
 		// Resets the layers to NORMAL when a pointer leaves the UI without a move-off event
 		// reaching this button.
 		UIManager.instance.AddNonUIHitDelegate(NonUIHitUpdate);
+		Started = true;
 	}
 	
 	public override void OnInput(ref POINTER_INFO ptr)

@@ -1,0 +1,9 @@
+/// <summary>
+/// The mouse cursors the cursor manager shows.
+/// </summary>
+public enum TypeOfCursor
+{
+	Normal,
+	PickAxe,
+	Target
+}

@@ -1,0 +1,171 @@
+// Stands in for EZ GUI's control base and buttons: AutoSpriteControlBase, UIButton, UIButton3D, UIBtnChangePanel.
+using UnityEngine;
+
+/// <summary>
+/// Base of the controls: enabled state, text, layers shown per state, input and value-changed delegates, and
+/// the method invoked by name (scriptWithMethodToInvoke + methodToInvoke) when the control is activated.
+/// </summary>
+public abstract class AutoSpriteControlBase : SpriteRoot, IUIObject
+{
+	/// <summary>Sprites drawn over the control; stateIndices[layer, state] is the frame each shows, -1 hides it.</summary>
+	public SpriteRoot[] layers = new SpriteRoot[0];
+	public int[,] stateIndices;
+	public MonoBehaviour scriptWithMethodToInvoke;
+	public string methodToInvoke = "";
+	/// <summary>The pointer event that activates the control.</summary>
+	public POINTER_INFO.INPUT_EVENT whenToInvoke = POINTER_INFO.INPUT_EVENT.TAP;
+	public float delay;
+
+	protected bool m_controlIsEnabled = true;
+	protected bool deleted;
+	protected EZInputDelegate inputDelegate;
+	protected EZValueChangedDelegate changeDelegate;
+
+	private string _text = "";
+
+	public virtual bool controlIsEnabled
+	{
+		get { return m_controlIsEnabled; }
+		set { m_controlIsEnabled = value; }
+	}
+
+	public bool DropHandled { get; set; }
+
+	/// <summary>The text of the control's label (its first SpriteText below it).</summary>
+	public string Text
+	{
+		get
+		{
+			SpriteText label = GetComponentInChildren<SpriteText>();
+			return label != null ? label.Text : _text;
+		}
+		set
+		{
+			_text = value;
+			SpriteText label = GetComponentInChildren<SpriteText>();
+			if (label != null) label.Text = value;
+		}
+	}
+
+	public virtual void Start() { }
+
+	public void SetValueChangedDelegate(EZValueChangedDelegate del) { changeDelegate = del; }
+	public void AddInputDelegate(EZInputDelegate del) { inputDelegate += del; }
+
+	/// <summary>An enabled, shown control is activated by whenToInvoke and passes the event to its input delegates.</summary>
+	public virtual void OnInput(ref POINTER_INFO ptr)
+	{
+		if (deleted || !m_controlIsEnabled || IsHidden()) return;
+		if (ptr.evt == whenToInvoke) Activate();
+		if (inputDelegate != null) inputDelegate(ref ptr);
+	}
+
+	/// <summary>Activates the control as a click would, enabled or not.</summary>
+	public void ActivateManually() { Activate(); }
+
+	/// <summary>Calls the value-changed delegate and invokes the method by name.</summary>
+	protected virtual void Activate()
+	{
+		if (changeDelegate != null) changeDelegate(this);
+		InvokeMethod();
+	}
+
+	protected void InvokeMethod()
+	{
+		if (scriptWithMethodToInvoke != null && !string.IsNullOrEmpty(methodToInvoke))
+		{
+			scriptWithMethodToInvoke.Invoke(methodToInvoke, delay);
+		}
+	}
+
+	/// <summary>Shows each layer's frame for the given state column, hiding layers that have none.</summary>
+	protected void ShowLayers(int state)
+	{
+		if (stateIndices == null) return;
+		for (int i = 0; i < layers.Length && i < stateIndices.GetLength(0); i++)
+		{
+			if (layers[i] == null || state >= stateIndices.GetLength(1)) continue;
+			int frame = stateIndices[i, state];
+			layers[i].Hide(frame == -1);
+			if (frame != -1) layers[i].SetState(frame);
+		}
+	}
+
+	protected virtual void OnDestroy() { deleted = true; }
+}
+
+/// <summary>A push button; its layers follow its state.</summary>
+public class UIButton : AutoSpriteControlBase
+{
+	public enum CONTROL_STATE { NORMAL, OVER, ACTIVE, DISABLED }
+
+	public AudioSource soundOnOver;
+	/// <summary>When true, the state leaves the layers as they are.</summary>
+	public bool layersIndependantFromState;
+
+	protected CONTROL_STATE m_ctrlState;
+
+	public override void Start() { SetControlState(m_controlIsEnabled ? CONTROL_STATE.NORMAL : CONTROL_STATE.DISABLED); }
+
+	public override bool controlIsEnabled
+	{
+		get { return m_controlIsEnabled; }
+		set
+		{
+			m_controlIsEnabled = value;
+			SetControlState(value ? CONTROL_STATE.NORMAL : CONTROL_STATE.DISABLED);
+		}
+	}
+
+	public override void OnInput(ref POINTER_INFO ptr)
+	{
+		if (deleted) return;
+		if (m_controlIsEnabled && !IsHidden())
+		{
+			switch (ptr.evt)
+			{
+				case POINTER_INFO.INPUT_EVENT.MOVE:
+					SetControlState(CONTROL_STATE.OVER);
+					break;
+				case POINTER_INFO.INPUT_EVENT.PRESS:
+				case POINTER_INFO.INPUT_EVENT.DRAG:
+					SetControlState(CONTROL_STATE.ACTIVE);
+					break;
+				case POINTER_INFO.INPUT_EVENT.RELEASE:
+				case POINTER_INFO.INPUT_EVENT.TAP:
+					SetControlState(ptr.type != POINTER_INFO.POINTER_TYPE.TOUCHPAD ? CONTROL_STATE.OVER : CONTROL_STATE.NORMAL);
+					break;
+				case POINTER_INFO.INPUT_EVENT.MOVE_OFF:
+				case POINTER_INFO.INPUT_EVENT.RELEASE_OFF:
+					SetControlState(CONTROL_STATE.NORMAL);
+					break;
+			}
+		}
+		base.OnInput(ref ptr);
+	}
+
+	private void SetControlState(CONTROL_STATE s)
+	{
+		m_ctrlState = s;
+		if (!layersIndependantFromState) ShowLayers((int)s);
+	}
+}
+
+/// <summary>A button that is a 3D object rather than a sprite.</summary>
+public class UIButton3D : AutoSpriteControlBase
+{
+}
+
+/// <summary>A button that also brings in a panel of its panel manager (or of UIPanelManager.instance), by name.</summary>
+public class UIBtnChangePanel : UIButton
+{
+	public UIPanelManager panelManager;
+	public string panel = "";
+
+	protected override void Activate()
+	{
+		base.Activate();
+		UIPanelManager manager = panelManager != null ? panelManager : UIPanelManager.instance;
+		if (manager != null) manager.BringIn(panel);
+	}
+}
