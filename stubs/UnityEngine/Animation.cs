@@ -121,7 +121,7 @@ namespace UnityEngine
 		{
 			foreach (AnimationState s in _states)
 			{
-				if (s.enabled && (s.name == name_ || (s._clone && s.clip != null && s.clip.name == name_))) return true;
+				if (s.enabled && (s.name == name_ || s.name == name_ + " - Queued Clone")) return true;
 			}
 			return false;
 		}

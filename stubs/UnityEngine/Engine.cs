@@ -33,6 +33,8 @@ namespace UnityEngine
 
 		/// <summary>Builders of the scenes a run holds, by name; a scene not here loads empty.</summary>
 		public static Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
+		/// <summary>The exceptions the game's scripts threw; as in Unity, each is logged and the frame goes on.</summary>
+		public static List<Exception> Errors = new List<Exception>();
 		/// <summary>Every level the game asked for, in order.</summary>
 		public static List<string> LevelRequests = new List<string>();
 		public static bool QuitRequested;
@@ -49,6 +51,7 @@ namespace UnityEngine
 			_invokes.Clear();
 			Scenes.Clear();
 			LevelRequests.Clear();
+			Errors.Clear();
 			QuitRequested = false;
 			PendingGUIClick = null;
 			_pendingLevel = null;
@@ -57,6 +60,11 @@ namespace UnityEngine
 			Time.Reset();
 			Input.Reset();
 			Random.seed = 0;
+			AudioListener.volume = 1f;
+			AudioListener.pause = false;
+			RenderTexture.active = null;
+			GUI.color = Color.white;
+			GUI.depth = 0;
 			Application.loadedLevelName = "";
 		}
 
@@ -77,9 +85,10 @@ namespace UnityEngine
 			for (int n = Mathf.CeilToInt(seconds_ / FrameTime - 0.001f); n > 0; n--) Step();
 		}
 
-		/// <summary>One frame: Start, fixed steps, Update, coroutines, LateUpdate, OnGUI, end of frame, destroys, loads.</summary>
+		/// <summary>One frame: the level asked for last frame, Start, fixed steps, Update, coroutines, LateUpdate, OnGUI, end of frame, destroys.</summary>
 		public static void Step()
 		{
+			if (_pendingLevel != null) LoadNow();
 			Time.BeginFrame(FrameTime);
 			Input.BeginFrame();
 			foreach (Behaviour b in Live()) StartIfNeeded(b);
@@ -109,7 +118,6 @@ namespace UnityEngine
 			{
 				if (Time.time >= d.Value) { _destroyQueue.Remove(d); DestroyNow(d.Key); }
 			}
-			if (_pendingLevel != null) LoadNow();
 		}
 
 		private static bool Runs(Behaviour b_) { return b_._started && b_._enabled && !b_._destroyed && b_._gameObject._active; }
@@ -180,9 +188,14 @@ namespace UnityEngine
 			}
 			catch (TargetInvocationException e)
 			{
-				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+				Fail(e.InnerException);
 				return null;
 			}
+		}
+		private static void Fail(Exception e_)
+		{
+			Errors.Add(e_);
+			Debug.LogError(e_);
 		}
 		internal static object Call(Component c_, string name_) { return Invoke(c_, name_, null); }
 		internal static bool Has(Component c_, string name_)
@@ -282,7 +295,9 @@ namespace UnityEngine
 			{
 				if (!_routines.Contains(r_)) return;
 				IEnumerator top = r_.stack.Peek();
-				bool more = top.MoveNext();
+				bool more;
+				try { more = top.MoveNext(); }
+				catch (Exception e) { Fail(e); Finish(r_); return; }
 				if (!_routines.Contains(r_)) return;
 				if (!more)
 				{
@@ -369,7 +384,7 @@ namespace UnityEngine
 			Dictionary<object, object> map = new Dictionary<object, object>();
 			GameObject clone = CloneHierarchy(source, map);
 			clone.name = source.name + "(Clone)";
-			foreach (KeyValuePair<object, object> pair in map)
+			foreach (KeyValuePair<object, object> pair in new List<KeyValuePair<object, object>>(map))
 			{
 				Component c = pair.Key as Component;
 				if (c != null && !(c is Transform)) CopyFields(c, (Component)pair.Value, map);

@@ -10,7 +10,6 @@ namespace UnityEngine
 	{
 		public Vector3 point { get; set; }
 		public Vector3 normal { get; set; }
-		public float distance { get; set; }
 		public Collider collider { get; internal set; }
 	}
 
@@ -180,7 +179,7 @@ namespace UnityEngine
 				{
 					best = t;
 					found = true;
-					hit_ = new RaycastHit { point = origin_ + dir * t, normal = normal, distance = t, collider = c };
+					hit_ = new RaycastHit { point = origin_ + dir * t, normal = normal, collider = c };
 				}
 			}
 			return found;
