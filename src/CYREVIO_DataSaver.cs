@@ -79,7 +79,7 @@ public class CYREVIO_DataSaver : MonoBehaviour
 			foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
 			{
 				if ((field.IsPublic || field.IsDefined(typeof(SerializeField), false))
-					&& !field.IsInitOnly && !field.IsNotSerialized && IsValue(field.FieldType))
+					&& !field.IsInitOnly && !field.IsDefined(typeof(NonSerializedAttribute), false) && IsValue(field.FieldType))
 					yield return field;
 			}
 		}
@@ -98,7 +98,7 @@ public class CYREVIO_DataSaver : MonoBehaviour
 		if (typeof(UnityEngine.Object).IsAssignableFrom(type_) || typeof(Delegate).IsAssignableFrom(type_))
 			return false;
 		return (type_.IsValueType && type_.Namespace == "UnityEngine")
-			|| (type_.IsSerializable && !type_.IsGenericType && type_.Assembly != typeof(object).Assembly);
+			|| (type_.IsDefined(typeof(SerializableAttribute), false) && !type_.IsGenericType && type_.Assembly != typeof(object).Assembly);
 	}
 
 	private static JsonNode Write(object value_, Type type_)

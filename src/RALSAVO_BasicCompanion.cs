@@ -1430,11 +1430,11 @@ public class RALSAVO_BasicCompanion : MonoBehaviour, RALSAVO_IFogInteractor
 		// The highest sonar level present wins: one level-3 boost overrides any number of level-1
 		// boosts, and the coefficient falls back to 1 when no boost is counted.
 		if (_sonarBoost[2] > 0) {
-			_sonarBoostCoeff = (RALSAVO_ModeSelector.Instance.CompanionPrefabs[4] as RALSAVO_Sonar).BoostCoeffs[2];
+			_sonarBoostCoeff = (RALSAVO_ModeSelector.Instance.CompanionPrefabs[(int)TypeOfCompanion.Sonar] as RALSAVO_Sonar).BoostCoeffs[2];
 		} else if (_sonarBoost[1] > 0) {
-			_sonarBoostCoeff = (RALSAVO_ModeSelector.Instance.CompanionPrefabs[4] as RALSAVO_Sonar).BoostCoeffs[1];
+			_sonarBoostCoeff = (RALSAVO_ModeSelector.Instance.CompanionPrefabs[(int)TypeOfCompanion.Sonar] as RALSAVO_Sonar).BoostCoeffs[1];
 		} else if (_sonarBoost[0] > 0) {
-			_sonarBoostCoeff = (RALSAVO_ModeSelector.Instance.CompanionPrefabs[4] as RALSAVO_Sonar).BoostCoeffs[0];
+			_sonarBoostCoeff = (RALSAVO_ModeSelector.Instance.CompanionPrefabs[(int)TypeOfCompanion.Sonar] as RALSAVO_Sonar).BoostCoeffs[0];
 		} else {
 			_sonarBoostCoeff = 1f;
 		}

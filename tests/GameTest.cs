@@ -19,6 +19,14 @@ public abstract class GameTest : System.IDisposable
 		CYREVIO_LocalizationManager.Language = "English";
 	}
 
+	/// <summary>A scene's UI and the managers, as RALSAVO_Start instantiates them, after their first frame.</summary>
+	protected static void Managers()
+	{
+		Program.BuildUI();
+		Object.Instantiate(Program.ManagersPrefab());
+		Engine.Step();
+	}
+
 	/// <summary>Runs frames until the condition holds; fails past the given seconds.</summary>
 	protected static void RunUntil(System.Func<bool> condition_, float seconds_)
 	{

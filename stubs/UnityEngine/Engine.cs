@@ -447,7 +447,7 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (!engineType && !Serialized(f)) continue;
-					object value = f.GetValue(from_);
+					object value = f.GetValue(from_) ?? (engineType ? null : NewSerializable(f.FieldType));
 					f.SetValue(to_, CopyValue(value, map_, engineType && !(value is Object)));
 				}
 			}
@@ -456,6 +456,13 @@ namespace UnityEngine
 		{
 			if (f_.IsDefined(typeof(NonSerializedAttribute), false) || f_.IsInitOnly || typeof(Delegate).IsAssignableFrom(f_.FieldType)) return false;
 			return f_.IsPublic || f_.IsDefined(typeof(SerializeField), false);
+		}
+		/// <summary>Unity's serializer keeps no null for a [Serializable] class: it makes one.</summary>
+		private static object NewSerializable(Type type_)
+		{
+			if (!type_.IsClass || type_.IsAbstract || typeof(Object).IsAssignableFrom(type_) || !type_.IsDefined(typeof(SerializableAttribute), false)
+				|| type_.GetConstructor(Type.EmptyTypes) == null) return null;
+			return Activator.CreateInstance(type_);
 		}
 		private static object CopyValue(object value_, Dictionary<object, object> map_, bool deep_)
 		{
@@ -469,7 +476,7 @@ namespace UnityEngine
 			{
 				Array src = (Array)value_;
 				Array dst = (Array)src.Clone();
-				for (int i = 0; i < src.Length; i++) dst.SetValue(CopyValue(src.GetValue(i), map_, false), i);
+				for (int i = 0; i < src.Length; i++) dst.SetValue(CopyValue(src.GetValue(i) ?? NewSerializable(t.GetElementType()), map_, false), i);
 				return dst;
 			}
 			if (value_ is IList && t.IsGenericType)
