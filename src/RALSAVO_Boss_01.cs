@@ -133,7 +133,7 @@ public class RALSAVO_Boss_01 : RALSAVO_BasicBoss
 	{
 		base.Awake();
 		_state = RALSAVO_Boss_01.States.IDLE;
-		_oldLifePercent = 1.0f;
+		_lifePercent = 1.0f;
 		// _waves must have at least one entry or Awake throws.
 		_currentWave = _waves[0].wave;
 		if (_boss01TorusFXPrefab)

@@ -209,33 +209,40 @@ public class RALSAVO_ChallengeManager
 
 
 	/// <summary>
-	/// Has no body, so the call has no effect.
+	/// The platform that kept the achievements is not here: the manager records them itself.
 	/// </summary>
+	HashSet<string> _achievements = new HashSet<string>();
+
 	public void
 	SetAchievement (string keyName_, bool _store)
 	{
+		_achievements.Add(keyName_);
 	}
 
 
 	/// <summary>
-	/// Always returns true, so any challenge guarded by a false GetAchievement never reaches its
-	/// SetAchievement.
+	/// True once SetAchievement has recorded the key.
 	/// </summary>
 	public bool
 	GetAchievement (string keyName_)
 	{
-		return true;
+		return _achievements.Contains(keyName_);
 	}
 
 
 	/// <summary>
-	/// Always writes 0, so the step checks in KillEnemies, Kill10LeaderBombs and Eat12Eggs never
-	/// match.
+	/// Gives the profile counter the key names (0 for another key).
 	/// </summary>
 	public void
 	ProgressUpdate (string keyName_, out int progressValue_)
 	{
-		progressValue_ = 0;
+		switch (keyName_)
+		{
+			case "KILLED_SHADOWS":	progressValue_ = CYREVIO_Mgr.Profile.TotalNbOfKilledShadows;	break;
+			case "KILLED_BOMBS":	progressValue_ = CYREVIO_Mgr.Profile.NbUnexplodeLeaderBombs;	break;
+			case "KILLED_EGGS":		progressValue_ = CYREVIO_Mgr.Profile.NbEatenEggs;				break;
+			default:				progressValue_ = 0;												break;
+		}
 	}
 	#endregion
 	
@@ -510,7 +517,7 @@ public class RALSAVO_ChallengeManager
 					return;
 				}
 
-				RALSAVO_ChallengeManager.Instance.SetAchievement("	SELL_LOT_OF_COMPANIONS", false);
+				RALSAVO_ChallengeManager.Instance.SetAchievement("SELL_LOT_OF_COMPANIONS", false);
 				Debug.LogWarning("Challenge SellLotOfcompanions succeeded");	
 			}
 		}

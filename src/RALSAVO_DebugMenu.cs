@@ -35,7 +35,7 @@ public class RALSAVO_DebugMenu : MonoBehaviour {
        
         if (GUILayout.Button("Viewer", GUILayout.ExpandWidth(true)))
         {
-            CYREVIO_Mgr.Game.LoadLevel("Viewer", false);
+            CYREVIO_Mgr.Game.LoadLevelAsync("Viewer", false);
         }
 
        
@@ -45,7 +45,7 @@ public class RALSAVO_DebugMenu : MonoBehaviour {
         {
             // Only Proto01 applies the intro toggle; the Viewer level ignores it.
             CYREVIO_Mgr.Game.LevelIntro = _levelIntro;
-            CYREVIO_Mgr.Game.LoadLevel("Proto01", false);
+            CYREVIO_Mgr.Game.LoadLevelAsync("Proto01", false);
         }
 
         GUILayout.EndVertical();

@@ -305,6 +305,7 @@ public class RALSAVO_LevelManager : MonoBehaviour
     	set 
     	{
     		_fogEnable = value; 
+            FogEnabled(value);
             foreach (RALSAVO_BasicShadow bsh in _enemiesList) 
             {
                 bsh.UpdateLifeBarHiding();
@@ -781,7 +782,7 @@ public class RALSAVO_LevelManager : MonoBehaviour
         }
         
         CYREVIO_Mgr.Cursor.showCursor = false;
-        CYREVIO_Mgr.Music.FadeOut(0, 2 , true);
+        StartCoroutine(CYREVIO_Mgr.Music.FadeOut(0, 2 , true));
         
         // Progress is saved only in a session started from the map. Direct or debug launches never
         // write the profile.
@@ -2130,7 +2131,7 @@ public class RALSAVO_LevelManager : MonoBehaviour
         // Restores time, audio and input first, so the fades and closing steps that follow can
         // run.
         UnPause();
-        CYREVIO_Mgr.Music.FadeOut(0, 1.5f, true);
+        StartCoroutine(CYREVIO_Mgr.Music.FadeOut(0, 1.5f, true));
         HUDFadeIn(true);
         CYREVIO_CameraTD.Instance.StopAllCoroutines();
         StopAllTutos();

@@ -472,8 +472,9 @@ public class RALSAVO_MapLevel : MonoBehaviour {
         State = state_;
 
         yield return StartCoroutine(RALSAVO_MapManager.Instance.CameraTransitionTo(transform.position, RALSAVO_MapManager.MapCamState.Mid, 2f, false));
-        // Challenge indices 1 and 2 are checked after every win sequence; index 0 is checked only
-        // after successors are stored in UnlockNext.
+        // Challenge indices 1 and 2 are checked after every win sequence, on the profile holding
+        // this level's new state; index 0 is checked only after successors are stored in UnlockNext.
+        CYREVIO_Mgr.Profile.SetLevelState(_type, _num, _state);
         RALSAVO_ChallengeManager.Instance.Challenges[1].Check();
         RALSAVO_ChallengeManager.Instance.Challenges[2].Check();
 

@@ -83,6 +83,9 @@ public class RALSAVO_MapManager : MonoBehaviour
 
         _instance = this;
 
+        // William's arrival steering walks him to the target that the spots move.
+        _william.GetComponent<CYREVIO_SteerForVehicleArrival>().Target = _williamTarget;
+
         _mapDict = new Dictionary<LevelType, Dictionary<int, RALSAVO_MapLevel>>();
         _mapDict.Add(LevelType.Level, new Dictionary<int, RALSAVO_MapLevel>());
         _mapDict.Add(LevelType.Bonus, new Dictionary<int, RALSAVO_MapLevel>());

@@ -10,8 +10,8 @@ public class RALSAVO_TipAmplifier : MonoBehaviour
 	{
         if (CYREVIO_Mgr.Profile.AmplifierTipsPlayed || CYREVIO_Mgr.Profile.ChallengeModeActivated)
             enabled = false;
-
-		RALSAVO_LevelManager.Instance.CompanionBuilt += OnCompanionBuilt;
+        else
+            RALSAVO_LevelManager.Instance.CompanionBuilt += OnCompanionBuilt;
 	}
 	
 	void OnCompanionBuilt(RALSAVO_BasicCompanion bco_)

@@ -1,13 +1,15 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>The map scene's objects as the scene would hold them (spots, William, camera, overlay, shop button).</summary>
+/// <summary>The map scene's objects as the scene would hold them: camera, spots, William, the overlay, the shop and its button.</summary>
 public class MapScene
 {
-	public GameObject Camera, William, Target, ShopButton;
+	public GameObject MapCamera, William, Target, ShopButton, ShopCamera, ShopPanel;
 	public RALSAVO_MapManager Manager;
-	public UIPanel Overlay;
+	public RALSAVO_ShopManager Shop;
+	public UIPanel Overlay, CompanionOverlay, SpellOverlay;
+	/// <summary>The shop's Big box (its Yes, No and OK buttons).</summary>
+	public CYREVIO_DialogBoxManager.DialogBoxDef ShopBox;
 	public readonly Dictionary<string, RALSAVO_MapLevel> Spots = new Dictionary<string, RALSAVO_MapLevel>();
 
 	/// <summary>An object with an Animation holding one-second clips of those names (the first is its clip).</summary>
@@ -43,7 +45,7 @@ public class MapScene
 
 	/// <summary>
 	/// The map: camera bounds widening at x 10, 30, 50; spots Level 1 at the origin, Level 2 at x 40, Bonus 1 and
-	/// Boss 1; Level 1 leads to Level 2 and Bonus 1, Level 2 to Boss 1. The managers are made by the map manager
+	/// Boss 1 near Level 1; Level 1 leads to Level 2 and Bonus 1, Level 2 to Boss 1. The managers are made by the map manager
 	/// when absent, as on a map launched alone.
 	/// </summary>
 	public MapScene()
@@ -56,18 +58,25 @@ public class MapScene
 		}
 		bounds[0].tag = "Bounds";
 
-		Camera = new GameObject("MapCamera");
-		Camera.tag = "MainCamera";
-		Camera.active = false;
-		Camera.AddComponent<Camera>();
-		Camera.AddComponent<CYREVIO_CameraTD>()._initialTarget = bounds[0].transform;
-		Add<CYREVIO_CameraTDPreset>(Camera, "Preset");
-		Camera.active = true;
+		MapCamera = new GameObject("MapCamera");
+		MapCamera.tag = "MainCamera";
+		MapCamera.active = false;
+		MapCamera.AddComponent<Camera>();
+		MapCamera.AddComponent<CYREVIO_CameraTD>()._initialTarget = bounds[0].transform;
+		Add<CYREVIO_CameraTDPreset>(MapCamera, "Preset");
+		MapCamera.active = true;
 
+		ShopCamera = new GameObject("ShopCamera");
+		ShopCamera.transform.position = new Vector3(1000, 0, -10);
+		ShopCamera.AddComponent<Camera>();
+		ShopCamera.AddComponent<GrayscaleEffect>().enabled = false;
 		GameObject gui = new GameObject("GUI");
+		EZCameraSettings shopSettings = new EZCameraSettings();
+		shopSettings.camera = ShopCamera.camera;
 		EZCameraSettings settings = new EZCameraSettings();
-		settings.camera = Camera.camera;
-		gui.AddComponent<UIManager>().uiCameras = new EZCameraSettings[] { settings };
+		settings.camera = MapCamera.camera;
+		gui.AddComponent<UIManager>().uiCameras = new EZCameraSettings[] { shopSettings, settings };
+		new GameObject("BonusPacks").AddComponent<RALSAVO_BonusPackManager>();
 		new GameObject("Fade").AddComponent<CYREVIO_ColorFade>();
 
 		GameObject pause = new GameObject("MenuPause");
@@ -102,7 +111,7 @@ public class MapScene
 
 		ShopButton = new GameObject("ShopButton");
 		ShopButton.AddComponent<UIPanel>().deactivateAllOnDismiss = true;
-		Add<UIButton>(ShopButton, "Button");
+		UIButton shopButton = Add<UIButton>(ShopButton, "Button");
 
 		GameObject map = new GameObject("MapManager");
 		map.active = false;
@@ -112,6 +121,7 @@ public class MapScene
 		Program.Set(Manager, "_williamTarget", Target.transform);
 		Program.Set(Manager, "_musicId", 1);
 		Program.Set(Manager, "_musicIdBoss", 3);
+		Program.Set(Manager, "_platformHeight", 0f);
 		Program.Set(Manager, "_gameManagersPrefab", Program.ManagersPrefab());
 		Program.Set(Manager, "_mapLevelOverlayPanel", Overlay);
 		Program.Set(Manager, "_cameraBoundObjects", bounds);
@@ -120,10 +130,111 @@ public class MapScene
 			Program.Set(Manager, clip, Clip(clip));
 		map.active = true;
 
-		RALSAVO_MapLevel boss = Spot(LevelType.Boss, 1, new Vector3(40, 0, 20));
+		shopButton.scriptWithMethodToInvoke = Manager;
+		shopButton.methodToInvoke = "LaunchShop";
+		BuildShop();
+
+		RALSAVO_MapLevel boss = Spot(LevelType.Boss, 1, new Vector3(8, 0, 8));
 		RALSAVO_MapLevel level2 = Spot(LevelType.Level, 2, new Vector3(40, 0, 0), boss);
 		RALSAVO_MapLevel bonus = Spot(LevelType.Bonus, 1, new Vector3(0, 0, 6));
 		Spot(LevelType.Level, 1, Vector3.zero, level2, bonus);
+	}
+
+	private static UIPanel Panel(GameObject parent_, string name_, params string[] labels_)
+	{
+		UIPanel panel = Add<UIPanel>(parent_, name_);
+		foreach (string label in labels_) Add<SpriteText>(panel.gameObject, label);
+		return panel;
+	}
+
+	/// <summary>
+	/// The shop, under its GUI camera: its panel (left inactive when dismissed) holding the companion and spell
+	/// lists, the overlays, its Big and Small boxes with a picture, a Shooter prefab and a spell manager prefab.
+	/// </summary>
+	private void BuildShop()
+	{
+		GameObject shop = new GameObject("Shop");
+		shop.active = false;
+		shop.transform.parent = ShopCamera.transform;
+		shop.AddComponent<AudioSource>();
+		Shop = shop.AddComponent<RALSAVO_ShopManager>();
+		ShopPanel = Add<UIPanel>(shop, "ShopPanel").gameObject;
+		ShopPanel.GetComponent<UIPanel>().deactivateAllOnDismiss = true;
+		CompanionOverlay = Panel(shop, "CompanionOverlay", "NameLabel", "DescLabel", "ColorLabel", "LifeLabel", "Param1Label", "Param2Label", "Param3Label");
+		Add<SimpleSprite>(CompanionOverlay.gameObject, "Level2Star");
+		Add<SimpleSprite>(CompanionOverlay.gameObject, "Level3Star");
+		SpellOverlay = Panel(shop, "SpellOverlay", "NameLabel", "DescLabel", "CooldownLabel", "CostLabel");
+		CompanionOverlay.deactivateAllOnDismiss = SpellOverlay.deactivateAllOnDismiss = true;
+		Program.Set(Shop, "_shopPanel", ShopPanel.GetComponent<UIPanel>());
+		Program.Set(Shop, "_companionShopOverlayPanel", CompanionOverlay);
+		Program.Set(Shop, "_spellShopOverlayPanel", SpellOverlay);
+		Program.Set(Shop, "_shopButtonPanel", ShopButton.GetComponent<UIPanel>());
+		foreach (string clip in new[] { "_buyClip", "_grayscaleAudioClip", "_openAudioClip", "_closeAudioClip" }) Program.Set(Shop, clip, Clip(clip));
+
+		GameObject shooter = Engine.NewPrefab("Shooter");
+		RALSAVO_Shooter prefab = shooter.AddComponent<RALSAVO_Shooter>();
+		Program.Set(prefab, "_maxLifePoints", new int[] { 10, 20, 30 });
+		Program.Set(prefab, "_directLightDamageByLevel", new int[] { 1, 2, 3 });
+		Program.Set(prefab, "_shootTimeByLevel", new float[] { 1.5f, 1.25f, 1f });
+		Program.Set(Shop, "_companionPrefabs", new RALSAVO_BasicCompanion[] { null, prefab, null, null, null, null, null, null, null, null });
+		Program.Set(Shop, "_spellManagerPrefab", Engine.NewPrefab("SpellManager").AddComponent<RALSAVO_SpellManager>());
+
+		GameObject boxes = Add<AudioSource>(shop, "ShopBoxes").gameObject;
+		CYREVIO_DialogBoxManager.DialogBoxDef[] defs = new CYREVIO_DialogBoxManager.DialogBoxDef[2];
+		for (int i = 0; i < 2; i++)
+		{
+			UIPanel panel = Panel(boxes, i == 0 ? "ShopBoxBig" : "ShopBoxSmall", "Text", "Title", "Description");
+			defs[i] = new CYREVIO_DialogBoxManager.DialogBoxDef();
+			defs[i]._parentPanel = panel;
+			defs[i]._buttonOK = Add<UIButton>(panel.gameObject, "OK");
+			defs[i]._buttonYes = Add<UIButton>(panel.gameObject, "Yes");
+			defs[i]._buttonNo = Add<UIButton>(panel.gameObject, "No");
+			defs[i]._spriteText = panel.transform.Find("Text").GetComponent<SpriteText>();
+			defs[i]._alternateTitle = panel.transform.Find("Title").GetComponent<SpriteText>();
+			defs[i]._alternateDesc = panel.transform.Find("Description").GetComponent<SpriteText>();
+		}
+		ShopBox = defs[0];
+		RALSAVO_ShopDialogBoxManager box = shop.AddComponent<RALSAVO_ShopDialogBoxManager>();
+		Program.Set(box, "_dialogBoxComponents", boxes);
+		Program.Set(box, "_dialogDefs", defs);
+		Program.Set(box, "_spriteText", defs[0]._spriteText);
+		Program.Set(box, "_picture", Add<UIStateToggleBtn>(defs[0]._parentPanel.gameObject, "Picture"));
+		Program.Set(box, "_popInClip", Clip("PopIn"));
+		Program.Set(box, "_popOutClip", Clip("PopOut"));
+		shop.active = true;
+	}
+
+	/// <summary>
+	/// A shop button in the shop panel (three levels under its list, as BuyingCoroutine climbs): a state toggle
+	/// ToBuy, Bought, Unbuyable (and Disabled) with four layers and a box collider, calling Buy when clicked, with
+	/// its buy script (fields given as name, value pairs) and its overlay trigger. At offset_ before the shop camera.
+	/// </summary>
+	public T BuyButton<T>(string name_, Vector3 offset_, params object[] fields_) where T : MonoBehaviour
+	{
+		Transform column = ShopPanel.transform.Find("List/Page/Column");
+		if (column == null)
+		{
+			column = new GameObject("Column").transform;
+			column.parent = new GameObject("Page").transform;
+			column.parent.parent = new GameObject("List").transform;
+			column.parent.parent.parent = ShopPanel.transform;
+		}
+		GameObject go = new GameObject(name_);
+		go.active = false;
+		go.transform.parent = column;
+		go.transform.position = ShopCamera.transform.position + new Vector3(0, 0, 10) + offset_;
+		go.AddComponent<BoxCollider>();
+		RALSAVO_UIStateToggleBtn toggle = go.AddComponent<RALSAVO_UIStateToggleBtn>();
+		toggle.states = new[] { "ToBuy", "Bought", "Unbuyable", "Disabled" };
+		toggle.layers = new SpriteRoot[4];
+		for (int i = 0; i < 4; i++) toggle.layers[i] = Add<SimpleSprite>(go, "Layer" + i);
+		T buy = go.AddComponent<T>();
+		for (int i = 0; i < fields_.Length; i += 2) Program.Set(buy, (string)fields_[i], fields_[i + 1]);
+		if (buy is RALSAVO_BuySpell) go.AddComponent<RALSAVO_SpellShopOverlayTrigger>(); else go.AddComponent<RALSAVO_CompagnonShopOverlayTrigger>();
+		toggle.scriptWithMethodToInvoke = buy;
+		toggle.methodToInvoke = "Buy";
+		go.active = true;
+		return buy;
 	}
 
 	/// <summary>A level spot: collider, 3D button, platform, pastille, its vortex and memory prefabs, the overlay trigger.</summary>
@@ -133,8 +244,10 @@ public class MapScene
 		go.active = false;
 		go.transform.position = position_;
 		go.AddComponent<SphereCollider>().radius = 1f;
-		go.AddComponent<UIButton3D>();
+		UIButton3D button = go.AddComponent<UIButton3D>();
 		RALSAVO_MapLevel spot = go.AddComponent<RALSAVO_MapLevel>();
+		button.scriptWithMethodToInvoke = spot;
+		button.methodToInvoke = "LaunchLevel";
 		Program.Set(spot, "_type", type_);
 		Program.Set(spot, "_num", num_);
 		Program.Set(spot, "_nextLevels", next_);

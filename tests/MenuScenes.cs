@@ -19,31 +19,23 @@ public abstract class MenuTest : GameTest
 		base.Dispose();
 	}
 
-	/// <summary>The managers prefab as the host builds it; the menus' music is id 6.</summary>
-	protected static GameObject ManagersPrefab()
+	/// <summary>True when the console shows that line (e.g. "[panel in] MainMenu").</summary>
+	protected bool Logged(string line_)
 	{
-		GameObject prefab = Program.ManagersPrefab();
-		AudioClip[] clips = new AudioClip[7];
-		for (int i = 0; i < clips.Length; i++) clips[i] = new AudioClip { name = "Music" + i, length = 60f };
-		Program.Set(prefab.GetComponent<CYREVIO_MusicManager>(), "_clips", clips);
-		return prefab;
+		return (Environment.NewLine + Log).Contains(Environment.NewLine + line_ + Environment.NewLine);
+	}
+
+	/// <summary>The saved file of a saver's component type, e.g. "CYREVIO_GameOptions".</summary>
+	protected static string Saved(string type_)
+	{
+		return File.ReadAllText(Path.Combine(Application.persistentDataPath, type_ + ".save"));
 	}
 
 	/// <summary>The UI root with its camera, and the managers as RALSAVO_Start instantiates them.</summary>
 	protected static void Managers()
 	{
-		Gui();
-		UnityEngine.Object.Instantiate(ManagersPrefab(), new Vector3(0f, 0f, 1f), Quaternion.identity);
-	}
-
-	/// <summary>The scene's UI root: UIManager with one UI camera.</summary>
-	protected static void Gui()
-	{
-		GameObject gui = new GameObject("GUI");
-		GameObject camera = new GameObject("UICamera");
-		camera.transform.parent = gui.transform;
-		camera.AddComponent<Camera>();
-		gui.AddComponent<UIManager>().uiCameras = new EZCameraSettings[] { new EZCameraSettings { camera = camera.camera } };
+		Program.BuildUI();
+		UnityEngine.Object.Instantiate(Program.ManagersPrefab(), new Vector3(0f, 0f, 1f), Quaternion.identity);
 	}
 
 	/// <summary>An inactive object with the component: its fields are set before Awake, then Wake activates it.</summary>
@@ -82,6 +74,13 @@ public abstract class MenuTest : GameTest
 		Send(control_, POINTER_INFO.INPUT_EVENT.TAP);
 	}
 
+	/// <summary>Clicks a button of the scene that invokes the script's method, and runs the frame.</summary>
+	protected static void Press(MonoBehaviour script_, string method_)
+	{
+		Click(Button(script_.gameObject, method_, script_, method_));
+		Engine.Step();
+	}
+
 	protected static void Type(KeyCode key_)
 	{
 		Engine.Press(key_);
@@ -106,7 +105,7 @@ public abstract class MenuTest : GameTest
 
 		public MenusScene(bool firstTutoPlayed_)
 		{
-			Gui();
+			Program.BuildUI();
 			Manager = Add<CYREVIO_MenuManager>(null, "MenuManager");
 			Panels = Wake(Add<UIPanelManager>(Manager.gameObject, "PanelManager"));
 			Main = Add<RALSAVO_MenuMain>(Panels.gameObject, "MainMenu");
@@ -118,11 +117,52 @@ public abstract class MenuTest : GameTest
 			empty.gameObject.AddComponent<CYREVIO_DataSaver>();
 			Program.Set(Manager, "_backMovie", "Shado_Menus");
 			Program.Set(Manager, "_initialMenu", Panels);
-			Program.Set(Manager, "_gameManagersPrefab", ManagersPrefab());
+			Program.Set(Manager, "_gameManagersPrefab", Program.ManagersPrefab());
 			Program.Set(Manager, "_introVideoName", "Shado_Intro");
 			Program.Set(Manager, "_emptyGameProfile", empty);
 			Wake(Manager);
 			CYREVIO_Mgr.Profile.FirstTutoPlayed = firstTutoPlayed_;
+		}
+	}
+
+	/// <summary>The options panel of the Menus scene: its sliders, texts and back button (to the main menu).</summary>
+	protected class OptionsMenu
+	{
+		public RALSAVO_MenuOptions Menu;
+		public UISlider Gamma, Sound, Music, Camera;
+		public SpriteText Language, Subtitle, Quality;
+		public UIBtnChangePanel Back;
+
+		public OptionsMenu(UIPanelManager panels_)
+		{
+			Menu = Add<RALSAVO_MenuOptions>(panels_.gameObject, "Options");
+			Menu.gameObject.AddComponent<UIPanel>();
+			Gamma = Slider("_gammaSlider");
+			Sound = Slider("_soundSlider");
+			Music = Slider("_musicSlider");
+			Camera = Slider("_cameraSlider");
+			Language = Text("_languageText");
+			Subtitle = Text("_subtitleText");
+			Quality = Text("_qualityText");
+			Back = Wake(Add<UIBtnChangePanel>(Menu.gameObject, "Back"));
+			Back.scriptWithMethodToInvoke = Menu;
+			Back.methodToInvoke = "OnOptionBack";
+			Program.Set(Menu, "_backButton", Back);
+			Wake(Menu);
+		}
+
+		private UISlider Slider(string field_)
+		{
+			UISlider slider = Wake(Add<UISlider>(Menu.gameObject, field_));
+			Program.Set(Menu, field_, slider);
+			return slider;
+		}
+
+		private SpriteText Text(string field_)
+		{
+			SpriteText text = Wake(Add<SpriteText>(Menu.gameObject, field_));
+			Program.Set(Menu, field_, text);
+			return text;
 		}
 	}
 }

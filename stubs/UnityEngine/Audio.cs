@@ -113,7 +113,7 @@ namespace UnityEngine
 		private void Update()
 		{
 			if (AudioListener.pause) return;
-			float step = Time.deltaTime * pitch;
+			float step = Engine.FrameTime * pitch;
 			if (_oneShotLeft > 0f) _oneShotLeft = Math.Max(0f, _oneShotLeft - step);
 			if (!_playing || _paused) return;
 			_time += step;

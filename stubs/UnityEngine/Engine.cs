@@ -26,6 +26,8 @@ namespace UnityEngine
 		internal static List<Routine> _routines = new List<Routine>();
 		internal static List<Invocation> _invokes = new List<Invocation>();
 		internal static string PendingGUIClick;
+		internal static string PendingGUISlider;
+		internal static float PendingGUISliderValue;
 		private static string _pendingLevel;
 		private static AsyncOperation _pendingOperation;
 		private static float _fixedAccumulator;
@@ -45,6 +47,8 @@ namespace UnityEngine
 		/// <summary>Clears every object and all engine state, for a test's fresh start.</summary>
 		public static void Reset()
 		{
+			// The old objects are gone: static references the game keeps to them (e.g. an Instance) compare to null.
+			foreach (Object o in _assets) o._destroyed = true;
 			_assets = new List<Object>();
 			_destroyQueue.Clear();
 			_routines.Clear();
@@ -54,6 +58,7 @@ namespace UnityEngine
 			Errors.Clear();
 			QuitRequested = false;
 			PendingGUIClick = null;
+			PendingGUISlider = null;
 			_pendingLevel = null;
 			_pendingOperation = null;
 			_fixedAccumulator = 0f;
@@ -78,6 +83,15 @@ namespace UnityEngine
 		public static void SetAxis(string name_, float value_) { Input._axes[name_] = value_; }
 		public static Vector3 MousePosition { get { return Input.mousePosition; } set { Input.mousePosition = value; } }
 		public static void ClickGUI(string text_) { PendingGUIClick = text_; }
+
+		/// <summary>Wakes a built scene as a scene load does: every object active first, then Awake/OnEnable object by object in this order.</summary>
+		public static void WakeScene(IList<GameObject> objects_)
+		{
+			foreach (GameObject go in objects_) go._active = true;
+			foreach (GameObject go in objects_) Activate(go);
+		}
+		/// <summary>Drags the IMGUI layout slider drawn after the label with that text to the value, in the next OnGUI.</summary>
+		public static void SlideGUI(string label_, float value_) { PendingGUISlider = label_.Trim(); PendingGUISliderValue = value_; }
 
 		/// <summary>Runs frames for the given seconds of unscaled time.</summary>
 		public static void Run(float seconds_)
@@ -280,9 +294,10 @@ namespace UnityEngine
 		{
 			foreach (Routine r in _routines.ToArray())
 			{
-				if (r.owner == owner_ && (method_ == null || r.method == method_)) Finish(r);
+				if (r.owner == owner_ && (method_ == null || r.method == method_)) _routines.Remove(r);
 			}
 		}
+		/// <summary>A coroutine that ran to its end resumes those waiting on it; a stopped one leaves them waiting, as in Unity.</summary>
 		private static void Finish(Routine r_)
 		{
 			_routines.Remove(r_);
@@ -297,7 +312,7 @@ namespace UnityEngine
 				IEnumerator top = r_.stack.Peek();
 				bool more;
 				try { more = top.MoveNext(); }
-				catch (Exception e) { Fail(e); Finish(r_); return; }
+				catch (Exception e) { Fail(e); _routines.Remove(r_); return; }
 				if (!_routines.Contains(r_)) return;
 				if (!more)
 				{
@@ -318,7 +333,7 @@ namespace UnityEngine
 			foreach (Routine r in _routines.ToArray())
 			{
 				if (!_routines.Contains(r)) continue;
-				if (r.owner._destroyed) { Finish(r); continue; }
+				if (r.owner._destroyed) { _routines.Remove(r); continue; }
 				if (ready_(r)) Advance(r);
 			}
 		}

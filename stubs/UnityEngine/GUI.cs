@@ -1,5 +1,6 @@
 // Stand-in for Unity's immediate-mode GUI (GUI, GUILayout): nothing is drawn; a button returns true in the frame a
-// run clicks it by its text (Engine.ClickGUI); sliders, toggles and text fields return the value passed in.
+// run clicks it by its text (Engine.ClickGUI); a layout slider returns the value a run drags it to by the label
+// drawn before it (Engine.SlideGUI); other sliders, toggles and text fields return the value passed in.
 namespace UnityEngine
 {
 	/// <summary>How DrawTexture fits a texture into its rect.</summary>
@@ -72,10 +73,18 @@ namespace UnityEngine
 		public static void EndVertical() { }
 		public static void Space(float pixels_) { }
 
-		public static void Label(string text_, params GUILayoutOption[] options_) { }
+		/// <summary>The last label drawn, which names the slider after it.</summary>
+		private static string _lastLabel;
+
+		public static void Label(string text_, params GUILayoutOption[] options_) { _lastLabel = text_; }
 		public static bool Button(string text_, params GUILayoutOption[] options_) { return GUI.Clicked(text_); }
 		public static bool Toggle(bool value_, string text_, params GUILayoutOption[] options_) { return GUI.Clicked(text_) ? !value_ : value_; }
 		public static string TextField(string text_, int maxLength_, params GUILayoutOption[] options_) { return text_; }
-		public static float HorizontalSlider(float value_, float leftValue_, float rightValue_, params GUILayoutOption[] options_) { return value_; }
+		public static float HorizontalSlider(float value_, float leftValue_, float rightValue_, params GUILayoutOption[] options_)
+		{
+			if (Engine.PendingGUISlider == null || _lastLabel == null || _lastLabel.Trim() != Engine.PendingGUISlider) return value_;
+			Engine.PendingGUISlider = null;
+			return Engine.PendingGUISliderValue;
+		}
 	}
 }

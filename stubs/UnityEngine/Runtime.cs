@@ -118,9 +118,14 @@ namespace UnityEngine
 
 	public enum SystemLanguage { English, French }
 
-	/// <summary>Loads what src/Resources holds (copied next to the build): .txt as TextAsset, other files as blank assets of the asked type.</summary>
+	/// <summary>
+	/// Loads what src/Resources holds (copied next to the build): .txt as TextAsset, other files as blank assets of
+	/// the asked type; an untyped load takes the type from the extension (.mov a MovieTexture, .wav an AudioClip).
+	/// </summary>
 	public static class Resources
 	{
+		private static readonly Dictionary<string, Type> _typeByExtension = new Dictionary<string, Type> { { ".mov", typeof(MovieTexture) }, { ".wav", typeof(AudioClip) } };
+
 		public static Object Load(string path_) { return Load(path_, typeof(Object)); }
 		public static Object Load(string path_, Type type_)
 		{
@@ -131,6 +136,7 @@ namespace UnityEngine
 				if (Path.GetFileNameWithoutExtension(file) != Path.GetFileName(path_)) continue;
 				Object asset;
 				if (file.EndsWith(".txt") && type_.IsAssignableFrom(typeof(TextAsset))) asset = new TextAsset(File.ReadAllText(file));
+				else if (type_ == typeof(Object) && _typeByExtension.ContainsKey(Path.GetExtension(file))) asset = (Object)Activator.CreateInstance(_typeByExtension[Path.GetExtension(file)], true);
 				else if (type_ == typeof(Object) || type_.IsAbstract) continue;
 				else asset = (Object)Activator.CreateInstance(type_, true);
 				asset.name = Path.GetFileName(path_);
@@ -164,11 +170,12 @@ namespace UnityEngine
 		public static bool fullScreen;
 	}
 
+	/// <summary>The project's five quality levels, 0 (very low) to 4 (very high), as the game's labels and fog presets name them.</summary>
 	public static class QualitySettings
 	{
 		private static int _level = 3;
 		public static int GetQualityLevel() { return _level; }
-		public static void IncreaseLevel() { _level = Math.Min(_level + 1, 5); }
+		public static void IncreaseLevel() { _level = Math.Min(_level + 1, 4); }
 		public static void DecreaseLevel() { _level = Math.Max(_level - 1, 0); }
 	}
 

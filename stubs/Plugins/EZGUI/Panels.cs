@@ -98,7 +98,7 @@ public class UIPanel : MonoBehaviour
 		bool bringIn = mode == UIPanelManager.SHOW_MODE.BringInForward || mode == UIPanelManager.SHOW_MODE.BringInBack;
 		if (bringIn)
 		{
-			if (deactivateAllOnDismiss || !gameObject.active) gameObject.SetActiveRecursively(true);
+			if (deactivateAllOnDismiss) gameObject.SetActiveRecursively(true);
 			foreach (GameObject go in _children) if (go != null && !go.active) go.SetActiveRecursively(true);
 			if (!_shown) Debug.Log("[panel in] " + name);
 		}
