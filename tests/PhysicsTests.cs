@@ -18,6 +18,7 @@ public class PhysicsTests : GameTest
 	public void ShadowWalkingThroughACompanionsLightTakesItsDamageEachTickOnlyWhileInside()
 	{
 		Level(new LevelScene.Wave { StartTime = 5f, Units = new[] { new LevelScene.Unit { Level = 3 } } });
+		// With the fog off the shooter may stand on the path beyond the Memory's light (and its damage).
 		LevelScene.Manager.FogEnable = false;
 		RALSAVO_BasicCompanion shooter = LevelScene.Place(TypeOfCompanion.Shooter, new Vector3(20f, 0f, 24f));
 		RunUntil(() => LevelScene.Manager.EnemiesList.Count > 0, 10f);
