@@ -207,6 +207,23 @@ public class LevelTests : GameTest
 	}
 
 	[Fact]
+	public void SelectedCompanionStaysShownWhileTheCursorPointsAtItThenHides()
+	{
+		LevelScene.Start(Quiet());
+		RALSAVO_BasicCompanion shooter = LevelScene.Place(TypeOfCompanion.Shooter, Block);
+		LevelScene.Point(Block + Vector3.up);
+		LevelScene.Click();
+		Engine.Run(7f);
+		Assert.Equal(shooter, CYREVIO_Mgr.Cursor.PointedCompanion);
+		Assert.Equal(RALSAVO_CompanionPanel.StateType.SELECTED, LevelScene.Panel._stateType);
+
+		LevelScene.Point(Block + new Vector3(8f, 0f, 8f));
+		Assert.Null(CYREVIO_Mgr.Cursor.PointedCompanion);
+		Engine.Run(6f);
+		Assert.NotEqual(RALSAVO_CompanionPanel.StateType.SELECTED, LevelScene.Panel._stateType);
+	}
+
+	[Fact]
 	public void ClickedCompanionShowsItsPanelUpgradesThroughItsEffectAndSellsForItsShareFreeingItsTile()
 	{
 		LevelScene.Start(Quiet());
