@@ -8,11 +8,6 @@ public class BonusTests : GameTest
 	private static readonly Vector3 Spot = new Vector3(10f, 0f, 22f);
 	private static readonly LevelScene.Options NoWaves = new LevelScene.Options { Light = 2000, Energy = 100, MemoryLife = 20, Waves = new[] { new LevelScene.Wave { StartTime = 1000f } } };
 
-	private static T Card<T>() where T : RALSAVO_SurpriseCard
-	{
-		return (T)Object.FindObjectOfType(typeof(T));
-	}
-
 	private static void Click(RALSAVO_BasicCompanion companion_)
 	{
 		LevelScene.Point(companion_.transform.position + Vector3.up);
@@ -41,9 +36,9 @@ public class BonusTests : GameTest
 		Assert.True(a.Lightoff);
 
 		SpriteText counter = LevelScene.Panels["_timerPanel"].transform.Find("Counter").GetComponent<SpriteText>();
-		LevelScene.RunUntil(() => counter.Text == "9", 25f);
+		RunUntil(() => counter.Text == "9", 25f);
 		Assert.False(LevelScene.Manager.Ended);
-		LevelScene.RunUntil(() => LevelScene.Manager.Ended, 12f);
+		RunUntil(() => LevelScene.Manager.Ended, 12f);
 		Assert.True(LevelScene.Manager.Winner);
 	}
 
@@ -65,9 +60,9 @@ public class BonusTests : GameTest
 		UnitScene.Companion<RALSAVO_Gobbler>(TypeOfCompanion.Bouffe_Tout, Spot);
 		UnitScene.ShadowType<RALSAVO_GiantShadow>(TypeOfShadow.Giant, 100);
 		UnitScene.Spawn<RALSAVO_GiantShadow>(TypeOfShadow.Giant, Spot + new Vector3(0f, 0f, 2f));
-		LevelScene.RunUntil(() => LevelScene.Manager.Ended, 10f);
+		RunUntil(() => LevelScene.Manager.Ended, 10f);
 		Assert.True(LevelScene.Manager.Winner);
-		LevelScene.RunUntil(() => Engine.LevelRequests.Contains("Map"), 40f);
+		RunUntil(() => Engine.LevelRequests.Contains("Map"), 40f);
 		Assert.True(profile.BonusPackEnabled(3) && profile.BonusPackEnabled(5));
 		Assert.False(profile.BonusPackEnabled(4));
 		Assert.Equal(LevelState.JustWon, profile.GetLevelState(LevelType.Bonus, 1));
@@ -77,7 +72,7 @@ public class BonusTests : GameTest
 	public void GobblerBonusIsLostWhenTheTimerEndsFirst()
 	{
 		UnitScene.Start(NoWaves, () => UnitScene.Bonus<RALSAVO_LevelBonusGobbler>(3f));
-		LevelScene.RunUntil(() => LevelScene.Manager.Ended, 5f);
+		RunUntil(() => LevelScene.Manager.Ended, 5f);
 		Assert.False(LevelScene.Manager.Winner);
 	}
 
@@ -101,7 +96,7 @@ public class BonusTests : GameTest
 			profile._companionsLvl[(int)TypeOfCompanion.Collector] = 1;
 		});
 		int light = LevelScene.Manager.LightResources;
-		LevelScene.RunUntil(() => open[0].transform.parent.name == "Holder" && open[0].GetComponent<UIStateToggleBtn>().controlIsEnabled, 3f);
+		RunUntil(() => open[0].transform.parent.name == "Holder" && open[0].GetComponent<UIStateToggleBtn>().controlIsEnabled, 3f);
 		Assert.Equal("Holder", open[1].transform.parent.name);
 
 		Engine.PressButton("Companion1");
@@ -112,7 +107,7 @@ public class BonusTests : GameTest
 		Engine.Run(2.6f);
 		Assert.Equal(light + 60, LevelScene.Manager.LightResources);
 		Assert.Equal(90, LevelScene.Manager.Energy);
-		LevelScene.RunUntil(() => open[0].GetComponent<UIStateToggleBtn>().controlIsEnabled, 4f);
+		RunUntil(() => open[0].GetComponent<UIStateToggleBtn>().controlIsEnabled, 4f);
 	}
 
 	[Fact]
@@ -149,9 +144,9 @@ public class BonusTests : GameTest
 		UnitScene.ShadowType<RALSAVO_GiantShadow>(TypeOfShadow.Giant, 100);
 		RALSAVO_BasicShadow shadow = UnitScene.Spawn<RALSAVO_GiantShadow>(TypeOfShadow.Giant, Spot + new Vector3(0f, 0f, 10f));
 
-		Card<RALSAVO_SurpriseCardAcceleration>().ActivateCard();
-		Card<RALSAVO_SurpriseCardIntoxication>().ActivateCard();
-		Card<RALSAVO_SurpriseCardElectrocution>().ActivateCard();
+		Find<RALSAVO_SurpriseCardAcceleration>().ActivateCard();
+		Find<RALSAVO_SurpriseCardIntoxication>().ActivateCard();
+		Find<RALSAVO_SurpriseCardElectrocution>().ActivateCard();
 		Engine.Step();
 		Assert.Equal(3f, shadow.MaxSpeed, 3);
 		Assert.Equal(100 - 7 - 11, companion.Life);
@@ -162,7 +157,7 @@ public class BonusTests : GameTest
 		Assert.Equal(2f, shadow.MaxSpeed, 3);
 		Assert.Equal(0.2f, VolumeFogEffect.Instance.FogSmoothingSpeed);
 
-		Card<RALSAVO_SurpriseCardBlizzard>().ActivateCard();
+		Find<RALSAVO_SurpriseCardBlizzard>().ActivateCard();
 		Engine.Run(1.1f);
 		Assert.True(companion.Frozen);
 
@@ -172,7 +167,7 @@ public class BonusTests : GameTest
 		Engine.Step();
 		LevelScene.Click();
 		Assert.False(((RALSAVO_LevelBonusSurprise)RALSAVO_LevelBonus.Instance).Locked);
-		LevelScene.RunUntil(() => Object.FindObjectOfType(typeof(RALSAVO_WilliamLayFX)) != null, 5f);
+		RunUntil(() => Object.FindObjectOfType(typeof(RALSAVO_WilliamLayFX)) != null, 5f);
 		LevelScene.AnimationEvent<RALSAVO_WilliamLayFX>("ActivateQueuedCompanionEvent");
 		Engine.Step();
 		RALSAVO_BasicCompanion laid = System.Array.Find((RALSAVO_Shooter[])System.Array.ConvertAll(Object.FindObjectsOfType(typeof(RALSAVO_Shooter)), o => (RALSAVO_Shooter)o), c => c != companion);

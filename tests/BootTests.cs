@@ -4,17 +4,12 @@ using Xunit;
 /// <summary>The boot job of RALSAVO_Start, through the first scene as the host builds it.</summary>
 public class BootTests : GameTest
 {
-	private static SpriteText SmallBoxText()
-	{
-		return GameObject.Find("DialogBoxSmall").transform.Find("Text").GetComponent<SpriteText>();
-	}
-
 	[Fact]
 	public void FirstLaunchShowsTheBoxWaitsForReturnThenAsksForMenus()
 	{
 		Program.BuildFirstScene();
-		RunUntil(() => SmallBoxText().Text != "", 5f);
-		Assert.Equal("Your progress is saved automatically at the end of each level.", SmallBoxText().Text);
+		RunUntil(() => Text("DialogBoxSmall", "Text").Text != "", 5f);
+		Assert.Equal("Your progress is saved automatically at the end of each level.", Text("DialogBoxSmall", "Text").Text);
 
 		Engine.Run(3f);
 		Assert.Empty(Engine.LevelRequests);
@@ -37,7 +32,7 @@ public class BootTests : GameTest
 		Engine.Reset();
 		Program.BuildFirstScene();
 		RunUntil(() => Engine.LevelRequests.Count > 0, 30f);
-		Assert.Equal("", SmallBoxText().Text);
+		Assert.Equal("", Text("DialogBoxSmall", "Text").Text);
 		Assert.True(CYREVIO_Mgr.Profile.FirstTutoPlayed);
 	}
 
@@ -52,9 +47,9 @@ public class BootTests : GameTest
 
 		Engine.Reset();
 		Program.BuildFirstScene();
-		RunUntil(() => SmallBoxText().Text != "", 5f);
+		RunUntil(() => Text("DialogBoxSmall", "Text").Text != "", 5f);
 		Assert.Equal("French", CYREVIO_LocalizationManager.Language);
-		Assert.Equal("Votre progression est sauvegardée automatiquement à la fin de chaque niveau.", SmallBoxText().Text);
+		Assert.Equal("Votre progression est sauvegardée automatiquement à la fin de chaque niveau.", Text("DialogBoxSmall", "Text").Text);
 	}
 
 	[Fact]

@@ -16,9 +16,7 @@ public static class BossScene
 	/// <summary>A dialogue of the scene: one line (a row of the localization table).</summary>
 	public static CYREVIO_DialogueInstance Dialogue(string name_, string lineId_ = "DIAL_SAMPLE_01")
 	{
-		CYREVIO_DialogueInstance dial = new GameObject(name_).AddComponent<CYREVIO_DialogueInstance>();
-		dial.entries = new DialogueEntry[] { new DialogueEntry { _id = lineId_, _align = Align.Left } };
-		return dial;
+		return MediaScene.Dialogue(name_, lineId_, Align.Left);
 	}
 
 	/// <summary>A wave of the boss: units shadows on the level's vortex and spline, one every delay_ seconds.</summary>
@@ -88,8 +86,8 @@ public static class BossScene
 			Program.Set(boss, "_endDial", "Dial_BossEnd");
 			Program.Set(boss, "_audio1", sources[0]);
 			Program.Set(boss, "_audio2", sources[1]);
-			Program.Set(boss, "_outClip", LevelScene.Clip("BossOut"));
-			Program.Set(boss, "_agonizeClip", LevelScene.Clip("Agonize"));
+			Program.Set(boss, "_outClip", GameTest.Sound("BossOut"));
+			Program.Set(boss, "_agonizeClip", GameTest.Sound("Agonize"));
 			Program.Set(boss, "_targetTransformRef", Boss.transform);
 			Program.Set(boss, "_nameTextId", "BOSS_NAME");
 			Program.Set(boss, "_descriptionTextId", "BOSS_DESC");
@@ -152,7 +150,7 @@ public static class BossScene
 	/// <summary>A SpriteText of the managers (e.g. "Subtitles/Offset/Label", "Tips/Title").</summary>
 	public static SpriteText Label(string path_)
 	{
-		return GameObject.Find(path_.Split('/')[0]).transform.Find(path_.Substring(path_.IndexOf('/') + 1)).GetComponent<SpriteText>();
+		return GameTest.Text(path_.Split('/')[0], path_.Substring(path_.IndexOf('/') + 1));
 	}
 
 	/// <summary>The text id a SpriteText of the managers shows.</summary>
@@ -164,7 +162,7 @@ public static class BossScene
 	/// <summary>The clip the music plays on its heard track.</summary>
 	public static string Music()
 	{
-		AudioSource track = GameObject.Find("Music").GetComponent<AudioSource>();
+		AudioSource track = GameTest.MusicTrack();
 		return track.isPlaying && track.clip ? track.clip.name : null;
 	}
 

@@ -17,8 +17,8 @@ public class BossTests : GameTest
 			}
 			Program.Set(b, "_waves", waves);
 			Program.Set(b, "_nbKillsBetweenBreathes", new int[] { 3, 3, 3, 3 });
-			Program.Set(b, "_breathClip", LevelScene.Clip("Breath"));
-			Program.Set(b, "_thunderClip", LevelScene.Clip("Thunder"));
+			Program.Set(b, "_breathClip", Sound("Breath"));
+			Program.Set(b, "_thunderClip", Sound("Thunder"));
 			GameObject torus = LevelScene.Fx("Torus", "BOSS_01_TORUS_CHARGE_DISCHARGE", "BOSS_01_TORUS_LOOP");
 			torus.AddComponent<CYREVIO_BasicAnimation>();
 			Program.Set(torus.GetComponent<CYREVIO_BasicAnimation>(), "_animationsParams", new[] { new CYREVIO_AnimationParams(), new CYREVIO_AnimationParams() });
@@ -109,7 +109,7 @@ public class BossTests : GameTest
 	private static int Hit(RALSAVO_BasicBoss boss_, int damage_)
 	{
 		int life = boss_.Life;
-		LevelScene.RunUntil(() => { boss_.AddDirectLightDamage(damage_); return boss_.Life != life; }, 30f);
+		RunUntil(() => { boss_.AddDirectLightDamage(damage_); return boss_.Life != life; }, 30f);
 		return boss_.Life;
 	}
 
@@ -123,7 +123,7 @@ public class BossTests : GameTest
 	/// <summary>Kills a shadow of the boss's waves each frame one is there, until the condition holds.</summary>
 	private static void KillUntil(System.Func<bool> condition_, float seconds_)
 	{
-		LevelScene.RunUntil(() =>
+		RunUntil(() =>
 		{
 			if (condition_()) return true;
 			RALSAVO_BasicShadow shadow = LevelScene.Manager.EnemiesList.Find(s_ => s_ && !(s_ is RALSAVO_BasicBoss));

@@ -14,17 +14,6 @@ public class CompanionTests : GameTest
 		UnitScene.Start(null, () => Program.Set(LevelScene.Manager, "_lightDamage", 0));
 	}
 
-	private static RALSAVO_GiantShadow Giant(Vector3 at_, int life_ = 100, int armor_ = 0)
-	{
-		UnitScene.ShadowType<RALSAVO_GiantShadow>(TypeOfShadow.Giant, life_, armor_);
-		return UnitScene.Spawn<RALSAVO_GiantShadow>(TypeOfShadow.Giant, at_);
-	}
-
-	private static T Find<T>() where T : Object
-	{
-		return (T)Object.FindObjectOfType(typeof(T));
-	}
-
 	[Fact]
 	public void BuiltCompanionUpgradesThroughItsEffect()
 	{
@@ -117,7 +106,7 @@ public class CompanionTests : GameTest
 		UnitScene.Start();
 		int light = LevelScene.Manager.LightResources;
 		RALSAVO_Collector collector = UnitScene.Companion<RALSAVO_Collector>(TypeOfCompanion.Collector, Spot);
-		LevelScene.RunUntil(() => collector.animation.IsPlaying("collect_new"), 2f);
+		RunUntil(() => collector.animation.IsPlaying("collect_new"), 2f);
 		UnitScene.Event(collector, "IncResourcesEvent");
 		Engine.Step();
 		Assert.Equal(light + 1, LevelScene.Manager.LightResources);
@@ -132,7 +121,7 @@ public class CompanionTests : GameTest
 		RALSAVO_Doc doc = UnitScene.Companion<RALSAVO_Doc>(TypeOfCompanion.Doc, Spot);
 		RALSAVO_BasicCompanion patient = UnitScene.Companion<RALSAVO_Shooter>(TypeOfCompanion.Shooter, Spot + new Vector3(0f, 0f, 2.5f));
 		patient.Life = 40;
-		LevelScene.RunUntil(() => doc.animation.IsPlaying("custom_care"), 6f);
+		RunUntil(() => doc.animation.IsPlaying("custom_care"), 6f);
 		UnitScene.Event(doc, "LaunchBubble");
 		Assert.Equal(20, patient.CaringInProgress);
 		Engine.Run(1f);
@@ -145,11 +134,11 @@ public class CompanionTests : GameTest
 	{
 		Level();
 		RALSAVO_Gobbler gobbler = UnitScene.Companion<RALSAVO_Gobbler>(TypeOfCompanion.Bouffe_Tout, Spot);
-		RALSAVO_BasicShadow shadow = Giant(Ahead);
-		LevelScene.RunUntil(() => !shadow.Active, 3f);
+		RALSAVO_BasicShadow shadow = UnitScene.Giant(Ahead);
+		RunUntil(() => !shadow.Active, 3f);
 		Assert.True(gobbler.animation.IsPlaying("openM"));
-		LevelScene.RunUntil(() => shadow == null, 3f);
-		LevelScene.RunUntil(() => gobbler.animation.IsPlaying("chewM"), 2f);
+		RunUntil(() => shadow == null, 3f);
+		RunUntil(() => gobbler.animation.IsPlaying("chewM"), 2f);
 		Assert.Equal(1, LevelScene.Manager.NbKilledShadows);
 	}
 
@@ -175,7 +164,7 @@ public class CompanionTests : GameTest
 	{
 		Level();
 		RALSAVO_Projector projector = UnitScene.Companion<RALSAVO_Projector>(TypeOfCompanion.Projecteur, Spot);
-		RALSAVO_BasicShadow shadow = Giant(Ahead);
+		RALSAVO_BasicShadow shadow = UnitScene.Giant(Ahead);
 		Engine.Run(3f);
 		Assert.InRange(shadow.Life, 100 - 15, 100 - 10);
 		Assert.True(projector.GetComponentInChildren<Projector>().enabled);
@@ -186,13 +175,13 @@ public class CompanionTests : GameTest
 	{
 		Level();
 		RALSAVO_Pulsor pulsor = UnitScene.Companion<RALSAVO_Pulsor>(TypeOfCompanion.Pulsor, Spot);
-		RALSAVO_BasicShadow shadow = Giant(Ahead, 100, 20);
-		LevelScene.RunUntil(() => pulsor.animation.IsPlaying("punch_impact"), 3f);
+		RALSAVO_BasicShadow shadow = UnitScene.Giant(Ahead, 20);
+		RunUntil(() => pulsor.animation.IsPlaying("punch_impact"), 3f);
 		UnitScene.Event(pulsor, "PunchAnimationEvent");
 		Assert.Equal(96, shadow.Life);
 		Assert.Equal(14, shadow.Armor);
-		LevelScene.RunUntil(() => pulsor.animation.IsPlaying("load_lvl1"), 2f);
-		LevelScene.RunUntil(() => pulsor.animation.IsPlaying("punch_impact"), 4f);
+		RunUntil(() => pulsor.animation.IsPlaying("load_lvl1"), 2f);
+		RunUntil(() => pulsor.animation.IsPlaying("punch_impact"), 4f);
 	}
 
 	[Fact]
@@ -200,8 +189,8 @@ public class CompanionTests : GameTest
 	{
 		Level();
 		RALSAVO_Puncher puncher = UnitScene.Companion<RALSAVO_Puncher>(TypeOfCompanion.Frappeur, Spot);
-		RALSAVO_BasicShadow shadow = Giant(Ahead, 100, 50);
-		LevelScene.RunUntil(() => puncher.animation.IsPlaying("punch_impact"), 3f);
+		RALSAVO_BasicShadow shadow = UnitScene.Giant(Ahead, 50);
+		RunUntil(() => puncher.animation.IsPlaying("punch_impact"), 3f);
 		UnitScene.Event(puncher, "PunchAnimationEvent");
 		Assert.Equal(30, shadow.Armor);
 		Engine.Step();
@@ -216,9 +205,9 @@ public class CompanionTests : GameTest
 	{
 		Level();
 		RALSAVO_Rainbow rainbow = UnitScene.Companion<RALSAVO_Rainbow>(TypeOfCompanion.Arc_En_Ciel, Spot);
-		RALSAVO_BasicShadow first = Giant(Ahead);
+		RALSAVO_BasicShadow first = UnitScene.Giant(Ahead);
 		RALSAVO_BasicShadow second = UnitScene.Spawn<RALSAVO_GiantShadow>(TypeOfShadow.Giant, Ahead + new Vector3(3f, 0f, 1f));
-		LevelScene.RunUntil(() => rainbow.animation.IsPlaying("shoot_light"), 3f);
+		RunUntil(() => rainbow.animation.IsPlaying("shoot_light"), 3f);
 		UnitScene.Event(rainbow, "AttackAnimationEvent");
 		Engine.Run(2f);
 		Assert.Equal(60, first.Life);
@@ -230,8 +219,8 @@ public class CompanionTests : GameTest
 	{
 		Level();
 		RALSAVO_Shooter shooter = UnitScene.Companion<RALSAVO_Shooter>(TypeOfCompanion.Shooter, Spot);
-		RALSAVO_BasicShadow shadow = Giant(Ahead);
-		LevelScene.RunUntil(() => shooter.animation.IsPlaying("right_shoot"), 3f);
+		RALSAVO_BasicShadow shadow = UnitScene.Giant(Ahead);
+		RunUntil(() => shooter.animation.IsPlaying("right_shoot"), 3f);
 		UnitScene.Event(shooter, "ShotRightAnimationEvent");
 		Engine.Run(0.5f);
 		Assert.Equal(80, shadow.Life);
@@ -240,7 +229,7 @@ public class CompanionTests : GameTest
 		Assert.Equal(1, shooter.SonarBoost[0]);
 		Assert.Equal(1.1f, shooter.SonarBoostCoeff);
 		RALSAVO_LevelData.Instance.TargetToFocus = shadow;
-		LevelScene.RunUntil(() => shooter.animation.IsPlaying("left_shoot"), 3f);
+		RunUntil(() => shooter.animation.IsPlaying("left_shoot"), 3f);
 		UnitScene.Event(shooter, "ShotLeftAnimationEvent");
 		Engine.Run(0.5f);
 		Assert.Equal(58, shadow.Life);

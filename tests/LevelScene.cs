@@ -61,19 +61,15 @@ public static class LevelScene
 	public static RALSAVO_ModeSelector Selector;
 	public static RALSAVO_CompanionPanel Panel;
 	public static RALSAVO_CompanionCreationBar Bar;
-	public static RALSAVO_HUDController Hud;
 	public static RALSAVO_MenuPause Pause;
-	public static RALSAVO_SpellCastingBar SpellBar;
-	public static RALSAVO_SpellManager Spells;
 	public static RALSAVO_WilliamLevel William;
 	/// <summary>The level manager's serialized panels, by field name (e.g. "_youWinPanel").</summary>
 	public static Dictionary<string, UIPanel> Panels;
 	/// <summary>The companion prefabs of the mode selector, by TypeOfCompanion.</summary>
 	public static GameObject[] CompanionPrefabs;
-	/// <summary>The shadow prefabs of the enemy parameters, by TypeOfShadow.</summary>
-	public static GameObject[] ShadowPrefabs;
 
-	private static List<GameObject> _scene;
+	/// <summary>The objects built so far, in their order.</summary>
+	internal static List<GameObject> _scene;
 
 	// ---- small builders ----
 
@@ -115,27 +111,13 @@ public static class LevelScene
 
 	public static T Get<T>(GameObject go_) where T : Component { return go_.GetComponent<T>(); }
 
-	public static AudioClip Clip(string name_)
-	{
-		AudioClip clip = new AudioClip();
-		clip.name = name_;
-		clip.length = 1f;
-		return clip;
-	}
-
 	/// <summary>An effect prefab whose Animation holds these clips (1 s each), the first as default clip.</summary>
-	public static GameObject Fx(string name_, params string[] clips_)
+	public static GameObject Fx(string name_, params string[] clips_) { return GameTest.Animated(name_, true, clips_); }
+
+	/// <summary>A bonus pack of the challenge mode.</summary>
+	public static RALSAVO_BonusPackManager.BonusPackData Pack(int id_, BonusPackType type_, BonusUnitType unit_, float value_)
 	{
-		GameObject go = Asset(name_, null, typeof(Animation));
-		foreach (string c in clips_)
-		{
-			AnimationClip clip = new AnimationClip();
-			clip.name = c;
-			clip.length = 1f;
-			go.animation.AddClip(clip, c);
-			if (go.animation.clip == null) go.animation.clip = clip;
-		}
-		return go;
+		return new RALSAVO_BonusPackManager.BonusPackData(id_, type_) { UnitType = unit_, Value = value_ };
 	}
 
 	/// <summary>A UI panel with a SpriteText child (and a progress bar child when asked).</summary>
@@ -258,7 +240,7 @@ public static class LevelScene
 		GameObject impact = Fx("ImpactLight", "IMPACT_PROJ_LIGHT_VFXs");
 		impact.AddComponent<ParticleEmitter>();
 		Program.Set(shadow, "_impactWithLightProjectileFXPrefab", impact);
-		Program.Set(shadow, "_popAudioClip", new AudioClip[] { Clip("Pop") });
+		Program.Set(shadow, "_popAudioClip", new AudioClip[] { GameTest.Sound("Pop") });
 		Program.Set(shadow, "_nameTextId", name_ + "_NAME");
 		Program.Set(shadow, "_descriptionTextId", name_ + "_DESC");
 		Program.Set(shadow, "_bonusPrefab", Orb());
@@ -310,13 +292,13 @@ public static class LevelScene
 		GameObject parameters = Obj("EnemyParams", null, typeof(RALSAVO_EnemyParamsContainer));
 		int types = Enum.GetValues(typeof(TypeOfShadow)).Length;
 		RALSAVO_EnemyParameters[] all = new RALSAVO_EnemyParameters[types];
-		ShadowPrefabs = new GameObject[types];
+		GameObject[] shadowPrefabs = new GameObject[types];
 		for (int i = 0; i < types; i++)
 		{
-			ShadowPrefabs[i] = ShadowPrefab(typeof(RALSAVO_BasicShadow), ((TypeOfShadow)i).ToString());
+			shadowPrefabs[i] = ShadowPrefab(typeof(RALSAVO_BasicShadow), ((TypeOfShadow)i).ToString());
 			all[i] = Get<RALSAVO_EnemyParameters>(Obj(((TypeOfShadow)i).ToString(), parameters, typeof(RALSAVO_EnemyParameters)));
 			Program.Set(all[i], "_type", (TypeOfShadow)i);
-			Program.Set(all[i], "_prefab", Get<RALSAVO_BasicShadow>(ShadowPrefabs[i]));
+			Program.Set(all[i], "_prefab", Get<RALSAVO_BasicShadow>(shadowPrefabs[i]));
 			RALSAVO_EnemyLevelProperties[] levels = new RALSAVO_EnemyLevelProperties[5];
 			for (int l = 0; l < 5; l++)
 			{
@@ -380,7 +362,7 @@ public static class LevelScene
 		Program.Set(Manager, "_evolutionPrizesLvl1", new int[] { 11, 21, 31, 41, 51, 61, 71, 81, 91, 101 });
 		Program.Set(Manager, "_evolutionPrizesLvl2", new int[] { 12, 22, 32, 42, 52, 62, 72, 82, 92, 102 });
 		AudioClip[] jingles = new AudioClip[9];
-		for (int i = 0; i < jingles.Length; i++) jingles[i] = Clip("Jingle" + i);
+		for (int i = 0; i < jingles.Length; i++) jingles[i] = GameTest.Sound("Jingle" + i);
 		Program.Set(Manager, "_jingles", jingles);
 		GameObject hud = Obj("HUD", gui, typeof(RALSAVO_HUDController));
 		Panels = new Dictionary<string, UIPanel>();
@@ -400,12 +382,12 @@ public static class LevelScene
 		speed.states = new string[] { "Normal", "Active", "Disabled" };
 
 		// The HUD counters.
-		Hud = Get<RALSAVO_HUDController>(hud);
-		Program.Set(Hud, "_resourceText", Get<SpriteText>(Obj("Light", hud, typeof(SpriteText))));
-		Program.Set(Hud, "_energyText", Get<SpriteText>(Obj("Energy", hud, typeof(SpriteText))));
-		Program.Set(Hud, "_bonusResourcePanel", Get<UIPanel>(Obj("BonusCounter", hud, typeof(UIPanel), typeof(SpriteText))));
+		RALSAVO_HUDController counters = Get<RALSAVO_HUDController>(hud);
+		Program.Set(counters, "_resourceText", Get<SpriteText>(Obj("Light", hud, typeof(SpriteText))));
+		Program.Set(counters, "_energyText", Get<SpriteText>(Obj("Energy", hud, typeof(SpriteText))));
+		Program.Set(counters, "_bonusResourcePanel", Get<UIPanel>(Obj("BonusCounter", hud, typeof(UIPanel), typeof(SpriteText))));
 		GameObject marker = Asset("TargetMarker", null, typeof(UIPanel), typeof(SimpleSprite), typeof(CYREVIO_SimpleBillboard));
-		Program.Set(Hud, "_targetMarkerPrefab", marker);
+		Program.Set(counters, "_targetMarkerPrefab", marker);
 
 		// The mode selector with its helpers and the ten companion prefabs.
 		GameObject selector = Obj("ModeSelector", null, typeof(RALSAVO_ModeSelector), typeof(AudioSource));
@@ -457,10 +439,10 @@ public static class LevelScene
 
 		// The spell bar (its buttons are the spell tests' business) and the spell manager.
 		GameObject spells = Obj("SpellBar", gui, typeof(UIPanel), typeof(RALSAVO_SpellCastingBar));
-		SpellBar = Get<RALSAVO_SpellCastingBar>(spells);
-		Program.Set(SpellBar, "_buttonsList", new UIButton[0]);
-		Program.Set(SpellBar, "_overlayPanel", Get<UIPanel>(Obj("SpellOverlay", spells, typeof(UIPanel))));
-		Spells = Get<RALSAVO_SpellManager>(Obj("SpellManager", null, typeof(RALSAVO_SpellManager), typeof(AudioSource)));
+		RALSAVO_SpellCastingBar spellBar = Get<RALSAVO_SpellCastingBar>(spells);
+		Program.Set(spellBar, "_buttonsList", new UIButton[0]);
+		Program.Set(spellBar, "_overlayPanel", Get<UIPanel>(Obj("SpellOverlay", spells, typeof(UIPanel))));
+		Get<RALSAVO_SpellManager>(Obj("SpellManager", null, typeof(RALSAVO_SpellManager), typeof(AudioSource)));
 
 		// The companion panel with its buttons.
 		GameObject panelGo = Obj("CompanionPanel", null, typeof(RALSAVO_CompanionPanel), typeof(AudioSource));
@@ -551,10 +533,7 @@ public static class LevelScene
 		CYREVIO_AnimationParams[] parameters = new CYREVIO_AnimationParams[clips_.Length];
 		for (int i = 0; i < clips_.Length; i++)
 		{
-			AnimationClip clip = new AnimationClip();
-			clip.name = clips_[i];
-			clip.length = 1f;
-			go_.animation.AddClip(clip, clips_[i]);
+			go_.animation.AddClip(GameTest.Clip(clips_[i]), clips_[i]);
 			parameters[i] = new CYREVIO_AnimationParams();
 		}
 		Program.Set(go_.GetComponent<CYREVIO_BasicAnimation>(), "_animationsParams", parameters);
@@ -603,27 +582,13 @@ public static class LevelScene
 	/// <summary>Presses a mouse button (0 left, 1 right) for one frame, then releases it the next.</summary>
 	public static void Click(int button_ = 0)
 	{
-		KeyCode key = button_ == 0 ? KeyCode.Mouse0 : KeyCode.Mouse1;
-		Engine.Press(key);
-		Engine.Step();
-		Engine.Release(key);
-		Engine.Step();
+		GameTest.Tap(button_ == 0 ? KeyCode.Mouse0 : KeyCode.Mouse1);
 	}
 
 	/// <summary>Sends an animation event to the objects holding this script, as the engine would from the clip.</summary>
 	public static void AnimationEvent<T>(string event_) where T : Component
 	{
 		foreach (T c in UnityEngine.Object.FindObjectsOfType(typeof(T))) c.gameObject.SendMessage(event_);
-	}
-
-	/// <summary>Runs frames until the condition holds; fails past the given seconds.</summary>
-	public static void RunUntil(Func<bool> condition_, float seconds_)
-	{
-		for (int n = (int)(seconds_ / Engine.FrameTime); !condition_(); n--)
-		{
-			if (n <= 0) throw new Exception("condition not reached in " + seconds_ + " s");
-			Engine.Step();
-		}
 	}
 
 	/// <summary>
@@ -646,9 +611,9 @@ public static class LevelScene
 			Click(1);
 			return null;
 		}
-		RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(RALSAVO_WilliamLayFX)) != null, 5f);
+		GameTest.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(RALSAVO_WilliamLayFX)) != null, 5f);
 		AnimationEvent<RALSAVO_WilliamLayFX>("ActivateQueuedCompanionEvent");
-		RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(RALSAVO_CompanionBuildFX)) != null, 5f);
+		GameTest.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(RALSAVO_CompanionBuildFX)) != null, 5f);
 		AnimationEvent<RALSAVO_CompanionBuildFX>("ScaleCompanionEvent");
 		Engine.Run(3f);
 		AnimationEvent<RALSAVO_CompanionBuildFX>("EndScaleEvent");

@@ -5,23 +5,6 @@ using Xunit;
 /// <summary>The jobs of playing a level, through a level scene built as the scene would hold it.</summary>
 public class LevelTests : GameTest
 {
-	private static RALSAVO_BonusPackManager.BonusPackData Pack(int id_, BonusPackType type_, BonusUnitType unit_, float value_)
-	{
-		return new RALSAVO_BonusPackManager.BonusPackData(id_, type_) { UnitType = unit_, Value = value_ };
-	}
-
-	private static SpriteText Alert() { return GameObject.Find("Alert").transform.Find("Text").GetComponent<SpriteText>(); }
-
-	private static T Field<T>(object target_, string name_)
-	{
-		for (System.Type t = target_.GetType(); t != null; t = t.BaseType)
-		{
-			System.Reflection.FieldInfo f = t.GetField(name_, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
-			if (f != null) return (T)f.GetValue(target_);
-		}
-		throw new System.ArgumentException(name_);
-	}
-
 	private static readonly Vector3 Block = LevelScene.MemoryPosition + new Vector3(4f, 0f, 0f);
 
 	private static LevelScene.Options Quiet() { return new LevelScene.Options { Waves = new[] { new LevelScene.Wave { StartTime = 100f } } }; }
@@ -61,8 +44,6 @@ public class LevelTests : GameTest
 		return go;
 	}
 
-	private static AudioSource Music() { return GameObject.Find("Music").GetComponent<AudioSource>(); }
-
 	[Fact]
 	public void LevelFromTheMapStartsWithItsBonusesShowsTheLevelHudAndLaunchesTheFirstWave()
 	{
@@ -72,8 +53,8 @@ public class LevelTests : GameTest
 			Energy = 5,
 			BeforeWake = () => Program.Set(LevelScene.Manager.GetComponent<RALSAVO_BonusPackManager>(), "_bonusPacksData",
 				new List<RALSAVO_BonusPackManager.BonusPackData> {
-					Pack(0, BonusPackType.LightAtBegin, BonusUnitType.Unit, 50f), Pack(1, BonusPackType.BuyingPrice, BonusUnitType.Percent, -0.5f),
-					Pack(2, BonusPackType.EnergyAtBegin, BonusUnitType.Percent, 1f) }),
+					LevelScene.Pack(0, BonusPackType.LightAtBegin, BonusUnitType.Unit, 50f), LevelScene.Pack(1, BonusPackType.BuyingPrice, BonusUnitType.Percent, -0.5f),
+					LevelScene.Pack(2, BonusPackType.EnergyAtBegin, BonusUnitType.Percent, 1f) }),
 			AfterWake = () =>
 			{
 				LevelScene.FromMap(LevelType.Level, 1);
@@ -153,7 +134,7 @@ public class LevelTests : GameTest
 		Assert.Equal(20, LevelScene.Manager.EnemiesList[0].Life);
 		Assert.True(LevelScene.Sequencer.EndOfWaves);
 		Engine.Run(2.1f);
-		Assert.Equal("Last wave!", Alert().Text);
+		Assert.Equal("Last wave!", Text("Alert", "Text").Text);
 		Assert.Equal(1f, gauge.Value, 3);
 	}
 
@@ -489,7 +470,7 @@ public class LevelTests : GameTest
 		RunUntil(() => Engine.LevelRequests.Count > 0, 40f);
 		Assert.Equal(LevelState.JustWon, CYREVIO_Mgr.Profile.GetLevelState(LevelType.Level, 2));
 		Assert.Equal("Map", Engine.LevelRequests[0]);
-		Assert.Equal(0f, Music().volume, 3);
+		Assert.Equal(0f, MusicTrack().volume, 3);
 		Assert.True(CYREVIO_Mgr.Profile.FirstTutoPlayed);
 		Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "RALSAVO_GameProfile.save")));
 	}
@@ -517,8 +498,8 @@ public class LevelTests : GameTest
 	public void GivingUpFromThePauseMenuClosesTheLevelFadingTheMusicAndGoesBackToTheMap()
 	{
 		LevelScene.Start(new LevelScene.Options { Waves = Quiet().Waves, AfterWake = () => LevelScene.FromMap(LevelType.Level, 1) });
-		float heard = Music().volume;
-		Assert.True(Music().isPlaying && heard > 0f);
+		float heard = MusicTrack().volume;
+		Assert.True(MusicTrack().isPlaying && heard > 0f);
 		Engine.Press(KeyCode.Escape);
 		Engine.Step();
 		Engine.Release(KeyCode.Escape);
@@ -531,12 +512,12 @@ public class LevelTests : GameTest
 		Assert.Equal("Give up the level and go back to the map?", box.Find("Text").GetComponent<SpriteText>().Text);
 		box.Find("Yes").GetComponent<UIButton>().ActivateManually();
 
-		RunUntil(() => Music().volume < heard, 3f);
-		Assert.True(Music().volume > heard / 2f);
+		RunUntil(() => MusicTrack().volume < heard, 3f);
+		Assert.True(MusicTrack().volume > heard / 2f);
 		RunUntil(() => Engine.LevelRequests.Count > 0, 5f);
 		Assert.Equal("Map", Engine.LevelRequests[0]);
 		Assert.Equal(1f, Time.timeScale);
-		Assert.Equal(0f, Music().volume);
+		Assert.Equal(0f, MusicTrack().volume);
 	}
 
 	[Fact]

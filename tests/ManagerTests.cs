@@ -30,7 +30,7 @@ public class ManagerTests : GameTest
 	{
 		Managers();
 		CYREVIO_Mgr.Music.Play(0, true);
-		AudioSource track = CYREVIO_Mgr.Music.Components.GetComponents<AudioSource>()[0];
+		AudioSource track = MusicTrack();
 		Assert.True(track.isPlaying);
 		float volume = track.volume;
 
@@ -81,7 +81,7 @@ public class ManagerTests : GameTest
 		Assert.Equal(2, CYREVIO_Mgr.Profile._companionsLvl[3]);
 		Assert.Equal(7, CYREVIO_Mgr.Profile._nightmares[1].NbWaves);
 		Assert.True(CYREVIO_Mgr.Profile.ComingFromMap);
-		Assert.False((bool)typeof(RALSAVO_GameProfile).GetField("_menusAlreadyLaunched", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(CYREVIO_Mgr.Profile));
+		Assert.False(Field<bool>(CYREVIO_Mgr.Profile, "_menusAlreadyLaunched"));
 		Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "RALSAVO_GameProfile.save")));
 	}
 }

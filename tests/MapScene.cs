@@ -12,35 +12,11 @@ public class MapScene
 	public CYREVIO_DialogBoxManager.DialogBoxDef ShopBox;
 	public readonly Dictionary<string, RALSAVO_MapLevel> Spots = new Dictionary<string, RALSAVO_MapLevel>();
 
-	/// <summary>An object with an Animation holding one-second clips of those names (the first is its clip).</summary>
-	public static GameObject Animated(string name_, bool prefab_, params string[] clips_)
-	{
-		GameObject go = prefab_ ? Engine.NewPrefab(name_) : new GameObject(name_);
-		Animation anim = go.AddComponent<Animation>();
-		foreach (string c in clips_)
-		{
-			AnimationClip clip = new AnimationClip();
-			clip.name = c;
-			clip.length = 1f;
-			anim.AddClip(clip, c);
-			if (anim.clip == null) anim.clip = clip;
-		}
-		return go;
-	}
-
 	public static T Add<T>(GameObject parent_, string name_) where T : Component
 	{
 		GameObject go = new GameObject(name_);
 		go.transform.parent = parent_.transform;
 		return go.AddComponent<T>();
-	}
-
-	public static AudioClip Clip(string name_)
-	{
-		AudioClip clip = new AudioClip();
-		clip.name = name_;
-		clip.length = 0.5f;
-		return clip;
 	}
 
 	/// <summary>
@@ -87,7 +63,7 @@ public class MapScene
 		Program.Set(pause.GetComponent<RALSAVO_MenuPause>(), "_mapPausePrefab", Engine.NewPrefab("MapPause"));
 		pause.active = true;
 
-		William = Animated("William", false, "idle", "walk", "inactiveidle");
+		William = GameTest.Animated("William", false, "idle", "walk", "inactiveidle");
 		William.active = false;
 		William.AddComponent<AutonomousVehicle>().MaxSpeed = 3f;
 		CYREVIO_SteerForVehicleArrival steer = William.AddComponent<CYREVIO_SteerForVehicleArrival>();
@@ -127,7 +103,7 @@ public class MapScene
 		Program.Set(Manager, "_cameraBoundObjects", bounds);
 		Program.Set(Manager, "_shopButtonPanel", ShopButton.GetComponent<UIPanel>());
 		foreach (string clip in new[] { "_platformClip", "_platformBossClip", "_doorOpeningClip", "_levelSpotWonClip", "_levelSpotHugeWonClip" })
-			Program.Set(Manager, clip, Clip(clip));
+			Program.Set(Manager, clip, GameTest.Sound(clip, 0.5f));
 		map.active = true;
 
 		shopButton.scriptWithMethodToInvoke = Manager;
@@ -169,7 +145,7 @@ public class MapScene
 		Program.Set(Shop, "_companionShopOverlayPanel", CompanionOverlay);
 		Program.Set(Shop, "_spellShopOverlayPanel", SpellOverlay);
 		Program.Set(Shop, "_shopButtonPanel", ShopButton.GetComponent<UIPanel>());
-		foreach (string clip in new[] { "_buyClip", "_grayscaleAudioClip", "_openAudioClip", "_closeAudioClip" }) Program.Set(Shop, clip, Clip(clip));
+		foreach (string clip in new[] { "_buyClip", "_grayscaleAudioClip", "_openAudioClip", "_closeAudioClip" }) Program.Set(Shop, clip, GameTest.Sound(clip, 0.5f));
 
 		GameObject shooter = Engine.NewPrefab("Shooter");
 		RALSAVO_Shooter prefab = shooter.AddComponent<RALSAVO_Shooter>();
@@ -199,8 +175,8 @@ public class MapScene
 		Program.Set(box, "_dialogDefs", defs);
 		Program.Set(box, "_spriteText", defs[0]._spriteText);
 		Program.Set(box, "_picture", Add<UIStateToggleBtn>(defs[0]._parentPanel.gameObject, "Picture"));
-		Program.Set(box, "_popInClip", Clip("PopIn"));
-		Program.Set(box, "_popOutClip", Clip("PopOut"));
+		Program.Set(box, "_popInClip", GameTest.Sound("PopIn", 0.5f));
+		Program.Set(box, "_popOutClip", GameTest.Sound("PopOut", 0.5f));
 		shop.active = true;
 	}
 
@@ -253,17 +229,17 @@ public class MapScene
 		Program.Set(spot, "_nextLevels", next_);
 		Program.Set(spot, "_nbLocks", 1);
 		Program.Set(spot, "_textIdForDialogBox", "BONUS_DESC");
-		GameObject platform = Animated("Platform", false, "Rise");
+		GameObject platform = GameTest.Animated("Platform", false, "Rise");
 		platform.transform.parent = go.transform;
 		Program.Set(spot, "_platformRoot", platform);
-		GameObject pastille = Animated("Pastille", false, "Pastille_Princ_Apparition", "Pastille_Bonus_Apparition",
+		GameObject pastille = GameTest.Animated("Pastille", false, "Pastille_Princ_Apparition", "Pastille_Bonus_Apparition",
 			"Pastille_Princ_Color_Bleu", "Pastille_Princ_Color_Jaune", "Pastille_Bonus_Color");
 		pastille.transform.parent = go.transform;
 		Program.Set(spot, "_pastille", pastille);
-		Program.Set(spot, "_vortexMapPrefab", Animated("Vortex", true, "VORTEX_MAP_IN", "VORTEX_MAP_OUT"));
-		Program.Set(spot, "_memoryMapBluePrefab", Animated("MemoryBlue", true, "SOUVENIR_MAP_IN", "SOUVENIR_MAP_CHANGE"));
-		Program.Set(spot, "_memoryMapYellowPrefab", Animated("MemoryYellow", true, "SOUVENIR_MAP_IN", "SOUVENIR_MAP_CHANGE"));
-		GameObject door = Animated("Door", false, "Take 001");
+		Program.Set(spot, "_vortexMapPrefab", GameTest.Animated("Vortex", true, "VORTEX_MAP_IN", "VORTEX_MAP_OUT"));
+		Program.Set(spot, "_memoryMapBluePrefab", GameTest.Animated("MemoryBlue", true, "SOUVENIR_MAP_IN", "SOUVENIR_MAP_CHANGE"));
+		Program.Set(spot, "_memoryMapYellowPrefab", GameTest.Animated("MemoryYellow", true, "SOUVENIR_MAP_IN", "SOUVENIR_MAP_CHANGE"));
+		GameObject door = GameTest.Animated("Door", false, "Take 001");
 		door.transform.parent = go.transform;
 		Program.Set(spot, "_bossDoor", door);
 		Program.Set(go.AddComponent<RALSAVO_MapLevelOverlayTrigger>(), "_name", "NAME_" + type_ + num_);

@@ -5,7 +5,6 @@ using Xunit;
 /// <summary>The world map's jobs: entry, spots, hovering, launching, and the puzzle.</summary>
 public class MapTests : GameTest
 {
-	private static AudioSource MusicTrack { get { return CYREVIO_Mgr.Music.Components.GetComponents<AudioSource>()[0]; } }
 
 	[Fact]
 	public void MapEntryMakesTheManagersAndPutsWilliamAndTheCameraOnTheCurrentSpot()
@@ -21,7 +20,7 @@ public class MapTests : GameTest
 		Vector3 spot = map.Spots["Level1"].transform.position;
 		Assert.Equal(spot + new Vector3(1, 0, 0), map.William.transform.position);
 		Assert.Equal(spot, CYREVIO_CameraTD.Instance.TargetHelper.position);
-		Assert.Equal("Music1", MusicTrack.clip.name);
+		Assert.Equal("Music1", MusicTrack().clip.name);
 		Assert.True(p.ComingFromMap);
 		Assert.False(map.ShopButton.active);
 		Assert.True(RALSAVO_MenuPause.Instance.DisableState);
@@ -104,7 +103,7 @@ public class MapTests : GameTest
 		Assert.InRange(movies, 19.5f, 21f);
 		Assert.Contains("The fog is coming back, Doudou.", lines);
 		Assert.Contains("Then let's light the way!", lines);
-		Assert.Equal("Music3", MusicTrack.clip.name);
+		Assert.Equal("Music3", MusicTrack().clip.name);
 		Assert.True(map.ShopButton.active);
 	}
 
@@ -193,7 +192,7 @@ public class MapTests : GameTest
 		Engine.Run(0.5f);
 
 		Assert.Equal(x_, CYREVIO_CameraTD.Instance.TargetHelper.position.x);
-		Assert.Equal(music_, MusicTrack.clip.name);
+		Assert.Equal(music_, MusicTrack().clip.name);
 	}
 
 	/// <summary>Drags one piece onto another as EZ GUI sends it: Begin to the dragged piece, Dropped to the one under it.</summary>
@@ -248,11 +247,6 @@ public class MapTests : GameTest
 		Assert.Equal("Map", Engine.LevelRequests[0]);
 	}
 
-	private static RALSAVO_BonusPackManager.BonusPackData Pack(int id_, BonusPackType type_, BonusUnitType unit_, float value_)
-	{
-		return new RALSAVO_BonusPackManager.BonusPackData(id_, type_) { UnitType = unit_, Value = value_ };
-	}
-
 	[Theory]
 	[InlineData(true, 466, 23)]
 	[InlineData(false, 150, 5)]
@@ -268,8 +262,8 @@ public class MapTests : GameTest
 				Program.Set(LevelScene.Manager.GetComponent<RALSAVO_LevelData>(), "_energyHardMode", 20);
 				Program.Set(LevelScene.Manager.GetComponent<RALSAVO_LevelData>(), "_debugBonusPackEnabled", new List<int> { 1 });
 				Program.Set(LevelScene.Manager.GetComponent<RALSAVO_BonusPackManager>(), "_bonusPacksData", new List<RALSAVO_BonusPackManager.BonusPackData> {
-					Pack(0, BonusPackType.LightAtBegin, BonusUnitType.Unit, 11f), Pack(1, BonusPackType.LightAtBegin, BonusUnitType.Percent, 0.5f),
-					Pack(2, BonusPackType.EnergyAtBegin, BonusUnitType.Percent, 1f), Pack(3, BonusPackType.EnergyAtBegin, BonusUnitType.Unit, 3f) });
+					LevelScene.Pack(0, BonusPackType.LightAtBegin, BonusUnitType.Unit, 11f), LevelScene.Pack(1, BonusPackType.LightAtBegin, BonusUnitType.Percent, 0.5f),
+					LevelScene.Pack(2, BonusPackType.EnergyAtBegin, BonusUnitType.Percent, 1f), LevelScene.Pack(3, BonusPackType.EnergyAtBegin, BonusUnitType.Unit, 3f) });
 			},
 			AfterWake = () =>
 			{

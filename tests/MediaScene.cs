@@ -14,7 +14,7 @@ public static class MediaScene
 	}
 
 	/// <summary>A dialogue of the scene, found by its name: pairs of entry id and side.</summary>
-	public static void Dialogue(string name_, params object[] entries_)
+	public static CYREVIO_DialogueInstance Dialogue(string name_, params object[] entries_)
 	{
 		GameObject go = Inactive(name_);
 		DialogueEntry[] entries = new DialogueEntry[entries_.Length / 2];
@@ -26,6 +26,7 @@ public static class MediaScene
 		}
 		go.AddComponent<CYREVIO_DialogueInstance>().entries = entries;
 		go.active = true;
+		return go.GetComponent<CYREVIO_DialogueInstance>();
 	}
 
 	/// <summary>A subtitle set of the scene: (time or frame, duration, text id) triples.</summary>
@@ -58,47 +59,5 @@ public static class MediaScene
 			portrait.layers[i] = layer.AddComponent<SimpleSprite>();
 		}
 		return portrait;
-	}
-
-	/// <summary>The text under the object of that name, at that path.</summary>
-	public static SpriteText Text(string object_, string path_)
-	{
-		return GameObject.Find(object_).transform.Find(path_).GetComponent<SpriteText>();
-	}
-
-	/// <summary>Presses a key for one frame.</summary>
-	public static void Tap(KeyCode key_)
-	{
-		Engine.Press(key_);
-		Engine.Step();
-		Engine.Release(key_);
-		Engine.Step();
-	}
-
-	/// <summary>An object whose Animation holds one-second clips of those names (the first its clip), not playing by itself.</summary>
-	public static GameObject Animated(string name_, params string[] clips_)
-	{
-		GameObject go = new GameObject(name_);
-		Animation anim = go.AddComponent<Animation>();
-		anim.playAutomatically = false;
-		foreach (string c in clips_) anim.AddClip(Clip(c, 1f), c);
-		anim.clip = anim.GetClip(clips_[0]);
-		return go;
-	}
-
-	public static AnimationClip Clip(string name_, float length_)
-	{
-		AnimationClip clip = new AnimationClip();
-		clip.name = name_;
-		clip.length = length_;
-		return clip;
-	}
-
-	public static AudioClip Sound(string name_, float length_)
-	{
-		AudioClip clip = new AudioClip();
-		clip.name = name_;
-		clip.length = length_;
-		return clip;
 	}
 }

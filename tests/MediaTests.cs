@@ -4,18 +4,13 @@ using Xunit;
 /// <summary>The dialogues, subtitles and movies, through the managers prefab as the host builds it.</summary>
 public class MediaTests : GameTest
 {
-	private static AudioSource MusicTrack()
-	{
-		return CYREVIO_Mgr.Music.Components.GetComponent<AudioSource>();
-	}
-
 	[Fact]
 	public void DialogueShowsEachEntryWithItsSpeakerUntilSpaceOrItsVoiceEndsWhileTheGameWaits()
 	{
 		MediaScene.Dialogue("Dial_Sample", "DIAL_SAMPLE_01", Align.Left, "DIAL_SAMPLE_02", Align.Right);
 		Managers();
 		UIButton portrait = MediaScene.Portrait();
-		SpriteText text = MediaScene.Text("Dialogue", "TextPanel/Text");
+		SpriteText text = Text("Dialogue", "TextPanel/Text");
 		CYREVIO_Mgr.Music.Play(0, true);
 		float musicVolume = MusicTrack().volume;
 
@@ -29,7 +24,7 @@ public class MediaTests : GameTest
 		Assert.True(UIManager.instance.blockInput);
 		Assert.True(MusicTrack().volume < musicVolume);
 
-		MediaScene.Tap(KeyCode.Space);
+		Tap(KeyCode.Space);
 		RunUntil(() => text.Text == "Then let's light the way!", 1f);
 		Assert.Equal(200f, text.transform.localPosition.x);
 		Assert.Equal(180f, portrait.transform.localRotation.eulerAngles.y, 3);
@@ -50,12 +45,12 @@ public class MediaTests : GameTest
 		MediaScene.Dialogue("Dial_Sample", "DIAL_SAMPLE_01", Align.Left, "DIAL_SAMPLE_02", Align.Right);
 		Managers();
 		MediaScene.Portrait();
-		SpriteText text = MediaScene.Text("Dialogue", "TextPanel/Text");
+		SpriteText text = Text("Dialogue", "TextPanel/Text");
 		CYREVIO_Mgr.Dialogue.StartCoroutine(CYREVIO_Mgr.Dialogue.PlayDial("Dial_Sample", true));
 		Engine.Run(1f);
 
 		CYREVIO_Mgr.Dialogue.Pause(true);
-		MediaScene.Tap(KeyCode.Space);
+		Tap(KeyCode.Space);
 		Engine.Run(1f);
 		Assert.Equal("The fog is coming back, Doudou.", text.Text);
 		CYREVIO_Mgr.Dialogue.Pause(false);
@@ -71,7 +66,7 @@ public class MediaTests : GameTest
 
 	private static SpriteText SubtitleLabel()
 	{
-		return MediaScene.Text("Subtitles", "Offset/Label");
+		return Text("Subtitles", "Offset/Label");
 	}
 
 	[Fact]
@@ -171,7 +166,7 @@ public class MediaTests : GameTest
 		Assert.True(UIManager.instance.blockInput);
 		Assert.Equal("Every night the shadows come closer.", SubtitleLabel().Text);
 
-		MediaScene.Tap(KeyCode.Escape);
+		Tap(KeyCode.Escape);
 		Engine.Run(1f);
 		Assert.True(screen.enabled);
 		Assert.InRange(sound.volume, 0.2f, 0.3f);
@@ -188,7 +183,7 @@ public class MediaTests : GameTest
 		GUITexture screen = GameObject.Find("Video").guiTexture;
 		player.PreloadVideo("Shado_Intro");
 		player.StartCoroutine(player.PlayPreloadedMovie("Shado_Credits", false, true, false));
-		MediaScene.Tap(KeyCode.Escape);
+		Tap(KeyCode.Escape);
 		Engine.Run(3f);
 		Assert.Equal("Shado_Intro", screen.texture.name);
 		Assert.True(screen.enabled);
@@ -213,7 +208,7 @@ public class MediaTests : GameTest
 		Engine.Run(1f);
 		Assert.InRange(CYREVIO_Mgr.Movie.CurrentFrame, 478, 500);
 
-		MediaScene.Tap(KeyCode.S);
+		Tap(KeyCode.S);
 		Assert.InRange(CYREVIO_Mgr.Movie.CurrentFrame, 1363, 1365);
 		Engine.Run(6f);
 		Assert.False(CYREVIO_Mgr.Movie.IsPlaying);
@@ -234,7 +229,7 @@ public class MediaTests : GameTest
 		Engine.Step();
 		Engine.ClickGUI("Load File");
 		Engine.Step();
-		AVProQuickTime player = (AVProQuickTime)typeof(FullScreenMovie).GetField("_moviePlayer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(screen);
+		AVProQuickTime player = Field<AVProQuickTime>(screen, "_moviePlayer");
 		Assert.Equal(1500, player.FrameCount);
 		Assert.False(player.IsPlaying);
 
@@ -287,7 +282,7 @@ public class MediaTests : GameTest
 		Assert.Equal(0.15f, tracks[0].volume, 3);
 		Engine.Run(1f);
 		Assert.True(CYREVIO_Mgr.Dialogue.IsPlaying);
-		MediaScene.Tap(KeyCode.Space);
+		Tap(KeyCode.Space);
 		RunUntil(() => go.guiText.text == "Music 1 End of Muffle : Dialogue inactive", 3f);
 		Engine.Run(1f);
 		Assert.Equal(0.5f, tracks[0].volume);

@@ -81,14 +81,6 @@ public abstract class MenuTest : GameTest
 		Engine.Step();
 	}
 
-	protected static void Type(KeyCode key_)
-	{
-		Engine.Press(key_);
-		Engine.Step();
-		Engine.Release(key_);
-		Engine.Step();
-	}
-
 	/// <summary>A part of the managers' dialog box of that size ("Big", "Small"): "OK", "Yes", "No", "Text"...</summary>
 	protected static T BoxPart<T>(string size_, string part_) where T : Component
 	{
@@ -98,7 +90,6 @@ public abstract class MenuTest : GameTest
 	/// <summary>The Menus scene: the menu manager (which instantiates the managers), its panel manager and panels.</summary>
 	protected class MenusScene
 	{
-		public CYREVIO_MenuManager Manager;
 		public UIPanelManager Panels;
 		public RALSAVO_MenuMain Main;
 		public RALSAVO_MenuMain MainNew;
@@ -106,8 +97,8 @@ public abstract class MenuTest : GameTest
 		public MenusScene(bool firstTutoPlayed_)
 		{
 			Program.BuildUI();
-			Manager = Add<CYREVIO_MenuManager>(null, "MenuManager");
-			Panels = Wake(Add<UIPanelManager>(Manager.gameObject, "PanelManager"));
+			CYREVIO_MenuManager manager = Add<CYREVIO_MenuManager>(null, "MenuManager");
+			Panels = Wake(Add<UIPanelManager>(manager.gameObject, "PanelManager"));
 			Main = Add<RALSAVO_MenuMain>(Panels.gameObject, "MainMenu");
 			Wake(Main.gameObject.AddComponent<UIPanel>());
 			MainNew = Add<RALSAVO_MenuMain>(Panels.gameObject, "MainMenu_New");
@@ -115,12 +106,12 @@ public abstract class MenuTest : GameTest
 
 			RALSAVO_GameProfile empty = Engine.NewPrefab("GameProfile").AddComponent<RALSAVO_GameProfile>();
 			empty.gameObject.AddComponent<CYREVIO_DataSaver>();
-			Program.Set(Manager, "_backMovie", "Shado_Menus");
-			Program.Set(Manager, "_initialMenu", Panels);
-			Program.Set(Manager, "_gameManagersPrefab", Program.ManagersPrefab());
-			Program.Set(Manager, "_introVideoName", "Shado_Intro");
-			Program.Set(Manager, "_emptyGameProfile", empty);
-			Wake(Manager);
+			Program.Set(manager, "_backMovie", "Shado_Menus");
+			Program.Set(manager, "_initialMenu", Panels);
+			Program.Set(manager, "_gameManagersPrefab", Program.ManagersPrefab());
+			Program.Set(manager, "_introVideoName", "Shado_Intro");
+			Program.Set(manager, "_emptyGameProfile", empty);
+			Wake(manager);
 			CYREVIO_Mgr.Profile.FirstTutoPlayed = firstTutoPlayed_;
 		}
 	}

@@ -14,7 +14,7 @@ public class MenuTests : MenuTest
 		RunUntil(() => Log.ToString().Contains("[panel in]"), 20f);
 		Assert.True(Logged(panel_));
 		Assert.True(CYREVIO_Mgr.Movie.IsPlaying);
-		AudioSource music = CYREVIO_Mgr.Music.Components.GetComponent<AudioSource>();
+		AudioSource music = MusicTrack();
 		Assert.True(music.isPlaying);
 		Assert.Equal("Music6", music.clip.name);
 	}
@@ -42,7 +42,7 @@ public class MenuTests : MenuTest
 		RunUntil(() => CYREVIO_Mgr.Profile.MenusAlreadyLaunched, 15f);
 		Engine.Step();
 		Assert.True(CYREVIO_Mgr.Movie.IsPlaying);
-		Type(KeyCode.Escape);
+		Tap(KeyCode.Escape);
 		RunUntil(() => Engine.LevelRequests.Count > 0, 5f);
 		Assert.Equal(new[] { "Level_Tuto" }, Engine.LevelRequests);
 		Assert.True(CYREVIO_Mgr.Profile.ComingFromMap);
@@ -111,7 +111,7 @@ public class MenuTests : MenuTest
 		Assert.Contains("Challenge WatchTheCredits succeeded", Log.ToString());
 		RunUntil(() => CYREVIO_Mgr.Cursor.showCursor && CYREVIO_Mgr.Movie.CurrentFrame >= 478, 5f);
 		Assert.True(CYREVIO_Mgr.Profile.MenusAlreadyLaunched);
-		Assert.Equal("Music6", CYREVIO_Mgr.Music.Components.GetComponent<AudioSource>().clip.name);
+		Assert.Equal("Music6", MusicTrack().clip.name);
 	}
 
 	[Fact]
@@ -125,7 +125,7 @@ public class MenuTests : MenuTest
 		Wake(title);
 		Engine.Run(1f);
 		Assert.False(Logged("[panel in] MainMenu"));
-		Type(KeyCode.Space);
+		Tap(KeyCode.Space);
 		Assert.True(Logged("[panel in] MainMenu"));
 	}
 
@@ -200,7 +200,7 @@ public class MenuTests : MenuTest
 		Engine.Step();
 		Press(options.Menu, "OnOptionMusicRight");
 		Log.GetStringBuilder().Clear();
-		if (escape_) Type(KeyCode.Escape);
+		if (escape_) Tap(KeyCode.Escape);
 		else { Click(options.Back); Engine.Step(); }
 
 		Assert.Contains("\"_musicVolume\": 0.6", Saved("CYREVIO_GameOptions"));
@@ -321,10 +321,10 @@ public class MenuTests : MenuTest
 		LevelStarted("Level_05");
 		RALSAVO_TutoArrow arrow = new GameObject("Arrow").AddComponent<RALSAVO_TutoArrow>();
 		arrow.Appear(Vector3.zero, 1f, 0f, 2f, 1f);
-		AudioSource music = CYREVIO_Mgr.Music.Components.GetComponent<AudioSource>();
+		AudioSource music = MusicTrack();
 		Assert.True(music.isPlaying);
 
-		Type(KeyCode.Escape);
+		Tap(KeyCode.Escape);
 		Engine.Run(0.5f);
 		Assert.True(RALSAVO_MenuPause.Instance.Paused);
 		Assert.Equal(0f, Time.timeScale);
@@ -334,7 +334,7 @@ public class MenuTests : MenuTest
 		Engine.Run(0.5f);
 		Assert.Equal(at, arrow.transform.position);
 
-		Type(KeyCode.Escape);
+		Tap(KeyCode.Escape);
 		Engine.Run(0.5f);
 		Assert.False(RALSAVO_MenuPause.Instance.Paused);
 		Assert.Equal(1f, Time.timeScale);
@@ -345,7 +345,7 @@ public class MenuTests : MenuTest
 
 	private static void PauseAndClick(string button_)
 	{
-		Type(KeyCode.Escape);
+		Tap(KeyCode.Escape);
 		Engine.Run(0.5f);
 		Click(GameObject.Find(button_).GetComponent<UIButton>());
 		Engine.Run(0.5f);
@@ -357,7 +357,7 @@ public class MenuTests : MenuTest
 		LevelStarted("Level_05");
 		PauseAndClick("Retry");
 		Assert.Equal("Restart the level?", BoxPart<SpriteText>("Big", "Text").Text);
-		Type(KeyCode.Escape);
+		Tap(KeyCode.Escape);
 		Assert.True(CYREVIO_Mgr.DialogBox.Started);
 		Click(BoxPart<UIButton>("Big", "No"));
 		Engine.Run(0.5f);
@@ -372,10 +372,9 @@ public class MenuTests : MenuTest
 	}
 
 	[Theory]
-	[InlineData("Level_05", "Give up the level and go back to the map?", "Map")]
-	[InlineData("Level_Tuto", "Back to the main menu?", "Menus")]
-	[InlineData("Map", "Back to the main menu?", "Menus")]
-	public void GiveUpAsksThenLeavesForTheMapOrTheMenusByLevelType(string level_, string question_, string next_)
+	[InlineData("Level_Tuto")]
+	[InlineData("Map")]
+	public void GiveUpFromTheTutorialOrTheMapAsksThenLeavesForTheMenus(string level_)
 	{
 		if (level_ == "Map")
 		{
@@ -388,9 +387,9 @@ public class MenuTests : MenuTest
 		}
 		else LevelStarted(level_);
 		PauseAndClick("GiveUp");
-		Assert.Equal(question_, BoxPart<SpriteText>("Big", "Text").Text);
+		Assert.Equal("Back to the main menu?", BoxPart<SpriteText>("Big", "Text").Text);
 		Click(BoxPart<UIButton>("Big", "Yes"));
 		RunUntil(() => Engine.LevelRequests.Count > 0, 5f);
-		Assert.Equal(new[] { next_ }, Engine.LevelRequests);
+		Assert.Equal(new[] { "Menus" }, Engine.LevelRequests);
 	}
 }

@@ -16,17 +16,12 @@ public class ShadowTests : GameTest
 		return UnitScene.Companion<RALSAVO_BasicCompanion>(type_, Spot);
 	}
 
-	private static GameObject Part(string name_, GameObject parent_, params System.Type[] components_)
-	{
-		return LevelScene.Asset(name_, parent_, components_);
-	}
-
 	[Fact]
 	public void ShadowWalksItsPathBurnsInTheMemoryLightAndTakesMemoryLifeOnArrival()
 	{
 		UnitScene.Start(new LevelScene.Options { Waves = new[] { new LevelScene.Wave { StartTime = 3f, Units = new[] { new LevelScene.Unit { Type = TypeOfShadow.Giant } } } } });
 		UnitScene.ShadowType<RALSAVO_GiantShadow>(TypeOfShadow.Giant, 100);
-		LevelScene.RunUntil(() => LevelScene.Manager.EnemiesList.Count > 0, 5f);
+		RunUntil(() => LevelScene.Manager.EnemiesList.Count > 0, 5f);
 		RALSAVO_BasicShadow shadow = LevelScene.Manager.EnemiesList[0];
 		Vector3 start = shadow.transform.position;
 		Engine.Run(3f);
@@ -34,10 +29,10 @@ public class ShadowTests : GameTest
 		Assert.Equal(100, shadow.Life);
 		Assert.True(shadow.InTheFog);
 
-		LevelScene.RunUntil(() => !shadow.InTheFog, 20f);
+		RunUntil(() => !shadow.InTheFog, 20f);
 		Engine.Run(2f);
 		Assert.InRange(shadow.Life, 70, 94);
-		LevelScene.RunUntil(() => shadow == null, 10f);
+		RunUntil(() => shadow == null, 10f);
 		Assert.Equal(1, RALSAVO_LevelData.Instance.NbShadowsReachingMemory);
 		Assert.Equal(4, RALSAVO_Memory.Instance.Life);
 	}
@@ -46,7 +41,7 @@ public class ShadowTests : GameTest
 	public void PhysicalDamageWearsArmorOnlyAndDeathDropsTheEnergyOrbs()
 	{
 		LitSpot();
-		GameObject orb = Part("Orb", null, typeof(Rigidbody), typeof(SphereCollider));
+		GameObject orb = LevelScene.Asset("Orb", null, typeof(Rigidbody), typeof(SphereCollider));
 		UnitScene.ShadowType<RALSAVO_NoiraudeShadow>(TypeOfShadow.Noiraude, 30, 10, (s, go) =>
 		{
 			Program.Set(s, "_bonusPrefab", orb);
@@ -77,7 +72,7 @@ public class ShadowTests : GameTest
 		GameObject[] parts = new GameObject[5];
 		UnitScene.ShadowType<RALSAVO_ArmoredGiantShadow>(TypeOfShadow.ArmoredGiant, 100, 50, (s, go) =>
 		{
-			for (int i = 0; i < 5; i++) parts[i] = Part("Plate" + i, go);
+			for (int i = 0; i < 5; i++) parts[i] = LevelScene.Asset("Plate" + i, go);
 			Program.Set(s, "armorParts", parts);
 		});
 		RALSAVO_BasicShadow giant = UnitScene.Spawn<RALSAVO_ArmoredGiantShadow>(TypeOfShadow.ArmoredGiant, Ahead);
@@ -121,12 +116,12 @@ public class ShadowTests : GameTest
 		RALSAVO_BasicCompanion companion = LitSpot();
 		UnitScene.ShadowType<RALSAVO_BowlerShadow>(TypeOfShadow.Bowler, 100, 0, (s, go) =>
 		{
-			GameObject larva = Part("Larva", null, typeof(RALSAVO_LauncherLarva));
-			Part("Trail", larva, typeof(TrailRenderer));
+			GameObject larva = LevelScene.Asset("Larva", null, typeof(RALSAVO_LauncherLarva));
+			LevelScene.Asset("Trail", larva, typeof(TrailRenderer));
 			Program.Set(s, "_shadowSpherePrefab", larva.GetComponent<RALSAVO_LauncherLarva>());
-			Program.Set(s, "_orbitSpherePrefab", Part("Orbit", null));
+			Program.Set(s, "_orbitSpherePrefab", LevelScene.Asset("Orbit", null));
 			Program.Set(s, "_shadowSphereDamage", new int[] { 15, 15, 15 });
-			Program.Set(s, "_headSphere", Part("Head", go).transform);
+			Program.Set(s, "_headSphere", LevelScene.Asset("Head", go).transform);
 			Program.Set(s, "_detectionRadius", 6f);
 			Program.Set(s, "_companionLayer", LevelScene.Mask("Companion"));
 			Program.Set(s, "_reloadtime", 10f);
@@ -144,14 +139,14 @@ public class ShadowTests : GameTest
 		RALSAVO_BasicCompanion companion = LitSpot();
 		UnitScene.ShadowType<RALSAVO_FuryShadow>(TypeOfShadow.Fury, 100, 0, (s, go) =>
 		{
-			GameObject larva = Part("Larva", null, typeof(RALSAVO_LarvaShadow));
-			Part("Trail", larva, typeof(TrailRenderer));
+			GameObject larva = LevelScene.Asset("Larva", null, typeof(RALSAVO_LarvaShadow));
+			LevelScene.Asset("Trail", larva, typeof(TrailRenderer));
 			Program.Set(s, "_LarvaPrefab", larva.GetComponent<RALSAVO_LarvaShadow>());
 			Program.Set(s, "_larvaDamage", new int[] { 12, 12, 12 });
 			Program.Set(s, "_reloadtime", 4f);
 			Program.Set(s, "_detectionRadius", 6f);
 			Program.Set(s, "_companionLayer", LevelScene.Mask("Companion"));
-			Program.Set(s, "_dummyShoot", Part("Mouth", go).transform);
+			Program.Set(s, "_dummyShoot", LevelScene.Asset("Mouth", go).transform);
 		});
 		RALSAVO_BasicShadow fury = UnitScene.Spawn<RALSAVO_FuryShadow>(TypeOfShadow.Fury, Ahead + new Vector3(0f, 0f, 8f));
 		fury.AddDirectLightDamage(50);
@@ -160,12 +155,12 @@ public class ShadowTests : GameTest
 		Assert.False(fury.animation.IsPlaying("shoot_shadow"));
 
 		fury.transform.position = Ahead;
-		LevelScene.RunUntil(() => fury.animation.IsPlaying("shoot_shadow"), 1f);
+		RunUntil(() => fury.animation.IsPlaying("shoot_shadow"), 1f);
 		float shot = Time.time;
 		UnitScene.Event(fury, "ShootAnimationEvent");
 		Engine.Run(2f);
 		Assert.Equal(88, companion.Life);
-		LevelScene.RunUntil(() => fury.animation.IsPlaying("shoot_shadow"), 2f);
+		RunUntil(() => fury.animation.IsPlaying("shoot_shadow"), 2f);
 		Assert.Equal(3f, Time.time - shot, 1);
 	}
 
@@ -178,7 +173,7 @@ public class ShadowTests : GameTest
 			GameObject wave = LevelScene.Fx("WaveFX", "CRY");
 			wave.transform.parent = go.transform;
 			Program.Set(s, "_waveFX", wave);
-			Program.Set(s, "_glowWaveEmitter", Part("Glow", go, typeof(ParticleEmitter)).GetComponent<ParticleEmitter>());
+			Program.Set(s, "_glowWaveEmitter", LevelScene.Asset("Glow", go, typeof(ParticleEmitter)).GetComponent<ParticleEmitter>());
 			Program.Set(s, "_companionLayer", LevelScene.Mask("Companion"));
 			Program.Set(s, "_damageRadiusByLevel", new float[] { 3f, 3f, 3f });
 			Program.Set(s, "_waveDamage", new int[] { 7, 7, 7 });
@@ -186,7 +181,7 @@ public class ShadowTests : GameTest
 			Program.Set(s, "_delayBetweenWaves", 5f);
 		});
 		RALSAVO_BasicShadow crier = UnitScene.Spawn<RALSAVO_CrierShadow>(TypeOfShadow.Crier, Ahead);
-		LevelScene.RunUntil(() => crier.animation.IsPlaying("shout"), 2f);
+		RunUntil(() => crier.animation.IsPlaying("shout"), 2f);
 		Assert.False(crier.CanMove);
 		Engine.Run(0.6f);
 		Assert.Equal(93, companion.Life);
@@ -225,9 +220,9 @@ public class ShadowTests : GameTest
 			context._spawns = new[] { new RALSAVO_ShadowSpawnProba { _shadow = TypeOfShadow.Noiraude, _probability = 1f, _level = 2 } };
 			Program.Set(spawns, "_contexts", new[] { context });
 		});
-		UnitScene.ShadowType<RALSAVO_EggShellShadow>(TypeOfShadow.EggShell, 10, 20, (s, go) => Program.Set(s, "shell_", Part("Shell", go)));
+		UnitScene.ShadowType<RALSAVO_EggShellShadow>(TypeOfShadow.EggShell, 10, 20, (s, go) => Program.Set(s, "shell_", LevelScene.Asset("Shell", go)));
 		UnitScene.ShadowType<RALSAVO_NoiraudeShadow>(TypeOfShadow.Noiraude, 40);
-		LevelScene.RunUntil(() => LevelScene.Manager.EnemiesList.Count > 0, 5f);
+		RunUntil(() => LevelScene.Manager.EnemiesList.Count > 0, 5f);
 		RALSAVO_BasicShadow egg = LevelScene.Manager.EnemiesList[0];
 		Engine.Run(2f);
 		Vector3Pathway path = egg.GetComponent<SteerForPathSimplified>().Path;
@@ -254,12 +249,12 @@ public class ShadowTests : GameTest
 		RALSAVO_BasicCompanion companion = LitSpot();
 		UnitScene.ShadowType<RALSAVO_LeaderShadow>(TypeOfShadow.Leader, 100, 0, (s, go) =>
 		{
-			Program.Set(s, "_crestParticleAnimator", Part("Crest", go, typeof(ParticleAnimator)).GetComponent<ParticleAnimator>());
+			Program.Set(s, "_crestParticleAnimator", LevelScene.Asset("Crest", go, typeof(ParticleAnimator)).GetComponent<ParticleAnimator>());
 			Program.Set(s, "_explosionPrefabs", new[] { LevelScene.Fx("Boom", "BOOM"), LevelScene.Fx("Boom", "BOOM"), LevelScene.Fx("Boom", "BOOM") });
 			Program.Set(s, "_explosionDamageByLevel", new int[] { 25, 25, 25 });
 			Program.Set(s, "_explosionRadiusByLevel", new float[] { 3f, 3f, 3f });
 			Program.Set(s, "_companionLayer", LevelScene.Mask("Companion"));
-			Program.Set(s, "_textCounterPanel", Part("Counter", go, typeof(UIPanel), typeof(SpriteText), typeof(MeshRenderer)).GetComponent<UIPanel>());
+			Program.Set(s, "_textCounterPanel", LevelScene.Asset("Counter", go, typeof(UIPanel), typeof(SpriteText), typeof(MeshRenderer)).GetComponent<UIPanel>());
 		});
 		RALSAVO_BasicShadow leader = LevelScene.Sequencer.CreateShadow(TypeOfShadow.Leader, 1, Ahead, Quaternion.identity, 0, 3f, false);
 		Engine.Step();
@@ -278,8 +273,8 @@ public class ShadowTests : GameTest
 		RALSAVO_BasicCompanion companion = LitSpot();
 		UnitScene.ShadowType<RALSAVO_PoisonerShadow>(TypeOfShadow.Poisoner, 100, 0, (s, go) =>
 		{
-			Program.Set(s, "_ringParticles", Part("Ring", go));
-			Program.Set(s, "_emittersFX", new[] { Part("Spit", go, typeof(ParticleEmitter)).GetComponent<ParticleEmitter>() });
+			Program.Set(s, "_ringParticles", LevelScene.Asset("Ring", go));
+			Program.Set(s, "_emittersFX", new[] { LevelScene.Asset("Spit", go, typeof(ParticleEmitter)).GetComponent<ParticleEmitter>() });
 			Program.Set(s, "_companionLayer", LevelScene.Mask("Companion"));
 			Program.Set(s, "_damageRadiusByLevel", new float[] { 3f, 3f, 3f });
 			Program.Set(s, "_poisonDamage", new int[] { 9, 9, 9 });
@@ -305,18 +300,18 @@ public class ShadowTests : GameTest
 		RALSAVO_BasicCompanion companion = LitSpot();
 		UnitScene.ShadowType<RALSAVO_RavensShadow>(TypeOfShadow.Ravens, 100, 0, (s, go) =>
 		{
-			Program.Set(s, "_ravenPrefab", Part("Raven", null, typeof(RALSAVO_Raven)).GetComponent<RALSAVO_Raven>());
+			Program.Set(s, "_ravenPrefab", LevelScene.Asset("Raven", null, typeof(RALSAVO_Raven)).GetComponent<RALSAVO_Raven>());
 			Program.Set(s, "_ravenStunDuration", new float[] { 2f, 2f, 2f });
 			Program.Set(s, "_detectionRadius", 6f);
 			Program.Set(s, "_companionLayer", LevelScene.Mask("Companion"));
-			Program.Set(s, "_refRotationPoint", Part("Orbit", go).transform);
+			Program.Set(s, "_refRotationPoint", LevelScene.Asset("Orbit", go).transform);
 		});
 		float range = companion.CorrectedLightRange;
 		RALSAVO_BasicShadow ravens = UnitScene.Spawn<RALSAVO_RavensShadow>(TypeOfShadow.Ravens, Ahead + new Vector3(0f, 0f, 8f));
 		Engine.Run(1.1f);
 		Assert.Equal(3, Object.FindObjectsOfType(typeof(RALSAVO_Raven)).Length);
 		ravens.transform.position = Ahead;
-		LevelScene.RunUntil(() => companion.LightPenalized, 2f);
+		RunUntil(() => companion.LightPenalized, 2f);
 		Assert.Equal(range * 0.5f, companion.CorrectedLightRange);
 		Engine.Run(2.1f);
 		Assert.Equal(range, companion.CorrectedLightRange);

@@ -23,16 +23,6 @@ public class ShopTests : GameTest
 		Assert.True(map_.Shop.Launched);
 	}
 
-	private static void Key(KeyCode key_)
-	{
-		Engine.Press(key_);
-		Engine.Step();
-		Engine.Release(key_);
-		Engine.Step();
-	}
-
-	private static SpriteText BoxText { get { return GameObject.Find("DialogBoxBig").transform.Find("Text").GetComponent<SpriteText>(); } }
-
 	private static void ClosedAndBackOnTheMap(MapScene map_)
 	{
 		RunUntil(() => !map_.Shop.Launched, 6f);
@@ -41,7 +31,7 @@ public class ShopTests : GameTest
 		Assert.False(map_.ShopCamera.GetComponent<GrayscaleEffect>().enabled);
 		Assert.False(CYREVIO_CameraTD.Instance.PauseActive);
 		Assert.False(RALSAVO_MenuPause.Instance.DisableState);
-		Assert.Equal("Music1", CYREVIO_Mgr.Music.Components.GetComponents<AudioSource>()[0].clip.name);
+		Assert.Equal("Music1", MusicTrack().clip.name);
 	}
 
 	[Fact]
@@ -54,7 +44,7 @@ public class ShopTests : GameTest
 		p.CompanionsLvl = new int[] { 3, 2, 3, 3, 3, 3, 3, 3, 3, 3 };
 		Open(map);
 		Assert.Equal("You have a shop point: choose one upgrade or one spell.", map.ShopBox._spriteText.Text);
-		Key(KeyCode.Return);
+		Tap(KeyCode.Return);
 		Assert.True(toggle.controlIsEnabled);
 
 		toggle.ActivateManually();
@@ -65,9 +55,9 @@ public class ShopTests : GameTest
 		Assert.False(p.ShopPoint);
 		Assert.True(CYREVIO_Mgr.Challenge.GetAchievement("UNLOCK_ALL_UPGRADES"));
 
-		RunUntil(() => BoxText.Text == "Upgrades apply to the companions you build from now on.", 2f);
+		RunUntil(() => Text("DialogBoxBig", "Text").Text == "Upgrades apply to the companions you build from now on.", 2f);
 		Engine.Run(0.5f);
-		Key(KeyCode.Return);
+		Tap(KeyCode.Return);
 		Engine.Run(1f);
 		Assert.True(map.ShopCamera.GetComponent<GrayscaleEffect>().enabled);
 		ClosedAndBackOnTheMap(map);
@@ -98,7 +88,7 @@ public class ShopTests : GameTest
 		Assert.True(exit.active);
 		Assert.Equal("", map.ShopBox._spriteText.Text);
 
-		if (escape_) Key(KeyCode.Escape); else exit.GetComponent<UIButton>().ActivateManually();
+		if (escape_) Tap(KeyCode.Escape); else exit.GetComponent<UIButton>().ActivateManually();
 		ClosedAndBackOnTheMap(map);
 		Assert.Equal(1, p.CompanionsLvl[(int)TypeOfCompanion.Shooter]);
 	}
@@ -113,7 +103,7 @@ public class ShopTests : GameTest
 		RALSAVO_GameProfile p = Profile(true);
 		p.SpellsEnabled = new bool[] { true, true, true, true, true, true, true, false, true, true };
 		Open(map);
-		Key(KeyCode.Return);
+		Tap(KeyCode.Return);
 		Assert.True(link.IsHidden());
 
 		toggle.ActivateManually();
@@ -192,7 +182,7 @@ public class ShopTests : GameTest
 		RALSAVO_GameProfile p = Profile(true);
 		p.CompanionsLvl[(int)TypeOfCompanion.Shooter] = 2;
 		Open(map);
-		Key(KeyCode.Return);
+		Tap(KeyCode.Return);
 		Camera gui = map.ShopCamera.camera;
 
 		Engine.MousePosition = gui.WorldToScreenPoint(shooter.transform.position);

@@ -20,12 +20,6 @@ public class SpellTests : GameTest
 		});
 	}
 
-	private static RALSAVO_BasicShadow Giant(Vector3 at_, int armor_ = 0)
-	{
-		UnitScene.ShadowType<RALSAVO_GiantShadow>(TypeOfShadow.Giant, 100, armor_);
-		return UnitScene.Spawn<RALSAVO_GiantShadow>(TypeOfShadow.Giant, at_);
-	}
-
 	[Fact]
 	public void SpellFromTheBarCostsItsPriceWaitsItsCooldownAndTakesEffectAfterTheDelay()
 	{
@@ -61,7 +55,7 @@ public class SpellTests : GameTest
 	{
 		Level();
 		UnitScene.Companion<RALSAVO_BasicCompanion>(TypeOfCompanion.Shooter, Spot);
-		RALSAVO_BasicShadow lit = Giant(Ahead);
+		RALSAVO_BasicShadow lit = UnitScene.Giant(Ahead);
 		RALSAVO_BasicShadow hidden = UnitScene.Spawn<RALSAVO_GiantShadow>(TypeOfShadow.Giant, InFog);
 		CYREVIO_Mgr.Profile.SpellsEnabled[(int)TypeOfSpell.Flash] = true;
 		Engine.PressButton("Flash");
@@ -123,7 +117,7 @@ public class SpellTests : GameTest
 	{
 		Level();
 		UnitScene.Companion<RALSAVO_BasicCompanion>(TypeOfCompanion.Shooter, Spot);
-		RALSAVO_BasicShadow lit = Giant(Ahead, 60);
+		RALSAVO_BasicShadow lit = UnitScene.Giant(Ahead, 60);
 		RALSAVO_BasicShadow hidden = UnitScene.Spawn<RALSAVO_GiantShadow>(TypeOfShadow.Giant, InFog);
 		RALSAVO_SpellManager.Instance.LaunchSpell(TypeOfSpell.Stillness);
 		Engine.Run(2.6f);
@@ -184,7 +178,7 @@ public class SpellTests : GameTest
 		});
 		RALSAVO_BasicCompanion clicked = UnitScene.Companion<RALSAVO_BasicCompanion>(TypeOfCompanion.Shooter, LevelScene.MemoryPosition + new Vector3(4f, 0f, 0f));
 		RALSAVO_BasicCompanion waiting = UnitScene.Companion<RALSAVO_BasicCompanion>(TypeOfCompanion.Frappeur, Spot);
-		LevelScene.RunUntil(() => clicked.Frozen, 5f);
+		RunUntil(() => clicked.Frozen, 5f);
 		Assert.True(waiting.Frozen);
 		Assert.False(clicked.Active);
 

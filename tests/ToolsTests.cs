@@ -96,7 +96,7 @@ public class ToolsTests : GameTest
 		{
 			models[i] = new ModelParams();
 			models[i]._prefab = Engine.NewPrefab("Model" + i);
-			models[i]._prefab.AddComponent<Animation>().clip = MediaScene.Clip("idle", 1f);
+			models[i]._prefab.AddComponent<Animation>().clip = Clip("idle", 1f);
 			models[i]._description = "Model " + i;
 		}
 		GameObject go = MediaScene.Inactive("Viewer", typeof(CYREVIO_ViewerGUI));
@@ -143,7 +143,8 @@ public class ToolsTests : GameTest
 	[Fact]
 	public void TestblendSlowsItsClipsThenCrossFadesToOutAfterThreeSeconds()
 	{
-		GameObject go = MediaScene.Animated("Blend", "walk", "out");
+		GameObject go = Animated("Blend", false, "walk", "out");
+		go.animation.playAutomatically = false;
 		go.active = false;
 		go.AddComponent<Testblend>();
 		go.active = true;
@@ -166,7 +167,7 @@ public class ToolsTests : GameTest
 		{
 			GameObject go = new GameObject("Save", typeof(TestSave));
 			Engine.Step();
-			SaveData data = (SaveData)typeof(TestSave).GetField("data", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(go.GetComponent<TestSave>());
+			SaveData data = Field<SaveData>(go.GetComponent<TestSave>(), "data");
 			Assert.Equal("Jordan", data.highscore.name);
 			Assert.Equal(1f, data.myFloat);
 			Assert.Equal("données sauvegardées", data.myString);
@@ -181,7 +182,8 @@ public class ToolsTests : GameTest
 	[Fact]
 	public void BasicAnimationObeysItsCommandsAndKeepsFixedSpeedsOutOfTheSpeedChanges()
 	{
-		GameObject go = MediaScene.Animated("Animated", "idle", "run");
+		GameObject go = Animated("Animated", false, "idle", "run");
+		go.animation.playAutomatically = false;
 		go.active = false;
 		CYREVIO_AnimationParams idle = new CYREVIO_AnimationParams();
 		idle._autoLaunch = true;
@@ -219,9 +221,9 @@ public class ToolsTests : GameTest
 	public void BackgroundAnimationPlaysItsSoundAndAnimationsTogetherAgainAndAgain()
 	{
 		Managers();
-		GameObject tree = MediaScene.Animated("Tree", "sway");
+		GameObject tree = Animated("Tree", false, "sway");
 		GameObject go = MediaScene.Inactive("Background", typeof(AudioSource));
-		go.audio.clip = MediaScene.Sound("Wind", 0.5f);
+		go.audio.clip = Sound("Wind", 0.5f);
 		go.audio.playOnAwake = false;
 		CYREVIO_BackgroundAnimation background = go.AddComponent<CYREVIO_BackgroundAnimation>();
 		Program.Set(background, "_firstTimeAnimDelay", 1f);
@@ -325,7 +327,7 @@ public class ToolsTests : GameTest
 	{
 		Managers();
 		GameObject go = MediaScene.Inactive("Steps", typeof(AudioSource));
-		Program.Set(go.AddComponent<CYREVIO_PlaySoundOnAnimationEvent>(), "_clips", new[] { MediaScene.Sound("Left", 0.5f), MediaScene.Sound("Right", 0.5f) });
+		Program.Set(go.AddComponent<CYREVIO_PlaySoundOnAnimationEvent>(), "_clips", new[] { Sound("Left", 0.5f), Sound("Right", 0.5f) });
 		go.active = true;
 		go.SendMessage("PlaySoundEvent", 1);
 		Assert.Equal("Right", go.audio.clip.name);

@@ -273,14 +273,6 @@ public class TutorialTests : GameTest
 		return tuto;
 	}
 
-	private static void Key(KeyCode key_)
-	{
-		Engine.Press(key_);
-		Engine.Step();
-		Engine.Release(key_);
-		Engine.Step();
-	}
-
 	[Fact]
 	public void Map1TutorialTalksWhenLevel1OpensPointsAtItThenFreesWilliam()
 	{
@@ -317,7 +309,7 @@ public class TutorialTests : GameTest
 		RALSAVO_TutoMap2.TutoStep[] steps = new RALSAVO_TutoMap2.TutoStep[4];
 		for (int i = 0; i < 4; i++) steps[i] = new RALSAVO_TutoMap2.TutoStep { _delay = 0.5f, _dialog = dials[i] };
 		MapTuto<RALSAVO_TutoMap2>("_shopPanel", map.ShopButton.GetComponent<UIPanel>(), "_tutoSteps", steps,
-			"_shopAnnounceClip", MapScene.Clip("Announce"), "_bookIconClip", MapScene.Clip("Book"));
+			"_shopAnnounceClip", Sound("Announce", 0.5f), "_bookIconClip", Sound("Book", 0.5f));
 		MapTuto<RALSAVO_TutoShop>("_tutoSteps", new[] {
 			new RALSAVO_TutoShop.TutoStep { _dialog = dials[4], _arrowPosition = flash.transform, _arrowScale = 1f },
 			new RALSAVO_TutoShop.TutoStep { _dialog = dials[5] } });
@@ -335,7 +327,7 @@ public class TutorialTests : GameTest
 		SpriteText box = BossScene.Label("DialogBox/DialogBoxSmall/Text");
 		BossScene.RunUntil(() => box.Text == CYREVIO_LocalizationManager.Translate("MENU_ID106"), 10f);
 		Engine.Run(1f);
-		Key(KeyCode.Return);
+		Tap(KeyCode.Return);
 		BossScene.RunUntil(() => p.Map2TutoPlayed, 5f);
 		Assert.True(p.ShopTutoPlayed);
 		Assert.True(p.SpellsEnabled[(int)TypeOfSpell.Flash]);

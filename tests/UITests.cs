@@ -13,13 +13,13 @@ public class UITests : MenuTest
 		int oks = 0;
 		CYREVIO_Mgr.DialogBox.ShowDialogBox(CYREVIO_DialogBoxManager.DBType.OK, CYREVIO_DialogBoxManager.DBSize.Small, "MENU_ID069",
 			o => { oks++; CYREVIO_Mgr.DialogBox.HideDialogBox(); });
-		Type(KeyCode.Return);
+		Tap(KeyCode.Return);
 		Assert.Equal(0, oks);
 		Engine.Run(0.3f);
-		Type(KeyCode.Return);
+		Tap(KeyCode.Return);
 		Assert.Equal(1, oks);
 		Engine.Run(0.5f);
-		Type(KeyCode.Return);
+		Tap(KeyCode.Return);
 		Assert.Equal(1, oks);
 		Assert.False(CYREVIO_Mgr.DialogBox.Started);
 	}
@@ -33,7 +33,7 @@ public class UITests : MenuTest
 		CYREVIO_Mgr.DialogBox.ShowDialogBox(CYREVIO_DialogBoxManager.DBType.YesNo, CYREVIO_DialogBoxManager.DBSize.Big, "MENU_ID044",
 			o => answer += "yes", o => answer += "no");
 		Engine.Run(0.5f);
-		Type(KeyCode.Return);
+		Tap(KeyCode.Return);
 		Assert.Equal("", answer);
 		Assert.True(BoxPart<UIButton>("Big", "OK").IsHidden());
 		Assert.Equal("Yes", BoxPart<UIButton>("Big", "Yes").Text);

@@ -44,21 +44,14 @@ public static class UnitScene
 		o.BeforeWake = () => { CompleteCompanions(); if (beforeWake_ != null) beforeWake_(); };
 		LevelScene.Start(o);
 		// Companions built from now on go through their build effect, as those a player lays.
-		LevelScene.RunUntil(() => Time.timeSinceLevelLoad >= 1f, 1f);
+		GameTest.RunUntil(() => Time.timeSinceLevelLoad >= 1f, 1f);
 		return LevelScene.Manager;
-	}
-
-	/// <summary>A private field's value, read as a scene's inspector would show it.</summary>
-	private static T Field<T>(Type type_, object owner_, string name_)
-	{
-		System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-		return (T)type_.GetField(name_, flags).GetValue(owner_);
 	}
 
 	/// <summary>An object of the level scene by name, found before the scene wakes (for BeforeWake).</summary>
 	public static GameObject Scene(string name_)
 	{
-		return Field<System.Collections.Generic.List<GameObject>>(typeof(LevelScene), null, "_scene").Find(go => go.name == name_);
+		return LevelScene._scene.Find(go => go.name == name_);
 	}
 
 	/// <summary>The spell bar's buttons, by TypeOfSpell.</summary>
@@ -95,11 +88,11 @@ public static class UnitScene
 		RALSAVO_SpellManager manager = Scene("SpellManager").GetComponent<RALSAVO_SpellManager>();
 		GameObject sphere = LevelScene.Asset("SacrificeSphere", null, typeof(RALSAVO_SacrificeSphere));
 		Program.Set(manager, "_sacrificeSpherePrefab", sphere.GetComponent<RALSAVO_SacrificeSphere>());
-		RALSAVO_SpellManager.Spell[] spells = Field<RALSAVO_SpellManager.Spell[]>(typeof(RALSAVO_SpellManager), manager, "_spellList");
+		RALSAVO_SpellManager.Spell[] spells = GameTest.Field<RALSAVO_SpellManager.Spell[]>(manager, "_spellList");
 		foreach (RALSAVO_SpellManager.Spell spell in spells)
 		{
 			spell.cooldown = 5f;
-			spell.clip01 = LevelScene.Clip("Cast");
+			spell.clip01 = GameTest.Sound("Cast");
 		}
 		spells[(int)TypeOfSpell.Sacrifice].effect = 25;
 		spells[(int)TypeOfSpell.Sacrifice].effect2 = 50;
@@ -112,13 +105,13 @@ public static class UnitScene
 		quake.tag = "Earthquake";
 		for (int i = 0; i < 3; i++) LevelScene.Obj("Place" + i, quake).transform.position = new Vector3(10f * i, 0f, 20f);
 
-		LevelScene.MainCamera.AddComponent<Animation>().AddClip(new AnimationClip { name = "FLASH", length = 1f }, "FLASH");
+		LevelScene.MainCamera.AddComponent<Animation>().AddClip(GameTest.Clip("FLASH"), "FLASH");
 	}
 
 	/// <summary>For BeforeWake: the player's profile as the managers prefab holds it when the level loads.</summary>
 	public static RALSAVO_GameProfile Profile()
 	{
-		GameObject managers = Field<GameObject>(typeof(RALSAVO_LevelManager), LevelScene.Manager, "_GameManagersPrefab");
+		GameObject managers = GameTest.Field<GameObject>(LevelScene.Manager, "_GameManagersPrefab");
 		return managers.transform.Find("GameProfile").GetComponent<RALSAVO_GameProfile>();
 	}
 
@@ -296,7 +289,7 @@ public static class UnitScene
 		RALSAVO_GridController.Instance.GetGridPositionX4(at_, out x, out z);
 		RALSAVO_GridController.Instance.SetTileStateX4(x, z, TileState.Busy);
 		T companion = (T)UnityEngine.Object.Instantiate(LevelScene.CompanionPrefabs[(int)type_].GetComponent<T>(), at_, Quaternion.identity);
-		LevelScene.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(RALSAVO_CompanionBuildFX)) != null, 1f);
+		GameTest.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(RALSAVO_CompanionBuildFX)) != null, 1f);
 		LevelScene.AnimationEvent<RALSAVO_CompanionBuildFX>("ScaleCompanionEvent");
 		// The companion grows to its size in its _scaleBuildTime (3 s) while the effect plays.
 		Engine.Run(3f);
@@ -318,7 +311,7 @@ public static class UnitScene
 		go.AddComponent<CYREVIO_BasicAnimation>();
 		LevelScene.Animated(go, ShadowClips);
 		// The attacks' and moves' clips play once; the walks loop.
-		CYREVIO_AnimationParams[] clips = Field<CYREVIO_AnimationParams[]>(typeof(CYREVIO_BasicAnimation), go.GetComponent<CYREVIO_BasicAnimation>(), "_animationsParams");
+		CYREVIO_AnimationParams[] clips = GameTest.Field<CYREVIO_AnimationParams[]>(go.GetComponent<CYREVIO_BasicAnimation>(), "_animationsParams");
 		for (int i = 0; i < clips.Length; i++) if (!ShadowClips[i].StartsWith("walk")) clips[i]._wrap = WrapMode.Once;
 		if (setup_ != null) setup_(go.GetComponent<T>(), go);
 		foreach (RALSAVO_EnemyParameters parameters in UnityEngine.Object.FindObjectsOfType(typeof(RALSAVO_EnemyParameters)))
@@ -335,6 +328,13 @@ public static class UnitScene
 	}
 
 	/// <summary>A shadow of that type (its prefab given by ShadowType) at this place, standing still.</summary>
+	/// <summary>A giant shadow of 100 life and this armor, made at this place.</summary>
+	public static RALSAVO_GiantShadow Giant(Vector3 at_, int armor_ = 0)
+	{
+		ShadowType<RALSAVO_GiantShadow>(TypeOfShadow.Giant, 100, armor_);
+		return Spawn<RALSAVO_GiantShadow>(TypeOfShadow.Giant, at_);
+	}
+
 	public static T Spawn<T>(TypeOfShadow type_, Vector3 at_, int level_ = 1) where T : RALSAVO_BasicShadow
 	{
 		return (T)LevelScene.Spawn(type_, at_, level_);

@@ -12,31 +12,20 @@ namespace UnityEngine
 	{
 		Default = 0,
 		Once = 1,
-		Clamp = 1,
 		Loop = 2,
-		PingPong = 4,
 		ClampForever = 8
-	}
-
-	/// <summary>Which states Play and CrossFade stop.</summary>
-	public enum PlayMode
-	{
-		StopSameLayer = 0,
-		StopAll = 4
 	}
 
 	/// <summary>When a queued state starts.</summary>
 	public enum QueueMode
 	{
-		CompleteOthers = 0,
-		PlayNow = 2
+		CompleteOthers = 0
 	}
 
 	/// <summary>An animation asset: a name and a length in seconds (settable here, as nothing is imported).</summary>
 	public sealed class AnimationClip : Object
 	{
 		public float length;
-		public WrapMode wrapMode;
 
 		public AnimationClip() { }
 	}
@@ -50,7 +39,6 @@ namespace UnityEngine
 		internal bool _stopWhenFaded;
 		internal bool _queued;
 		internal bool _clone;
-		internal QueueMode _queueMode;
 		internal float _queueFade;
 
 		public string name;
@@ -68,16 +56,9 @@ namespace UnityEngine
 		{
 			clip = clip_;
 			name = name_;
-			wrapMode = clip_ != null ? clip_.wrapMode : WrapMode.Default;
 		}
 
 		public float length { get { return clip != null ? clip.length : 0f; } }
-
-		public float normalizedTime
-		{
-			get { return length > 0f ? time / length : 0f; }
-			set { time = value * length; }
-		}
 	}
 
 	/// <summary>
@@ -126,81 +107,52 @@ namespace UnityEngine
 			return false;
 		}
 
-		public bool Play() { return Play(PlayMode.StopSameLayer); }
-		public bool Play(PlayMode mode_)
+		public bool Play()
 		{
 			if (clip == null) return false;
 			if (Find(clip.name) == null) AddClip(clip, clip.name);
-			return Play(clip.name, mode_);
+			return Play(clip.name);
 		}
-		public bool Play(string animation_) { return Play(animation_, PlayMode.StopSameLayer); }
-		public bool Play(string animation_, PlayMode mode_)
+		public bool Play(string animation_)
 		{
-			AnimationState state = Find(animation_);
-			if (state == null)
-			{
-				Debug.LogError("The animation state " + animation_ + " could not be played because it couldn't be found!");
-				return false;
-			}
-			StopOthers(state, mode_, 0f);
-			StartState(state);
-			state.weight = 1f;
-			state._weightSpeed = 0f;
+			AnimationState state = FindToPlay(animation_);
+			if (state == null) return false;
+			PlayState(state, 0f);
 			return true;
 		}
 
-		public void CrossFade(string animation_) { CrossFade(animation_, 0.3f, PlayMode.StopSameLayer); }
-		public void CrossFade(string animation_, float fadeLength_) { CrossFade(animation_, fadeLength_, PlayMode.StopSameLayer); }
-		public void CrossFade(string animation_, float fadeLength_, PlayMode mode_)
+		public void CrossFade(string animation_) { CrossFade(animation_, 0.3f); }
+		public void CrossFade(string animation_, float fadeLength_)
 		{
-			AnimationState state = Find(animation_);
-			if (state == null)
-			{
-				Debug.LogError("The animation state " + animation_ + " could not be played because it couldn't be found!");
-				return;
-			}
-			StopOthers(state, mode_, fadeLength_);
-			StartState(state);
-			FadeTo(state, 1f, fadeLength_, false);
+			AnimationState state = FindToPlay(animation_);
+			if (state != null) PlayState(state, fadeLength_);
 		}
 
-		public void Blend(string animation_, float targetWeight_, float fadeLength_)
-		{
-			AnimationState state = Find(animation_);
-			if (state == null) return;
-			StartState(state);
-			FadeTo(state, targetWeight_, fadeLength_, false);
-		}
-
-		public AnimationState CrossFadeQueued(string animation_) { return Queue(animation_, 0.3f, QueueMode.CompleteOthers); }
+		/// <summary>Queues a copy of the state, named as Unity names it, started when the others in its layer end.</summary>
+		public AnimationState CrossFadeQueued(string animation_) { return CrossFadeQueued(animation_, 0.3f, QueueMode.CompleteOthers); }
 		public AnimationState CrossFadeQueued(string animation_, float fadeLength_, QueueMode queue_)
 		{
-			return Queue(animation_, fadeLength_, queue_);
-		}
-
-		public AnimationState PlayQueued(string animation_, QueueMode queue_)
-		{
-			return Queue(animation_, 0f, queue_);
+			AnimationState source = FindToPlay(animation_);
+			if (source == null) return null;
+			AnimationState copy = new AnimationState(source.clip, animation_ + " - Queued Clone");
+			copy.speed = source.speed;
+			copy.wrapMode = source.wrapMode;
+			copy.layer = source.layer;
+			copy._clone = true;
+			copy._queued = true;
+			copy._queueFade = fadeLength_;
+			_states.Add(copy);
+			return copy;
 		}
 
 		public void Stop()
 		{
 			foreach (AnimationState s in _states.ToArray()) StopState(s);
 		}
-		public void Stop(string name_)
-		{
-			AnimationState s = Find(name_);
-			if (s != null) StopState(s);
-		}
 
 		public void Rewind()
 		{
 			foreach (AnimationState s in _states) s.time = 0f;
-		}
-		public void Rewind(string name_)
-		{
-			AnimationState s = Find(name_);
-			if (s != null) s.time = 0f;
 		}
 
 		private AnimationState Find(string name_)
@@ -209,18 +161,29 @@ namespace UnityEngine
 			return null;
 		}
 
-		private void StartState(AnimationState state_)
+		/// <summary>The named state, or null with Unity's error.</summary>
+		private AnimationState FindToPlay(string animation_)
 		{
-			state_.enabled = true;
-			state_._queued = false;
+			AnimationState state = Find(animation_);
+			if (state == null) Debug.LogError("The animation state " + animation_ + " could not be played because it couldn't be found!");
+			return state;
 		}
 
-		private void StopOthers(AnimationState keep_, PlayMode mode_, float fadeLength_)
+		/// <summary>Starts the state, fading it in (and the others of its layer out) over fadeLength_, or at once for 0.</summary>
+		private void PlayState(AnimationState state_, float fadeLength_)
+		{
+			StopOthers(state_, fadeLength_);
+			state_.enabled = true;
+			state_._queued = false;
+			FadeTo(state_, 1f, fadeLength_, false);
+		}
+
+		/// <summary>Stops (or fades out) the other playing states of the same layer.</summary>
+		private void StopOthers(AnimationState keep_, float fadeLength_)
 		{
 			foreach (AnimationState s in _states.ToArray())
 			{
-				if (s == keep_ || s._queued || !s.enabled) continue;
-				if (mode_ == PlayMode.StopSameLayer && s.layer != keep_.layer) continue;
+				if (s == keep_ || s._queued || !s.enabled || s.layer != keep_.layer) continue;
 				if (fadeLength_ > 0f) FadeTo(s, 0f, fadeLength_, true);
 				else StopState(s);
 			}
@@ -249,44 +212,6 @@ namespace UnityEngine
 			state_._weightSpeed = 0f;
 			state_._queued = false;
 			if (state_._clone) _states.Remove(state_);
-		}
-
-		/// <summary>Queues a copy of the state, named as Unity names it, started when the others end (or now).</summary>
-		private AnimationState Queue(string animation_, float fadeLength_, QueueMode queue_)
-		{
-			AnimationState source = Find(animation_);
-			if (source == null)
-			{
-				Debug.LogError("The animation state " + animation_ + " could not be played because it couldn't be found!");
-				return null;
-			}
-			AnimationState copy = new AnimationState(source.clip, animation_ + " - Queued Clone");
-			copy.speed = source.speed;
-			copy.wrapMode = source.wrapMode;
-			copy.layer = source.layer;
-			copy._clone = true;
-			copy._queued = true;
-			copy._queueMode = queue_;
-			copy._queueFade = fadeLength_;
-			_states.Add(copy);
-			if (queue_ == QueueMode.PlayNow) StartQueued(copy);
-			return copy;
-		}
-
-		private void StartQueued(AnimationState state_)
-		{
-			if (state_._queueFade > 0f)
-			{
-				StopOthers(state_, PlayMode.StopSameLayer, state_._queueFade);
-				StartState(state_);
-				FadeTo(state_, 1f, state_._queueFade, false);
-			}
-			else
-			{
-				StopOthers(state_, PlayMode.StopSameLayer, 0f);
-				StartState(state_);
-				state_.weight = 1f;
-			}
 		}
 
 		private void OnEnable()
@@ -319,13 +244,13 @@ namespace UnityEngine
 			// A queued state waiting for the others starts once nothing else in its layer plays.
 			foreach (AnimationState q in _states.ToArray())
 			{
-				if (!q._queued || q._queueMode != QueueMode.CompleteOthers) continue;
+				if (!q._queued) continue;
 				bool othersPlaying = false;
 				foreach (AnimationState s in _states)
 				{
 					if (s != q && s.enabled && s.layer == q.layer) othersPlaying = true;
 				}
-				if (!othersPlaying) StartQueued(q);
+				if (!othersPlaying) PlayState(q, q._queueFade);
 			}
 		}
 	}
@@ -335,15 +260,11 @@ namespace UnityEngine
 	{
 		public float time;
 		public float value;
-		public float inTangent;
-		public float outTangent;
 
 		public Keyframe(float time_, float value_)
 		{
 			time = time_;
 			value = value_;
-			inTangent = 0f;
-			outTangent = 0f;
 		}
 	}
 
@@ -360,8 +281,6 @@ namespace UnityEngine
 			get { return (Keyframe[])_keys.Clone(); }
 			set { _keys = (Keyframe[])value.Clone(); }
 		}
-
-		public int length { get { return _keys.Length; } }
 
 		public int MoveKey(int index_, Keyframe key_)
 		{

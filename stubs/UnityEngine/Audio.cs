@@ -9,12 +9,10 @@ namespace UnityEngine
 		/// <summary>Length in seconds.</summary>
 		public float length;
 		/// <summary>Sample rate, used for timeSamples.</summary>
-		public int frequency = 44100;
+		internal const int Frequency = 44100;
 
 		/// <summary>Unity has no public constructor; the stand-in needs one for tests and placeholders.</summary>
 		public AudioClip() { }
-
-		public int samples { get { return (int)(length * frequency); } }
 	}
 
 	/// <summary>The ear of the scene; its static volume and pause apply to every source.</summary>
@@ -26,7 +24,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// A sound emitter: plays its clip for the clip's length of scaled time (times pitch) unless it loops;
+	/// A sound emitter: plays its clip for the clip's length of real time (Unity's audio ignores the time scale) unless it loops;
 	/// one-shots count as playing until the longest ends.
 	/// </summary>
 	public sealed class AudioSource : Behaviour
@@ -38,7 +36,6 @@ namespace UnityEngine
 		private float _oneShotLeft;
 
 		public float volume = 1f;
-		public float pitch = 1f;
 		public bool mute;
 		public bool loop;
 		public bool playOnAwake = true;
@@ -60,17 +57,10 @@ namespace UnityEngine
 
 		public bool isPlaying { get { return (_playing && !_paused) || _oneShotLeft > 0f; } }
 
-		/// <summary>Position in seconds in the clip.</summary>
-		public float time
-		{
-			get { return _time; }
-			set { _time = value; }
-		}
-
 		public int timeSamples
 		{
-			get { return _clip == null ? 0 : (int)(_time * _clip.frequency); }
-			set { _time = _clip == null ? 0f : (float)value / _clip.frequency; }
+			get { return _clip == null ? 0 : (int)(_time * AudioClip.Frequency); }
+			set { _time = _clip == null ? 0f : (float)value / AudioClip.Frequency; }
 		}
 
 		public void Play()
@@ -94,8 +84,7 @@ namespace UnityEngine
 			if (_playing) _paused = true;
 		}
 
-		public void PlayOneShot(AudioClip clip_) { PlayOneShot(clip_, 1f); }
-		public void PlayOneShot(AudioClip clip_, float volumeScale_)
+		public void PlayOneShot(AudioClip clip_)
 		{
 			if (clip_ != null) _oneShotLeft = Math.Max(_oneShotLeft, clip_.length);
 		}
@@ -113,7 +102,7 @@ namespace UnityEngine
 		private void Update()
 		{
 			if (AudioListener.pause) return;
-			float step = Engine.FrameTime * pitch;
+			float step = Engine.FrameTime;
 			if (_oneShotLeft > 0f) _oneShotLeft = Math.Max(0f, _oneShotLeft - step);
 			if (!_playing || _paused) return;
 			_time += step;

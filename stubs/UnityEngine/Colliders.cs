@@ -75,31 +75,29 @@ namespace UnityEngine
 	public class SphereCollider : Collider
 	{
 		public float radius = 0.5f;
-		public Vector3 center = Vector3.zero;
 
 		internal override Shape WorldShape()
 		{
 			Vector3 s = AbsScale(transform);
-			Vector3 c = transform.TransformPoint(center);
+			Vector3 c = transform.position;
 			return Shape.Capsule(c, c, radius * Math.Max(s.x, Math.Max(s.y, s.z)));
 		}
 	}
 
-	/// <summary>A capsule along its direction axis (0 x, 1 y, 2 z), height counting both caps.</summary>
+	/// <summary>A capsule along its local y axis, 2 units high counting both caps (Unity's default height and direction).</summary>
 	public class CapsuleCollider : Collider
 	{
+		private const float Height = 2f;
+
 		public float radius = 0.5f;
-		public float height = 2f;
-		public int direction = 1;
 		public Vector3 center = Vector3.zero;
 
 		internal override Shape WorldShape()
 		{
 			Vector3 s = AbsScale(transform);
-			int d = Mathf.Clamp(direction, 0, 2);
-			float r = radius * Math.Max(s[(d + 1) % 3], s[(d + 2) % 3]);
-			float half = Math.Max(height * s[d] * 0.5f - r, 0f);
-			Vector3 axis = transform.rotation * (d == 0 ? Vector3.right : d == 1 ? Vector3.up : Vector3.forward);
+			float r = radius * Math.Max(s.z, s.x);
+			float half = Math.Max(Height * s.y * 0.5f - r, 0f);
+			Vector3 axis = transform.rotation * Vector3.up;
 			Vector3 c = transform.TransformPoint(center);
 			return Shape.Capsule(c - axis * half, c + axis * half, r);
 		}
@@ -109,13 +107,12 @@ namespace UnityEngine
 	public class BoxCollider : Collider
 	{
 		public Vector3 size = Vector3.one;
-		public Vector3 center = Vector3.zero;
 
 		internal override Shape WorldShape()
 		{
 			Vector3 half = Vector3.Scale(size, AbsScale(transform)) * 0.5f;
 			half = new Vector3(Math.Abs(half.x), Math.Abs(half.y), Math.Abs(half.z));
-			return Shape.Box(transform.TransformPoint(center), transform.rotation, half);
+			return Shape.Box(transform.position, transform.rotation, half);
 		}
 	}
 
@@ -159,6 +156,5 @@ namespace UnityEngine
 	public partial class GameObject
 	{
 		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 	}
 }

@@ -15,29 +15,21 @@ namespace UnityEngine
 		public GameObject gameObject { get { return _gameObject; } }
 		public Transform transform { get { return _gameObject.transform; } }
 		public override string name { get { return _gameObject.name; } set { _gameObject.name = value; } }
-		public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
 		public bool CompareTag(string tag_) { return _gameObject.tag == tag_; }
 
 		public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
 		public Component GetComponent(Type type_) { return _gameObject.GetComponent(type_); }
-		public Component GetComponent(string type_) { return _gameObject.GetComponent(type_); }
 		public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
-		public Component[] GetComponents(Type type_) { return _gameObject.GetComponents(type_); }
 		public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
-		public Component GetComponentInChildren(Type type_) { return _gameObject.GetComponentInChildren(type_); }
 		public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive_) { return _gameObject.GetComponentsInChildren<T>(includeInactive_); }
-		public Component[] GetComponentsInChildren(Type type_) { return _gameObject.GetComponentsInChildren(type_); }
 		public Component[] GetComponentsInChildren(Type type_, bool includeInactive_) { return _gameObject.GetComponentsInChildren(type_, includeInactive_); }
 
 		public void SendMessage(string methodName_) { _gameObject.SendMessage(methodName_); }
 		public void SendMessage(string methodName_, object value_) { _gameObject.SendMessage(methodName_, value_); }
 		public void SendMessage(string methodName_, SendMessageOptions options_) { _gameObject.SendMessage(methodName_, options_); }
 		public void SendMessage(string methodName_, object value_, SendMessageOptions options_) { _gameObject.SendMessage(methodName_, value_, options_); }
-		public void BroadcastMessage(string methodName_) { _gameObject.BroadcastMessage(methodName_); }
-		public void BroadcastMessage(string methodName_, object value_) { _gameObject.BroadcastMessage(methodName_, value_); }
 		public void BroadcastMessage(string methodName_, SendMessageOptions options_) { _gameObject.BroadcastMessage(methodName_, options_); }
-		public void BroadcastMessage(string methodName_, object value_, SendMessageOptions options_) { _gameObject.BroadcastMessage(methodName_, value_, options_); }
 	}
 
 	/// <summary>A component that can be enabled; Update and the like run only while enabled.</summary>
@@ -63,10 +55,6 @@ namespace UnityEngine
 	/// <summary>The base of the game's scripts.</summary>
 	public partial class MonoBehaviour : Behaviour
 	{
-		public bool useGUILayout = true;
-
-		public static void print(object message_) { Debug.Log(message_); }
-
 		public Coroutine StartCoroutine(IEnumerator routine_) { return Engine.StartCoroutine(this, routine_, null); }
 		public Coroutine StartCoroutine(string methodName_) { return StartCoroutine(methodName_, null); }
 		public Coroutine StartCoroutine(string methodName_, object value_)
@@ -79,8 +67,6 @@ namespace UnityEngine
 
 		public void Invoke(string methodName_, float time_) { Engine.AddInvoke(this, methodName_, time_, -1f); }
 		public void InvokeRepeating(string methodName_, float time_, float repeatRate_) { Engine.AddInvoke(this, methodName_, time_, repeatRate_); }
-		public void CancelInvoke() { Engine._invokes.RemoveAll(i => i.owner == this); }
 		public void CancelInvoke(string methodName_) { Engine._invokes.RemoveAll(i => i.owner == this && i.method == methodName_); }
-		public bool IsInvoking(string methodName_) { return Engine._invokes.Exists(i => i.owner == this && i.method == methodName_); }
 	}
 }

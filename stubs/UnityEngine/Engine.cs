@@ -64,7 +64,7 @@ namespace UnityEngine
 			_fixedAccumulator = 0f;
 			Time.Reset();
 			Input.Reset();
-			Random.seed = 0;
+			Random.Reset();
 			AudioListener.volume = 1f;
 			AudioListener.pause = false;
 			RenderTexture.active = null;
@@ -105,7 +105,7 @@ namespace UnityEngine
 			if (_pendingLevel != null) LoadNow();
 			Time.BeginFrame(FrameTime);
 			Input.BeginFrame();
-			foreach (Behaviour b in Live()) StartIfNeeded(b);
+			foreach (Behaviour b in InScene<Behaviour>()) StartIfNeeded(b);
 
 			_fixedAccumulator += Time.deltaTime;
 			float frameDelta = Time.deltaTime;
@@ -114,18 +114,18 @@ namespace UnityEngine
 				_fixedAccumulator -= Time.fixedDeltaTime;
 				Time.deltaTime = Time.fixedDeltaTime;
 				Time.fixedTime += Time.fixedDeltaTime;
-				foreach (Behaviour b in Live()) if (Runs(b)) Call(b, "FixedUpdate");
+				foreach (Behaviour b in InScene<Behaviour>()) if (Runs(b)) Call(b, "FixedUpdate");
 				OnFixedStep();
 				Resume(r => r.wait is WaitForFixedUpdate);
 			}
 			Time.deltaTime = frameDelta;
 
-			foreach (Behaviour b in Live()) if (Runs(b)) Call(b, "Update");
+			foreach (Behaviour b in InScene<Behaviour>()) if (Runs(b)) Call(b, "Update");
 			Resume(r => r.wait == null || (r.wait is WaitForSeconds && Time.time >= r.until)
 				|| (r.wait is AsyncOperation && ((AsyncOperation)r.wait).isDone));
 			RunInvokes();
-			foreach (Behaviour b in Live()) if (Runs(b)) Call(b, "LateUpdate");
-			foreach (Behaviour b in Live()) if (Runs(b)) Call(b, "OnGUI");
+			foreach (Behaviour b in InScene<Behaviour>()) if (Runs(b)) Call(b, "LateUpdate");
+			foreach (Behaviour b in InScene<Behaviour>()) if (Runs(b)) Call(b, "OnGUI");
 			Resume(r => r.wait is WaitForEndOfFrame);
 
 			foreach (KeyValuePair<Object, float> d in _destroyQueue.ToArray())
@@ -143,26 +143,24 @@ namespace UnityEngine
 			if (result is IEnumerator) StartCoroutine((MonoBehaviour)b_, (IEnumerator)result, null);
 		}
 
-		/// <summary>The behaviours of the scene, in creation order.</summary>
-		internal static List<Behaviour> Live()
+		/// <summary>The scene's objects or components of a type (not destroyed, not in a prefab), in creation order.</summary>
+		internal static List<T> InScene<T>() where T : Object
 		{
-			List<Behaviour> list = new List<Behaviour>();
+			List<T> list = new List<T>();
 			foreach (Object o in _assets.ToArray())
 			{
-				Behaviour b = o as Behaviour;
-				if (b != null && !b._destroyed && !b._gameObject._prefab) list.Add(b);
+				T t = o as T;
+				if (t == null || t._destroyed) continue;
+				GameObject go = GameObjectOf(t);
+				if (go != null && !go._prefab) list.Add(t);
 			}
 			return list;
 		}
-		internal static List<GameObject> SceneObjects()
+
+		/// <summary>The object itself, or a component's object.</summary>
+		internal static GameObject GameObjectOf(Object o_)
 		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (Object o in _assets.ToArray())
-			{
-				GameObject go = o as GameObject;
-				if (go != null && !go._destroyed && !go._prefab) list.Add(go);
-			}
-			return list;
+			return o_ as GameObject ?? (o_ is Component ? ((Component)o_)._gameObject : null);
 		}
 
 		// ---- messages ----
@@ -389,7 +387,7 @@ namespace UnityEngine
 
 		internal static Object Clone(Object original_, Vector3? position_, Quaternion? rotation_)
 		{
-			GameObject source = original_ as GameObject ?? (original_ is Component ? ((Component)original_).gameObject : null);
+			GameObject source = GameObjectOf(original_);
 			if (source == null)
 			{
 				Object copy = (Object)CopyValue(original_, new Dictionary<object, object>(), true);
@@ -528,7 +526,7 @@ namespace UnityEngine
 			string level = _pendingLevel;
 			AsyncOperation op = _pendingOperation;
 			_pendingLevel = null;
-			foreach (GameObject go in SceneObjects())
+			foreach (GameObject go in InScene<GameObject>())
 			{
 				if (!go.transform.root.gameObject._keepOnLoad) DestroyNow(go);
 			}
@@ -536,7 +534,7 @@ namespace UnityEngine
 			Time.timeSinceLevelLoad = 0f;
 			Action build;
 			if (Scenes.TryGetValue(level, out build)) build();
-			foreach (GameObject go in SceneObjects()) Send(go, "OnLevelWasLoaded", 0);
+			foreach (GameObject go in InScene<GameObject>()) Send(go, "OnLevelWasLoaded", 0);
 			op.isDone = true;
 		}
 	}

@@ -7,7 +7,6 @@ namespace UnityEngine
 	public enum ScaleMode
 	{
 		StretchToFill = 0,
-		ScaleAndCrop = 1,
 		ScaleToFit = 2
 	}
 
@@ -38,8 +37,6 @@ namespace UnityEngine
 			Engine.PendingGUIClick = null;
 			return true;
 		}
-
-		public static bool Button(Rect position_, string text_) { return Clicked(text_); }
 
 		/// <summary>An image button is clicked by its texture's name.</summary>
 		public static bool Button(Rect position_, Texture image_) { return image_ != null && Clicked(image_.name); }

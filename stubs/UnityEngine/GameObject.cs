@@ -29,7 +29,6 @@ namespace UnityEngine
 			_transform = (Transform)AddComponent(typeof(Transform));
 		}
 
-		public GameObject gameObject { get { return this; } }
 		public Transform transform { get { return _transform; } }
 
 		/// <summary>Unity 3: the object's own flag; setting it wakes the components the first time.</summary>
@@ -43,7 +42,6 @@ namespace UnityEngine
 				if (value) Engine.Activate(this); else Engine.Deactivate(this);
 			}
 		}
-		public bool activeSelf { get { return _active; } }
 
 		public void SetActiveRecursively(bool state_)
 		{
@@ -51,18 +49,13 @@ namespace UnityEngine
 			foreach (Transform child in transform.Children()) child.gameObject.SetActiveRecursively(state_);
 		}
 
-		public bool CompareTag(string tag_) { return tag == tag_; }
-
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(string className_) { return AddComponent(Engine.FindType(className_)); }
 		public Component AddComponent(Type type_)
 		{
 			foreach (RequireComponent req in type_.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach (Type t in new Type[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-				{
-					if (t != null && GetComponent(t) == null) AddComponent(t);
-				}
+				if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
 			}
 			Component c = (Component)Activator.CreateInstance(type_, true);
 			c._gameObject = this;
@@ -79,11 +72,6 @@ namespace UnityEngine
 				if (!c._destroyed && type_.IsInstanceOfType(c)) return c;
 			}
 			return null;
-		}
-		public Component GetComponent(string type_)
-		{
-			Type t = Engine.FindType(type_);
-			return t == null ? null : GetComponent(t);
 		}
 		public T[] GetComponents<T>() { return Engine.Cast<T>(GetComponents(typeof(T))); }
 		public Component[] GetComponents(Type type_)
@@ -106,7 +94,6 @@ namespace UnityEngine
 		{
 			return Engine.Cast<T>(GetComponentsInChildren(typeof(T), includeInactive_));
 		}
-		public Component[] GetComponentsInChildren(Type type_) { return GetComponentsInChildren(type_, false); }
 		public Component[] GetComponentsInChildren(Type type_, bool includeInactive_)
 		{
 			List<Component> found = new List<Component>();
@@ -133,36 +120,32 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName_ + " has no receiver on " + name);
 			}
 		}
-		public void BroadcastMessage(string methodName_) { BroadcastMessage(methodName_, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName_, object value_) { BroadcastMessage(methodName_, value_, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName_, SendMessageOptions options_) { BroadcastMessage(methodName_, null, options_); }
-		public void BroadcastMessage(string methodName_, object value_, SendMessageOptions options_)
+		public void BroadcastMessage(string methodName_, SendMessageOptions options_)
 		{
-			if (!Broadcast(methodName_, value_) && options_ == SendMessageOptions.RequireReceiver)
+			if (!Broadcast(methodName_) && options_ == SendMessageOptions.RequireReceiver)
 			{
 				Debug.LogError("BroadcastMessage " + methodName_ + " has no receiver on " + name);
 			}
 		}
-		private bool Broadcast(string methodName_, object value_)
+		private bool Broadcast(string methodName_)
 		{
 			if (!_active) return false;
-			bool received = Engine.Send(this, methodName_, value_);
+			bool received = Engine.Send(this, methodName_, null);
 			foreach (Transform child in transform.Children())
 			{
-				received |= child.gameObject.Broadcast(methodName_, value_);
+				received |= child.gameObject.Broadcast(methodName_);
 			}
 			return received;
 		}
 
 		public static GameObject Find(string name_)
 		{
-			foreach (GameObject go in Engine.SceneObjects())
+			foreach (GameObject go in Engine.InScene<GameObject>())
 			{
 				if (go._active && (go.name == name_ || go.transform.Path() == name_.TrimStart('/'))) return go;
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string tag_) { return FindGameObjectWithTag(tag_); }
 		public static GameObject FindGameObjectWithTag(string tag_)
 		{
 			GameObject[] all = FindGameObjectsWithTag(tag_);
@@ -171,7 +154,7 @@ namespace UnityEngine
 		public static GameObject[] FindGameObjectsWithTag(string tag_)
 		{
 			List<GameObject> found = new List<GameObject>();
-			foreach (GameObject go in Engine.SceneObjects())
+			foreach (GameObject go in Engine.InScene<GameObject>())
 			{
 				if (go._active && go.tag == tag_) found.Add(go);
 			}

@@ -42,7 +42,7 @@ namespace UnityEngine
 		public static void DestroyImmediate(Object obj_) { Engine.DestroyNow(obj_); }
 		public static void DontDestroyOnLoad(Object target_)
 		{
-			GameObject go = target_ as GameObject ?? (target_ is Component ? ((Component)target_).gameObject : null);
+			GameObject go = Engine.GameObjectOf(target_);
 			if (go != null) go.transform.root.gameObject._keepOnLoad = true;
 		}
 
@@ -63,7 +63,7 @@ namespace UnityEngine
 			foreach (Object o in Engine._assets.ToArray())
 			{
 				if (o._destroyed || !type_.IsInstanceOfType(o)) continue;
-				GameObject go = o as GameObject ?? (o is Component ? ((Component)o).gameObject : null);
+				GameObject go = Engine.GameObjectOf(o);
 				if (go != null && (go._prefab || !go.active)) continue;
 				found.Add(o);
 			}

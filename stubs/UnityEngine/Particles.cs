@@ -22,11 +22,6 @@ namespace UnityEngine
 		}
 	}
 
-	public partial class Component
-	{
-		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
-	}
-
 	public partial class GameObject
 	{
 		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }

@@ -60,10 +60,9 @@ namespace UnityEngine
 		/// <summary>Moves the forced rigid bodies, then sends the trigger messages of the pairs that began or ended.</summary>
 		internal static void Step()
 		{
-			foreach (Object o in Engine._assets.ToArray())
+			foreach (Rigidbody body in Engine.InScene<Rigidbody>())
 			{
-				Rigidbody body = o as Rigidbody;
-				if (body != null && !body._destroyed && body._gameObject._active && !body._gameObject._prefab) Move(body);
+				if (body._gameObject._active) Move(body);
 			}
 
 			List<Collider> live = LiveColliders();
@@ -149,12 +148,8 @@ namespace UnityEngine
 
 		private static List<Collider> LiveColliders()
 		{
-			List<Collider> list = new List<Collider>();
-			foreach (Object o in Engine._assets)
-			{
-				Collider c = o as Collider;
-				if (c != null && c.Live) list.Add(c);
-			}
+			List<Collider> list = Engine.InScene<Collider>();
+			list.RemoveAll(c => !c.Live);
 			return list;
 		}
 

@@ -11,9 +11,7 @@ namespace UnityEngine
 	public enum CameraClearFlags
 	{
 		Skybox = 1,
-		SolidColor = 2,
-		Depth = 3,
-		Nothing = 4
+		SolidColor = 2
 	}
 
 	/// <summary>The depth textures a camera makes.</summary>
@@ -21,15 +19,13 @@ namespace UnityEngine
 	public enum DepthTextureMode
 	{
 		None = 0,
-		Depth = 1,
-		DepthNormals = 2
+		Depth = 1
 	}
 
 	/// <summary>Pixel format of a render texture.</summary>
 	public enum RenderTextureFormat
 	{
 		ARGB32 = 0,
-		Depth = 1,
 		ARGBHalf = 2
 	}
 
@@ -37,7 +33,6 @@ namespace UnityEngine
 	public enum TextureFormat
 	{
 		RGB24 = 3,
-		RGBA32 = 4,
 		ARGB32 = 5
 	}
 
@@ -45,8 +40,7 @@ namespace UnityEngine
 	public enum FilterMode
 	{
 		Point = 0,
-		Bilinear = 1,
-		Trilinear = 2
+		Bilinear = 1
 	}
 
 	/// <summary>A shader, known by name only; every name is found and supported.</summary>
@@ -66,7 +60,7 @@ namespace UnityEngine
 		public static void SetGlobalFloat(string propertyName_, float value_) { }
 	}
 
-	/// <summary>A material: its shader and the property values set on it.</summary>
+	/// <summary>A material: its name (its shader's) and the property values set on it.</summary>
 	public sealed class Material : Object
 	{
 		private Dictionary<string, float> _floats = new Dictionary<string, float>();
@@ -76,16 +70,13 @@ namespace UnityEngine
 		/// <summary>The renderer (or other holder) this material is the per-object instance of.</summary>
 		internal object _owner;
 
-		public Shader shader;
 		public int renderQueue = 2000;
-		public Vector2 mainTextureOffset = Vector2.zero;
-		public Vector2 mainTextureScale = Vector2.one;
+		public Vector2 mainTextureOffset;
 
 		private Material() { }
 
 		public Material(Shader shader_)
 		{
-			shader = shader_;
 			name = shader_ != null ? shader_.name : "";
 			SetColor("_Color", Color.white);
 		}
@@ -94,10 +85,8 @@ namespace UnityEngine
 		public Material(Material source_)
 		{
 			name = source_.name;
-			shader = source_.shader;
 			renderQueue = source_.renderQueue;
 			mainTextureOffset = source_.mainTextureOffset;
-			mainTextureScale = source_.mainTextureScale;
 			_floats = new Dictionary<string, float>(source_._floats);
 			_vectors = new Dictionary<string, Vector4>(source_._vectors);
 			_textures = new Dictionary<string, Texture>(source_._textures);
@@ -108,12 +97,6 @@ namespace UnityEngine
 		{
 			get { return GetColor("_Color"); }
 			set { SetColor("_Color", value); }
-		}
-
-		public Texture mainTexture
-		{
-			get { return GetTexture("_MainTex"); }
-			set { SetTexture("_MainTex", value); }
 		}
 
 		/// <summary>True once the property has a value (no shader source is here to list its properties).</summary>
@@ -134,11 +117,6 @@ namespace UnityEngine
 		}
 
 		public void SetVector(string propertyName_, Vector4 vector_) { _vectors[propertyName_] = vector_; }
-		public Vector4 GetVector(string propertyName_)
-		{
-			Vector4 v;
-			return _vectors.TryGetValue(propertyName_, out v) ? v : Vector4.zero;
-		}
 
 		public void SetFloat(string propertyName_, float value_) { _floats[propertyName_] = value_; }
 		public float GetFloat(string propertyName_)
@@ -148,11 +126,6 @@ namespace UnityEngine
 		}
 
 		public void SetTexture(string propertyName_, Texture texture_) { _textures[propertyName_] = texture_; }
-		public Texture GetTexture(string propertyName_)
-		{
-			Texture t;
-			return _textures.TryGetValue(propertyName_, out t) ? t : null;
-		}
 
 		public void SetMatrix(string propertyName_, Matrix4x4 matrix_) { _matrices[propertyName_] = matrix_; }
 
@@ -194,22 +167,11 @@ namespace UnityEngine
 			_pixels = new Color[width_ * height_];
 		}
 
-		public TextureFormat format { get { return _format; } }
-
-		public Color GetPixel(int x_, int y_)
-		{
-			return _pixels[Mathf.Clamp(y_, 0, height - 1) * width + Mathf.Clamp(x_, 0, width - 1)];
-		}
-
 		public void SetPixel(int x_, int y_, Color color_)
 		{
 			if (x_ < 0 || y_ < 0 || x_ >= width || y_ >= height) return;
 			_pixels[y_ * width + x_] = color_;
 		}
-
-		public void SetPixels(Color[] colors_) { Array.Copy(colors_, _pixels, Math.Min(colors_.Length, _pixels.Length)); }
-
-		public Color[] GetPixels() { return (Color[])_pixels.Clone(); }
 
 		/// <summary>Uploads to the graphics card: nothing to do here.</summary>
 		public void Apply() { }
@@ -291,33 +253,23 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>A render target: a size and a format; nothing is drawn into it.</summary>
+	/// <summary>A render target: a size; nothing is drawn into it.</summary>
 	public sealed class RenderTexture : Texture
 	{
 		/// <summary>The current render target (null: the screen).</summary>
 		public static RenderTexture active;
 
-		public int depth;
-		public RenderTextureFormat format;
-
 		private RenderTexture() { }
-		public RenderTexture(int width_, int height_, int depth_) : this(width_, height_, depth_, RenderTextureFormat.ARGB32) { }
-		public RenderTexture(int width_, int height_, int depth_, RenderTextureFormat format_)
+		public RenderTexture(int width_, int height_, int depth_)
 		{
 			width = width_;
 			height = height_;
-			depth = depth_;
-			format = format_;
 		}
+		public RenderTexture(int width_, int height_, int depth_, RenderTextureFormat format_) : this(width_, height_, depth_) { }
 
 		public bool Create() { return true; }
 
-		public static RenderTexture GetTemporary(int width_, int height_) { return new RenderTexture(width_, height_, 0); }
 		public static RenderTexture GetTemporary(int width_, int height_, int depthBuffer_) { return new RenderTexture(width_, height_, depthBuffer_); }
-		public static RenderTexture GetTemporary(int width_, int height_, int depthBuffer_, RenderTextureFormat format_)
-		{
-			return new RenderTexture(width_, height_, depthBuffer_, format_);
-		}
 
 		public static void ReleaseTemporary(RenderTexture temp_) { DestroyImmediate(temp_); }
 	}
@@ -340,14 +292,12 @@ namespace UnityEngine
 	/// <summary>Blits: nothing is drawn; as in Unity, the destination becomes the active render target.</summary>
 	public static class Graphics
 	{
-		public static void Blit(Texture source_, RenderTexture dest_) { RenderTexture.active = dest_; }
 		public static void Blit(Texture source_, RenderTexture dest_, Material mat_) { RenderTexture.active = dest_; }
-		public static void Blit(Texture source_, RenderTexture dest_, Material mat_, int pass_) { RenderTexture.active = dest_; }
 	}
 
 	/// <summary>
-	/// A camera: its settings and its projections (perspective or orthographic, over its rect of the screen or of
-	/// its target texture), computed from its transform. Nothing is rendered.
+	/// A camera: its settings and its projections (perspective or orthographic, over the whole screen or its target
+	/// texture), computed from its transform. Nothing is rendered.
 	/// </summary>
 	public sealed class Camera : Behaviour
 	{
@@ -357,14 +307,12 @@ namespace UnityEngine
 		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000f;
 		public bool orthographic;
-		public float orthographicSize = 5f;
-		public float depth;
+		/// <summary>Half the view's height in orthographic mode (Unity's default; no scene sets another).</summary>
+		private const float OrthographicSize = 5f;
 		public int cullingMask = -1;
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public Color backgroundColor = new Color(0.192f, 0.302f, 0.475f, 0.02f);
 		public DepthTextureMode depthTextureMode;
-		/// <summary>Normalized viewport rect of the screen (or of the target texture).</summary>
-		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 		public RenderTexture targetTexture;
 
 		/// <summary>The first enabled camera tagged "MainCamera" on an active object.</summary>
@@ -384,16 +332,12 @@ namespace UnityEngine
 		/// <summary>Unity 3's older name of main.</summary>
 		public static Camera mainCamera { get { return main; } }
 
-		/// <summary>The camera rendering now: none, as nothing renders.</summary>
-		public static Camera current { get { return null; } }
-
+		/// <summary>The whole screen, or the whole target texture.</summary>
 		public Rect pixelRect
 		{
 			get
 			{
-				float w = targetTexture != null ? targetTexture.width : Screen.width;
-				float h = targetTexture != null ? targetTexture.height : Screen.height;
-				return new Rect(rect.x * w, rect.y * h, rect.width * w, rect.height * h);
+				return targetTexture != null ? new Rect(0f, 0f, targetTexture.width, targetTexture.height) : new Rect(0f, 0f, Screen.width, Screen.height);
 			}
 		}
 
@@ -420,13 +364,10 @@ namespace UnityEngine
 			nearClipPlane = other_.nearClipPlane;
 			farClipPlane = other_.farClipPlane;
 			orthographic = other_.orthographic;
-			orthographicSize = other_.orthographicSize;
-			depth = other_.depth;
 			cullingMask = other_.cullingMask;
 			clearFlags = other_.clearFlags;
 			backgroundColor = other_.backgroundColor;
 			depthTextureMode = other_.depthTextureMode;
-			rect = other_.rect;
 			targetTexture = other_.targetTexture;
 			_aspect = other_._aspect;
 			transform.position = other_.transform.position;
@@ -437,7 +378,7 @@ namespace UnityEngine
 		/// <summary>Half extents of the view at one unit of depth (perspective) or in all (orthographic).</summary>
 		private Vector2 HalfExtents()
 		{
-			float halfHeight = orthographic ? orthographicSize : Mathf.Tan(0.5f * fieldOfView * Mathf.Deg2Rad);
+			float halfHeight = orthographic ? OrthographicSize : Mathf.Tan(0.5f * fieldOfView * Mathf.Deg2Rad);
 			return new Vector2(halfHeight * aspect, halfHeight);
 		}
 
@@ -512,33 +453,18 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Base of the renderers: on state, materials (per-renderer instance on access to `material`) and bounds.</summary>
+	/// <summary>Base of the renderers: on state, material (per-renderer instance on access to `material`) and bounds.</summary>
 	public class Renderer : Component
 	{
 		private bool _enabled = true;
-		private Material[] _sharedMaterials = new Material[0];
 		private bool _hasBounds;
 		private Bounds _bounds;
 
 		public bool enabled { get { return _enabled; } set { _enabled = value; } }
 
-		public Material sharedMaterial
-		{
-			get { return _sharedMaterials.Length > 0 ? _sharedMaterials[0] : null; }
-			set
-			{
-				if (_sharedMaterials.Length == 0) _sharedMaterials = new Material[1];
-				_sharedMaterials[0] = value;
-			}
-		}
+		public Material sharedMaterial;
 
-		public Material[] sharedMaterials
-		{
-			get { return (Material[])_sharedMaterials.Clone(); }
-			set { _sharedMaterials = (Material[])value.Clone(); }
-		}
-
-		/// <summary>This renderer's own copy of its first material, made on first access (one is made if none is set).</summary>
+		/// <summary>This renderer's own copy of its material, made on first access (one is made if none is set).</summary>
 		public Material material
 		{
 			get
@@ -548,18 +474,6 @@ namespace UnityEngine
 				return m;
 			}
 			set { sharedMaterial = value; }
-		}
-
-		/// <summary>This renderer's own copies of all its materials.</summary>
-		public Material[] materials
-		{
-			get
-			{
-				if (_sharedMaterials.Length == 0) return new Material[] { material };
-				for (int i = 0; i < _sharedMaterials.Length; i++) _sharedMaterials[i] = Material.InstanceFor(this, _sharedMaterials[i]);
-				return (Material[])_sharedMaterials.Clone();
-			}
-			set { _sharedMaterials = (Material[])value.Clone(); }
 		}
 
 		/// <summary>World bounds: a unit box at the object's position unless set (no mesh is here to measure).</summary>
@@ -582,11 +496,8 @@ namespace UnityEngine
 		public float time = 5f;
 	}
 
-	/// <summary>Base of the screen-space GUI elements.</summary>
-	public class GUIElement : Behaviour { }
-
 	/// <summary>A screen-space image: texture, tint and pixel inset.</summary>
-	public sealed class GUITexture : GUIElement
+	public sealed class GUITexture : Behaviour
 	{
 		public Color color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
 		public Texture texture;
@@ -594,7 +505,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>A screen-space text: its string and its material.</summary>
-	public sealed class GUIText : GUIElement
+	public sealed class GUIText : Behaviour
 	{
 		private Material _material;
 
@@ -682,7 +593,6 @@ namespace UnityEngine
 	{
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
 		public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
 		public GUIText guiText { get { return GetComponent<GUIText>(); } }
 	}

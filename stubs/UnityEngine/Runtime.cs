@@ -16,11 +16,9 @@ namespace UnityEngine
 		public static float timeScale = 1f;
 		public static float realtimeSinceStartup;
 		public static float timeSinceLevelLoad;
-		public static int frameCount;
 
 		internal static void BeginFrame(float frame_)
 		{
-			frameCount++;
 			deltaTime = frame_ * timeScale;
 			time += deltaTime;
 			timeSinceLevelLoad += deltaTime;
@@ -31,7 +29,6 @@ namespace UnityEngine
 			time = deltaTime = fixedTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
 			fixedDeltaTime = 0.02f;
 			timeScale = 1f;
-			frameCount = 0;
 		}
 	}
 
@@ -77,21 +74,16 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key_) { return _held.Contains(key_.ToString()); }
 		public static bool GetKey(string name_) { return _held.Contains(KeyName(name_)); }
 		public static bool GetKeyDown(KeyCode key_) { return _down.Contains(key_.ToString()); }
-		public static bool GetKeyDown(string name_) { return _down.Contains(KeyName(name_)); }
 		public static bool GetKeyUp(KeyCode key_) { return _up.Contains(key_.ToString()); }
-		public static bool GetKeyUp(string name_) { return _up.Contains(KeyName(name_)); }
-		public static bool GetButton(string name_) { return _held.Contains(name_); }
 		public static bool GetButtonDown(string name_) { return _down.Contains(name_); }
-		public static bool GetButtonUp(string name_) { return _up.Contains(name_); }
 		public static bool GetMouseButton(int button_) { return _held.Contains("Mouse" + button_); }
 		public static bool GetMouseButtonDown(int button_) { return _down.Contains("Mouse" + button_); }
 		public static bool GetMouseButtonUp(int button_) { return _up.Contains("Mouse" + button_); }
 		public static float GetAxis(string name_) { float v; return _axes.TryGetValue(name_, out v) ? v : 0f; }
-		public static bool anyKey { get { return _held.Count > 0; } }
 		public static bool anyKeyDown { get { return _down.Count > 0; } }
 	}
 
-	public enum ThreadPriority { Low, BelowNormal, Normal, High }
+	public enum ThreadPriority { Low, Normal = 2 }
 
 	/// <summary>The running program: levels, quitting, paths.</summary>
 	public static class Application
@@ -116,7 +108,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum SystemLanguage { English, French }
+	public enum SystemLanguage { English }
 
 	/// <summary>
 	/// Loads what src/Resources holds (copied next to the build): .txt as TextAsset, other files as blank assets of
@@ -196,31 +188,27 @@ namespace UnityEngine
 			if (!_names.Contains(name_)) _names.Add(name_);
 			return _names.IndexOf(name_);
 		}
-		public static string LayerToName(int layer_) { return layer_ >= 0 && layer_ < _names.Count ? _names[layer_] : ""; }
 	}
 
 	public class UnityException : Exception { public UnityException(string message_) : base(message_) { } }
-	public enum HideFlags { None = 0, HideAndDontSave = 13 }
+	public enum HideFlags { HideAndDontSave = 13 }
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 	public enum Space { World, Self }
 
-	public class YieldInstruction { }
 	/// <summary>Resumes the coroutine after the given seconds of scaled time.</summary>
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal readonly float seconds;
 		public WaitForSeconds(float seconds_) { seconds = seconds_; }
 	}
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
+	public sealed class WaitForFixedUpdate { }
+	public sealed class WaitForEndOfFrame { }
 	/// <summary>A started coroutine; yielding it waits for its end.</summary>
-	public sealed class Coroutine : YieldInstruction { internal bool done; }
-	public class AsyncOperation : YieldInstruction
+	public sealed class Coroutine { internal bool done; }
+	public class AsyncOperation
 	{
-		internal bool _done;
-		public bool isDone { get { return _done; } internal set { _done = value; } }
-		public float progress { get { return _done ? 1f : 0f; } }
+		public bool isDone { get; internal set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
@@ -232,8 +220,7 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0;
 		public RequireComponent(Type requiredComponent_) { m_Type0 = requiredComponent_; }
-		public RequireComponent(Type requiredComponent_, Type requiredComponent2_) { m_Type0 = requiredComponent_; m_Type1 = requiredComponent2_; }
 	}
 }

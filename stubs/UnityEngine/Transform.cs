@@ -37,11 +37,8 @@ namespace UnityEngine
 		private static float Div(float a_, float b_) { return b_ == 0f ? a_ : a_ / b_; }
 
 		public Transform root { get { return _parent == null ? this : _parent.root; } }
-		public int childCount { get { return _children.Count; } }
 		public Transform GetChild(int index_) { return _children[index_]; }
 		public IEnumerator GetEnumerator() { return Children().GetEnumerator(); }
-		public void DetachChildren() { foreach (Transform child in Children()) child.parent = null; }
-		public bool IsChildOf(Transform parent_) { return this == parent_ || (_parent != null && _parent.IsChildOf(parent_)); }
 		public Transform Find(string name_)
 		{
 			Transform current = this;
@@ -69,8 +66,6 @@ namespace UnityEngine
 			set { localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
 		}
 		public Vector3 lossyScale { get { return _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale); } }
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
@@ -88,40 +83,20 @@ namespace UnityEngine
 			return new Vector3(Div(p.x, localScale.x), Div(p.y, localScale.y), Div(p.z, localScale.z));
 		}
 		public Vector3 TransformDirection(Vector3 direction_) { return rotation * direction_; }
-		public Vector3 InverseTransformDirection(Vector3 direction_) { return Quaternion.Inverse(rotation) * direction_; }
 
-		public void Translate(Vector3 translation_) { Translate(translation_, Space.Self); }
 		public void Translate(Vector3 translation_, Space relativeTo_)
 		{
 			position += relativeTo_ == Space.Self ? TransformDirection(translation_) : translation_;
 		}
-		public void Translate(float x_, float y_, float z_) { Translate(new Vector3(x_, y_, z_), Space.Self); }
-		public void Translate(float x_, float y_, float z_, Space relativeTo_) { Translate(new Vector3(x_, y_, z_), relativeTo_); }
 
-		public void Rotate(Vector3 eulerAngles_) { Rotate(eulerAngles_, Space.Self); }
-		public void Rotate(Vector3 eulerAngles_, Space relativeTo_)
+		public void Rotate(Vector3 eulerAngles_, Space relativeTo_) { Rotate(Quaternion.Euler(eulerAngles_), relativeTo_); }
+		public void Rotate(Vector3 axis_, float angle_) { Rotate(Quaternion.AngleAxis(angle_, axis_), Space.Self); }
+		private void Rotate(Quaternion q_, Space relativeTo_)
 		{
-			Quaternion q = Quaternion.Euler(eulerAngles_);
-			if (relativeTo_ == Space.Self) localRotation = localRotation * q;
-			else rotation = q * rotation;
-		}
-		public void Rotate(float x_, float y_, float z_) { Rotate(new Vector3(x_, y_, z_), Space.Self); }
-		public void Rotate(float x_, float y_, float z_, Space relativeTo_) { Rotate(new Vector3(x_, y_, z_), relativeTo_); }
-		public void Rotate(Vector3 axis_, float angle_) { Rotate(axis_, angle_, Space.Self); }
-		public void Rotate(Vector3 axis_, float angle_, Space relativeTo_)
-		{
-			if (relativeTo_ == Space.Self) localRotation = localRotation * Quaternion.AngleAxis(angle_, axis_);
-			else rotation = Quaternion.AngleAxis(angle_, axis_) * rotation;
-		}
-		public void RotateAround(Vector3 point_, Vector3 axis_, float angle_)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle_, axis_);
-			position = point_ + q * (position - point_);
-			rotation = q * rotation;
+			if (relativeTo_ == Space.Self) localRotation = localRotation * q_;
+			else rotation = q_ * rotation;
 		}
 
-		public void LookAt(Transform target_) { LookAt(target_.position, Vector3.up); }
-		public void LookAt(Transform target_, Vector3 worldUp_) { LookAt(target_.position, worldUp_); }
 		public void LookAt(Vector3 worldPosition_) { LookAt(worldPosition_, Vector3.up); }
 		public void LookAt(Vector3 worldPosition_, Vector3 worldUp_)
 		{

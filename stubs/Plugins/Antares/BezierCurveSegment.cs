@@ -3,27 +3,27 @@ using UnityEngine;
 
 namespace Antares
 {
-	/// <summary>A cubic bezier segment from Start to End, shaped by two tangent handles.</summary>
+	/// <summary>A cubic bezier segment from a start to an end point, shaped by two tangent handles.</summary>
 	public class BezierCurveSegment
 	{
-		public Vector3 Start;
-		public Vector3 StartTangent;
-		public Vector3 EndTangent;
-		public Vector3 End;
+		private readonly Vector3 _start;
+		private readonly Vector3 _startTangent;
+		private readonly Vector3 _endTangent;
+		private readonly Vector3 _end;
 
 		public BezierCurveSegment(Vector3 start_, Vector3 startTangent_, Vector3 endTangent_, Vector3 end_)
 		{
-			Start = start_;
-			StartTangent = startTangent_;
-			EndTangent = endTangent_;
-			End = end_;
+			_start = start_;
+			_startTangent = startTangent_;
+			_endTangent = endTangent_;
+			_end = end_;
 		}
 
-		/// <summary>The point at parameter t_ (0 at Start, 1 at End).</summary>
+		/// <summary>The point at parameter t_ (0 at its start, 1 at its end).</summary>
 		public Vector3 GetInterpolatedPoint(float t_)
 		{
 			float u = 1f - t_;
-			return Start * (u * u * u) + StartTangent * (3f * u * u * t_) + EndTangent * (3f * u * t_ * t_) + End * (t_ * t_ * t_);
+			return _start * (u * u * u) + _startTangent * (3f * u * u * t_) + _endTangent * (3f * u * t_ * t_) + _end * (t_ * t_ * t_);
 		}
 
 		/// <summary>
@@ -33,10 +33,10 @@ namespace Antares
 		public Vector3 GetInterpolatedVelocity(float t_)
 		{
 			float u = 1f - t_;
-			Vector3 velocity = (StartTangent - Start) * (3f * u * u) + (EndTangent - StartTangent) * (6f * u * t_) + (End - EndTangent) * (3f * t_ * t_);
+			Vector3 velocity = (_startTangent - _start) * (3f * u * u) + (_endTangent - _startTangent) * (6f * u * t_) + (_end - _endTangent) * (3f * t_ * t_);
 			if (velocity.sqrMagnitude < 1e-12f)
 			{
-				velocity = End - Start;
+				velocity = _end - _start;
 			}
 			return velocity.normalized;
 		}

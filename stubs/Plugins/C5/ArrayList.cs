@@ -7,10 +7,9 @@ namespace C5
 	public interface IList<T>
 	{
 		int Count { get; }
-		T this[int index_] { get; set; }
+		T this[int index_] { get; }
 		void Add(T item_);
 		void AddAll(IEnumerable<T> items_);
-		void RemoveAt(int index_);
 	}
 
 	/// <summary>A list stored in an array.</summary>
@@ -20,11 +19,7 @@ namespace C5
 
 		public int Count { get { return _items.Count; } }
 
-		public T this[int index_]
-		{
-			get { return _items[index_]; }
-			set { _items[index_] = value; }
-		}
+		public T this[int index_] { get { return _items[index_]; } }
 
 		public void Add(T item_) { _items.Add(item_); }
 

@@ -12,9 +12,6 @@ public abstract class AutoSpriteControlBase : SpriteRoot, IUIObject
 	public int[,] stateIndices;
 	public MonoBehaviour scriptWithMethodToInvoke;
 	public string methodToInvoke = "";
-	/// <summary>The pointer event that activates the control.</summary>
-	public POINTER_INFO.INPUT_EVENT whenToInvoke = POINTER_INFO.INPUT_EVENT.TAP;
-	public float delay;
 
 	protected bool m_controlIsEnabled = true;
 	protected bool deleted;
@@ -52,12 +49,42 @@ public abstract class AutoSpriteControlBase : SpriteRoot, IUIObject
 	public void SetValueChangedDelegate(EZValueChangedDelegate del) { changeDelegate = del; }
 	public void AddInputDelegate(EZInputDelegate del) { inputDelegate += del; }
 
-	/// <summary>An enabled, shown control is activated by whenToInvoke and passes the event to its input delegates.</summary>
+	/// <summary>
+	/// An enabled, shown control shows the layer state the event gives, is activated by a tap, and passes the
+	/// event to its input delegates.
+	/// </summary>
 	public virtual void OnInput(ref POINTER_INFO ptr)
 	{
 		if (deleted || !m_controlIsEnabled || IsHidden()) return;
-		if (ptr.evt == whenToInvoke) Activate();
+		ShowPointerState(ptr);
+		if (ptr.evt == POINTER_INFO.INPUT_EVENT.TAP) Activate();
 		if (inputDelegate != null) inputDelegate(ref ptr);
+	}
+
+	/// <summary>Shows the layer state a pointer event gives the control; none here.</summary>
+	protected virtual void ShowPointerState(POINTER_INFO ptr) { }
+
+	/// <summary>
+	/// The layer state of a pointer event for a control with hover states: over_ when the pointer moves over,
+	/// active_ when it presses or drags (neither when noHover_), rest_ when it releases or leaves; -1 for none.
+	/// </summary>
+	protected static int HoverLayerState(POINTER_INFO.INPUT_EVENT evt, bool noHover_, int over_, int active_, int rest_)
+	{
+		switch (evt)
+		{
+			case POINTER_INFO.INPUT_EVENT.MOVE:
+				return noHover_ ? -1 : over_;
+			case POINTER_INFO.INPUT_EVENT.PRESS:
+			case POINTER_INFO.INPUT_EVENT.DRAG:
+				return noHover_ ? -1 : active_;
+			case POINTER_INFO.INPUT_EVENT.RELEASE:
+			case POINTER_INFO.INPUT_EVENT.TAP:
+			case POINTER_INFO.INPUT_EVENT.MOVE_OFF:
+			case POINTER_INFO.INPUT_EVENT.RELEASE_OFF:
+				return rest_;
+			default:
+				return -1;
+		}
 	}
 
 	/// <summary>Activates the control as a click would, enabled or not.</summary>
@@ -74,7 +101,7 @@ public abstract class AutoSpriteControlBase : SpriteRoot, IUIObject
 	{
 		if (scriptWithMethodToInvoke != null && !string.IsNullOrEmpty(methodToInvoke))
 		{
-			scriptWithMethodToInvoke.Invoke(methodToInvoke, delay);
+			scriptWithMethodToInvoke.Invoke(methodToInvoke, 0f);
 		}
 	}
 
@@ -117,31 +144,26 @@ public class UIButton : AutoSpriteControlBase
 		}
 	}
 
-	public override void OnInput(ref POINTER_INFO ptr)
+	protected override void ShowPointerState(POINTER_INFO ptr)
 	{
-		if (deleted) return;
-		if (m_controlIsEnabled && !IsHidden())
+		switch (ptr.evt)
 		{
-			switch (ptr.evt)
-			{
-				case POINTER_INFO.INPUT_EVENT.MOVE:
-					SetControlState(CONTROL_STATE.OVER);
-					break;
-				case POINTER_INFO.INPUT_EVENT.PRESS:
-				case POINTER_INFO.INPUT_EVENT.DRAG:
-					SetControlState(CONTROL_STATE.ACTIVE);
-					break;
-				case POINTER_INFO.INPUT_EVENT.RELEASE:
-				case POINTER_INFO.INPUT_EVENT.TAP:
-					SetControlState(ptr.type != POINTER_INFO.POINTER_TYPE.TOUCHPAD ? CONTROL_STATE.OVER : CONTROL_STATE.NORMAL);
-					break;
-				case POINTER_INFO.INPUT_EVENT.MOVE_OFF:
-				case POINTER_INFO.INPUT_EVENT.RELEASE_OFF:
-					SetControlState(CONTROL_STATE.NORMAL);
-					break;
-			}
+			case POINTER_INFO.INPUT_EVENT.MOVE:
+				SetControlState(CONTROL_STATE.OVER);
+				break;
+			case POINTER_INFO.INPUT_EVENT.PRESS:
+			case POINTER_INFO.INPUT_EVENT.DRAG:
+				SetControlState(CONTROL_STATE.ACTIVE);
+				break;
+			case POINTER_INFO.INPUT_EVENT.RELEASE:
+			case POINTER_INFO.INPUT_EVENT.TAP:
+				SetControlState(ptr.type != POINTER_INFO.POINTER_TYPE.TOUCHPAD ? CONTROL_STATE.OVER : CONTROL_STATE.NORMAL);
+				break;
+			case POINTER_INFO.INPUT_EVENT.MOVE_OFF:
+			case POINTER_INFO.INPUT_EVENT.RELEASE_OFF:
+				SetControlState(CONTROL_STATE.NORMAL);
+				break;
 		}
-		base.OnInput(ref ptr);
 	}
 
 	private void SetControlState(CONTROL_STATE s)

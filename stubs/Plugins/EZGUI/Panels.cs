@@ -59,7 +59,6 @@ public class UIPanel : MonoBehaviour
 
 	private EZTransition[] _transitions;
 	private EZTransition _running;
-	private bool _runningIsBringIn;
 	private float _endTime;
 	private bool _shown;
 	private readonly List<GameObject> _children = new List<GameObject>();
@@ -108,7 +107,6 @@ public class UIPanel : MonoBehaviour
 		}
 		_shown = bringIn;
 		_running = GetTransition(mode);
-		_runningIsBringIn = bringIn;
 		_endTime = Time.realtimeSinceStartup + _running.Duration;
 		CheckEnd();
 	}
@@ -117,7 +115,7 @@ public class UIPanel : MonoBehaviour
 	{
 		if (_running != transition) return;
 		_running = null;
-		if (!_runningIsBringIn && deactivateAllOnDismiss)
+		if (!_shown && deactivateAllOnDismiss)
 		{
 			foreach (GameObject go in _children) if (go != null) go.SetActiveRecursively(false);
 			gameObject.SetActiveRecursively(false);
@@ -137,7 +135,7 @@ public class UIPanel : MonoBehaviour
 public class UIPanelManager : MonoBehaviour
 {
 	public enum SHOW_MODE { BringInForward, BringInBack, DismissForward, DismissBack }
-	public enum MENU_DIRECTION { Auto, Forwards, Backwards }
+	public enum MENU_DIRECTION { Forwards }
 
 	private static UIPanelManager s_instance;
 	private UIPanel _current;
@@ -167,21 +165,18 @@ public class UIPanelManager : MonoBehaviour
 	/// <summary>Brings in the child panel at that place among the children that are panels.</summary>
 	public void BringIn(int index, MENU_DIRECTION dir) { BringIn(Panels()[index], dir); }
 
-	public void BringIn(UIPanel panel) { BringIn(panel, MENU_DIRECTION.Forwards); }
-
 	/// <summary>Dismisses the current panel and brings in this one.</summary>
 	public void BringIn(UIPanel panel, MENU_DIRECTION dir)
 	{
-		bool back = dir == MENU_DIRECTION.Backwards;
-		if (_current != null && _current != panel) _current.StartTransition(back ? SHOW_MODE.DismissBack : SHOW_MODE.DismissForward);
-		panel.StartTransition(back ? SHOW_MODE.BringInBack : SHOW_MODE.BringInForward);
+		if (_current != null && _current != panel) _current.StartTransition(SHOW_MODE.DismissForward);
+		panel.StartTransition(SHOW_MODE.BringInForward);
 		_current = panel;
 	}
 
 	/// <summary>Dismisses the current panel.</summary>
 	public void Dismiss(MENU_DIRECTION dir)
 	{
-		if (_current != null) _current.StartTransition(dir == MENU_DIRECTION.Backwards ? SHOW_MODE.DismissBack : SHOW_MODE.DismissForward);
+		if (_current != null) _current.StartTransition(SHOW_MODE.DismissForward);
 		_current = null;
 	}
 

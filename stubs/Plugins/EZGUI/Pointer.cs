@@ -22,7 +22,6 @@ public interface IUIObject
 {
 	GameObject gameObject { get; }
 	Transform transform { get; }
-	string name { get; set; }
 	/// <summary>Set by a drop target to keep a dragged object where it was dropped.</summary>
 	bool DropHandled { get; set; }
 	void OnInput(ref POINTER_INFO ptr);

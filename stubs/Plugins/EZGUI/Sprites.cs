@@ -7,14 +7,12 @@ using UnityEngine;
 /// <summary>Base of EZ GUI's sprites: shown or hidden, with a frame state and a render camera.</summary>
 public class SpriteRoot : MonoBehaviour, IUseCamera
 {
-	public Camera renderCamera;
-
 	private bool _hidden;
 
-	public virtual Camera RenderCamera { get { return renderCamera; } set { renderCamera = value; } }
+	public Camera RenderCamera { get; set; }
 
 	/// <summary>Hides or shows the sprite (its renderer, when it has one).</summary>
-	public virtual void Hide(bool tf)
+	public void Hide(bool tf)
 	{
 		_hidden = tf;
 		if (renderer != null) renderer.enabled = !tf;
@@ -43,7 +41,6 @@ public class SimpleSprite : SpriteRoot
 public class SpriteText : MonoBehaviour, IUseCamera
 {
 	public float maxWidth;
-	public Camera renderCamera;
 
 	[SerializeField] private string _text = "";
 	[SerializeField] private string _textId = "";
@@ -76,7 +73,7 @@ public class SpriteText : MonoBehaviour, IUseCamera
 
 	public Color Color { get { return _color; } set { _color = value; } }
 
-	public Camera RenderCamera { get { return renderCamera; } set { renderCamera = value; } }
+	public Camera RenderCamera { get; set; }
 
 	/// <summary>Takes the text again from textId, when it has one.</summary>
 	public void Refresh()
@@ -107,13 +104,11 @@ public class SpriteText : MonoBehaviour, IUseCamera
 /// <summary>Places an object on screen relative to its render camera.</summary>
 public class EZScreenPlacement : MonoBehaviour, IUseCamera
 {
-	public Camera renderCamera;
-
-	public Camera RenderCamera { get { return renderCamera; } set { renderCamera = value; } }
+	public Camera RenderCamera { get; set; }
 
 	/// <summary>Takes the main camera when no render camera is set.</summary>
 	public void SetCamera()
 	{
-		if (renderCamera == null) renderCamera = Camera.main;
+		if (RenderCamera == null) RenderCamera = Camera.main;
 	}
 }

@@ -52,29 +52,10 @@ public class UIRadioBtn : AutoSpriteControlBase
 
 	public override void Start() { SetLayerState(state); }
 
-	public override void OnInput(ref POINTER_INFO ptr)
+	protected override void ShowPointerState(POINTER_INFO ptr)
 	{
-		if (deleted) return;
-		if (m_controlIsEnabled && !IsHidden())
-		{
-			switch (ptr.evt)
-			{
-				case POINTER_INFO.INPUT_EVENT.MOVE:
-					if (!disableHoverEffect) SetLayerState(CONTROL_STATE.Over);
-					break;
-				case POINTER_INFO.INPUT_EVENT.PRESS:
-				case POINTER_INFO.INPUT_EVENT.DRAG:
-					if (!disableHoverEffect) SetLayerState(CONTROL_STATE.Active);
-					break;
-				case POINTER_INFO.INPUT_EVENT.RELEASE:
-				case POINTER_INFO.INPUT_EVENT.TAP:
-				case POINTER_INFO.INPUT_EVENT.MOVE_OFF:
-				case POINTER_INFO.INPUT_EVENT.RELEASE_OFF:
-					SetLayerState(state);
-					break;
-			}
-		}
-		base.OnInput(ref ptr);
+		int s = HoverLayerState(ptr.evt, disableHoverEffect, (int)CONTROL_STATE.Over, (int)CONTROL_STATE.Active, (int)state);
+		if (s >= 0) SetLayerState((CONTROL_STATE)s);
 	}
 
 	/// <summary>Activation selects the button, then invokes its method.</summary>
@@ -169,29 +150,10 @@ public class UIStateToggleBtn : AutoSpriteControlBase
 		SetLayerState(_shown);
 	}
 
-	public override void OnInput(ref POINTER_INFO ptr)
+	protected override void ShowPointerState(POINTER_INFO ptr)
 	{
-		if (deleted) return;
-		if (m_controlIsEnabled && !IsHidden())
-		{
-			switch (ptr.evt)
-			{
-				case POINTER_INFO.INPUT_EVENT.MOVE:
-					if (!disableHoverEffect) SetLayerState(overLayerState);
-					break;
-				case POINTER_INFO.INPUT_EVENT.PRESS:
-				case POINTER_INFO.INPUT_EVENT.DRAG:
-					if (!disableHoverEffect) SetLayerState(activeLayerState);
-					break;
-				case POINTER_INFO.INPUT_EVENT.RELEASE:
-				case POINTER_INFO.INPUT_EVENT.TAP:
-				case POINTER_INFO.INPUT_EVENT.MOVE_OFF:
-				case POINTER_INFO.INPUT_EVENT.RELEASE_OFF:
-					SetLayerState(curStateIndex);
-					break;
-			}
-		}
-		base.OnInput(ref ptr);
+		int s = HoverLayerState(ptr.evt, disableHoverEffect, overLayerState, activeLayerState, curStateIndex);
+		if (s >= 0) SetLayerState(s);
 	}
 
 	/// <summary>Activation moves to the next state (the disabled one excepted), then calls the delegate and method.</summary>

@@ -71,7 +71,6 @@ public class UIManager : MonoBehaviour
 	private void Update()
 	{
 		POINTER_INFO ptr = new POINTER_INFO();
-		ptr.type = POINTER_INFO.POINTER_TYPE.MOUSE;
 		ptr.active = Input.GetMouseButton(0);
 		Vector3 pos = Input.mousePosition;
 		bool moved = pos != _lastPos;

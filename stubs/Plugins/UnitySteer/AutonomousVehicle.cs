@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// A vehicle driven by the Steering components on its object. Each fixed step, while CanMove, the
-/// forces of the enabled steerings (each times its Weight) are added up and taken as an
+/// forces of the enabled steerings are added up and taken as an
 /// acceleration; the new velocity, limited to MaxSpeed, moves the object and turns it to face
 /// where it goes.
 /// </summary>
@@ -27,7 +27,7 @@ public class AutonomousVehicle : Vehicle
 		{
 			if (steering.enabled)
 			{
-				force += steering.WeighedForce();
+				force += steering.CalculateForce();
 			}
 		}
 

@@ -15,7 +15,7 @@ public class SteerForPathSimplified : Steering
 	private Vector3Pathway _path;
 	private bool _arrived;
 
-	/// <summary>Called when the vehicle reaches the end of its path; the event's Parameter is the path.</summary>
+	/// <summary>Called when the vehicle reaches the end of its path.</summary>
 	public SteeringEventHandler<Vehicle> OnArrival;
 
 	/// <summary>The path to follow; setting it starts following from the vehicle's place on it.</summary>
@@ -29,7 +29,7 @@ public class SteerForPathSimplified : Steering
 		}
 	}
 
-	protected override Vector3 CalculateForce()
+	protected internal override Vector3 CalculateForce()
 	{
 		if (_path == null)
 		{
@@ -51,7 +51,7 @@ public class SteerForPathSimplified : Steering
 			_arrived = true;
 			if (OnArrival != null)
 			{
-				OnArrival(new SteeringEvent<Vehicle>(Vehicle, "arrived", _path));
+				OnArrival(new SteeringEvent<Vehicle>());
 			}
 			if (!_arrived)
 			{

@@ -14,7 +14,7 @@ public class SteerForSeparation : Steering
 	private static UnityEngine.Object[] _vehicles;
 	private static float _gatheredAt = -1f;
 
-	protected override Vector3 CalculateForce()
+	protected internal override Vector3 CalculateForce()
 	{
 		if (_vehicles == null || _gatheredAt != Time.fixedTime || Array.IndexOf(_vehicles, Vehicle) < 0)
 		{

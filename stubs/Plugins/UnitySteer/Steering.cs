@@ -9,9 +9,6 @@ public class Steering : MonoBehaviour
 {
 	private Vehicle _vehicle;
 
-	/// <summary>How much this steering's force counts in the sum.</summary>
-	public float Weight = 1f;
-
 	public Vehicle Vehicle
 	{
 		get
@@ -24,13 +21,8 @@ public class Steering : MonoBehaviour
 		}
 	}
 
-	protected virtual Vector3 CalculateForce()
+	protected internal virtual Vector3 CalculateForce()
 	{
 		return Vector3.zero;
-	}
-
-	internal Vector3 WeighedForce()
-	{
-		return CalculateForce() * Weight;
 	}
 }

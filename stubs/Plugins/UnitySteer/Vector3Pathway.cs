@@ -38,8 +38,7 @@ namespace UnitySteer
 		internal float Radius { get; private set; }
 
 		public Vector3 FirstPoint { get { return _points[0]; } }
-		public Vector3 LastPoint { get { return _points[_points.Length - 1]; } }
-		public float TotalPathLength { get { return _distances.Length == 0 ? 0f : _distances[_distances.Length - 1]; } }
+		internal float TotalPathLength { get { return _distances.Length == 0 ? 0f : _distances[_distances.Length - 1]; } }
 
 		/// <summary>The point of the path nearest to point_.</summary>
 		public Vector3 GetNearestCurvePoint(Vector3 point_)
@@ -72,7 +71,7 @@ namespace UnitySteer
 					return Vector3.Lerp(_points[i - 1], _points[i], t);
 				}
 			}
-			return LastPoint;
+			return _points[_points.Length - 1];
 		}
 
 		private Vector3 Nearest(Vector3 point_, out float along_)

@@ -6,10 +6,9 @@ using UnityEngine;
 /// <summary>
 /// A tween is an iTween component added to the tweened object: each frame (Update, Time.deltaTime,
 /// or real time with "ignoretimescale") it moves its value from the start to the end over "time"
-/// seconds, eased, after "delay" seconds. It sends "onupdate" each frame (with the current value for
-/// ValueTo) and "oncomplete" at the end (with "oncompleteparams" if given), by SendMessage to
-/// "onupdatetarget"/"oncompletetarget" (default: the tweened object), then removes itself. A new
-/// move, scale or fade tween on an object stops the one of the same kind it already runs.
+/// seconds, eased. It sends "onupdate" each frame (with the current value for ValueTo) and
+/// "oncomplete" at the end, by SendMessage to the tweened object, then removes itself. A new move,
+/// scale or fade tween on an object stops the one of the same kind it already runs.
 /// </summary>
 public class iTween : MonoBehaviour
 {
@@ -29,9 +28,8 @@ public class iTween : MonoBehaviour
 	private Kind _kind;
 	private Hashtable _args;
 	private float _time;
-	private float _delay;
 	private float _elapsed;
-	private EaseType _easeType = EaseType.linear;
+	private EaseType _easeType;
 	private bool _ignoreTimeScale;
 	private float _lastRealtime;
 	private bool _started;
@@ -137,17 +135,13 @@ public class iTween : MonoBehaviour
 		tween._kind = kind_;
 		tween._args = args_;
 		tween._time = args_.Contains("time") ? Convert.ToSingle(args_["time"]) : 1f;
-		tween._delay = args_.Contains("delay") ? Convert.ToSingle(args_["delay"]) : 0f;
-		if (args_.Contains("easetype"))
-		{
-			tween._easeType = (EaseType)args_["easetype"];
-		}
+		tween._easeType = (EaseType)args_["easetype"];
 		tween._ignoreTimeScale = args_.Contains("ignoretimescale") && (bool)args_["ignoretimescale"];
 		tween._lastRealtime = Time.realtimeSinceStartup;
 		return tween;
 	}
 
-	/// <summary>Takes the start values when the delay is over.</summary>
+	/// <summary>Takes the start values, at the tween's first frame.</summary>
 	private void Begin()
 	{
 		switch (_kind)
@@ -183,15 +177,6 @@ public class iTween : MonoBehaviour
 		float deltaTime = _ignoreTimeScale ? Time.realtimeSinceStartup - _lastRealtime : Time.deltaTime;
 		_lastRealtime = Time.realtimeSinceStartup;
 
-		if (_delay > 0f)
-		{
-			_delay -= deltaTime;
-			if (_delay > 0f)
-			{
-				return;
-			}
-			deltaTime = -_delay;
-		}
 		if (!_started)
 		{
 			Begin();
@@ -227,14 +212,13 @@ public class iTween : MonoBehaviour
 
 		if (_args.Contains("onupdate"))
 		{
-			GameObject target = _args.Contains("onupdatetarget") ? (GameObject)_args["onupdatetarget"] : gameObject;
 			if (_kind == Kind.Value)
 			{
-				target.SendMessage((string)_args["onupdate"], current.x, SendMessageOptions.DontRequireReceiver);
+				gameObject.SendMessage((string)_args["onupdate"], current.x, SendMessageOptions.DontRequireReceiver);
 			}
 			else
 			{
-				target.SendMessage((string)_args["onupdate"], SendMessageOptions.DontRequireReceiver);
+				gameObject.SendMessage((string)_args["onupdate"], SendMessageOptions.DontRequireReceiver);
 			}
 		}
 
@@ -244,15 +228,7 @@ public class iTween : MonoBehaviour
 			Destroy(this);
 			if (_args.Contains("oncomplete"))
 			{
-				GameObject target = _args.Contains("oncompletetarget") ? (GameObject)_args["oncompletetarget"] : gameObject;
-				if (_args.Contains("oncompleteparams"))
-				{
-					target.SendMessage((string)_args["oncomplete"], _args["oncompleteparams"], SendMessageOptions.DontRequireReceiver);
-				}
-				else
-				{
-					target.SendMessage((string)_args["oncomplete"], SendMessageOptions.DontRequireReceiver);
-				}
+				gameObject.SendMessage((string)_args["oncomplete"], SendMessageOptions.DontRequireReceiver);
 			}
 		}
 	}

@@ -30,15 +30,7 @@ namespace UnityEngine
 			return new Color(a_.r + (b_.r - a_.r) * t_, a_.g + (b_.g - a_.g) * t_, a_.b + (b_.b - a_.b) * t_, a_.a + (b_.a - a_.a) * t_);
 		}
 
-		public static Color operator +(Color a_, Color b_) { return new Color(a_.r + b_.r, a_.g + b_.g, a_.b + b_.b, a_.a + b_.a); }
-		public static Color operator -(Color a_, Color b_) { return new Color(a_.r - b_.r, a_.g - b_.g, a_.b - b_.b, a_.a - b_.a); }
-		public static Color operator *(Color a_, float d_) { return new Color(a_.r * d_, a_.g * d_, a_.b * d_, a_.a * d_); }
-		public static Color operator *(float d_, Color a_) { return new Color(a_.r * d_, a_.g * d_, a_.b * d_, a_.a * d_); }
-		public static bool operator ==(Color a_, Color b_) { return (Vector4)a_ == (Vector4)b_; }
-		public static bool operator !=(Color a_, Color b_) { return !(a_ == b_); }
-
 		public static implicit operator Vector4(Color c_) { return new Vector4(c_.r, c_.g, c_.b, c_.a); }
-		public static implicit operator Color(Vector4 v_) { return new Color(v_.x, v_.y, v_.z, v_.w); }
 
 		public override bool Equals(object other_)
 		{

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Mathf: float math with Unity's semantics (clamped Lerp, Sign(0) = 1, banker's rounding).
+// Stand-in for Unity's Mathf: float math with Unity's semantics (clamped Lerp, banker's rounding).
 using System;
 
 namespace UnityEngine
@@ -8,7 +8,6 @@ namespace UnityEngine
 	{
 		public const float PI = 3.14159274f;
 		public const float Infinity = float.PositiveInfinity;
-		public const float NegativeInfinity = float.NegativeInfinity;
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
 		public static readonly float Epsilon = float.Epsilon;
@@ -16,54 +15,14 @@ namespace UnityEngine
 		public static float Sin(float f_) { return (float)Math.Sin(f_); }
 		public static float Cos(float f_) { return (float)Math.Cos(f_); }
 		public static float Tan(float f_) { return (float)Math.Tan(f_); }
-		public static float Asin(float f_) { return (float)Math.Asin(f_); }
-		public static float Acos(float f_) { return (float)Math.Acos(f_); }
-		public static float Atan(float f_) { return (float)Math.Atan(f_); }
-		public static float Atan2(float y_, float x_) { return (float)Math.Atan2(y_, x_); }
-		public static float Sqrt(float f_) { return (float)Math.Sqrt(f_); }
 		public static float Abs(float f_) { return Math.Abs(f_); }
-		public static int Abs(int value_) { return Math.Abs(value_); }
 		public static float Pow(float f_, float p_) { return (float)Math.Pow(f_, p_); }
-		public static float Exp(float power_) { return (float)Math.Exp(power_); }
-		public static float Log(float f_) { return (float)Math.Log(f_); }
 		public static float Log(float f_, float p_) { return (float)Math.Log(f_, p_); }
-		public static float Log10(float f_) { return (float)Math.Log10(f_); }
 
 		public static float Min(float a_, float b_) { return a_ < b_ ? a_ : b_; }
-		public static float Min(params float[] values_)
-		{
-			if (values_.Length == 0) return 0f;
-			float m = values_[0];
-			for (int i = 1; i < values_.Length; i++) if (values_[i] < m) m = values_[i];
-			return m;
-		}
 		public static int Min(int a_, int b_) { return a_ < b_ ? a_ : b_; }
-		public static int Min(params int[] values_)
-		{
-			if (values_.Length == 0) return 0;
-			int m = values_[0];
-			for (int i = 1; i < values_.Length; i++) if (values_[i] < m) m = values_[i];
-			return m;
-		}
 		public static float Max(float a_, float b_) { return a_ > b_ ? a_ : b_; }
-		public static float Max(params float[] values_)
-		{
-			if (values_.Length == 0) return 0f;
-			float m = values_[0];
-			for (int i = 1; i < values_.Length; i++) if (values_[i] > m) m = values_[i];
-			return m;
-		}
 		public static int Max(int a_, int b_) { return a_ > b_ ? a_ : b_; }
-		public static int Max(params int[] values_)
-		{
-			if (values_.Length == 0) return 0;
-			int m = values_[0];
-			for (int i = 1; i < values_.Length; i++) if (values_[i] > m) m = values_[i];
-			return m;
-		}
-
-		/// <summary>1 for zero or positive, -1 for negative.</summary>
-		public static float Sign(float f_) { return f_ >= 0f ? 1f : -1f; }
 
 		/// <summary>Rounds half to even, as System.Math.Round (so 4.5 gives 4).</summary>
 		public static float Round(float f_) { return (float)Math.Round(f_); }
@@ -90,27 +49,12 @@ namespace UnityEngine
 		/// <summary>Linear interpolation, t clamped to 0..1.</summary>
 		public static float Lerp(float from_, float to_, float t_) { return from_ + (to_ - from_) * Clamp01(t_); }
 
-		/// <summary>Interpolates angles in degrees the shortest way round, t clamped to 0..1.</summary>
-		public static float LerpAngle(float a_, float b_, float t_) { return a_ + DeltaAngle(a_, b_) * Clamp01(t_); }
-
-		/// <summary>Where value_ sits between from_ and to_, clamped to 0..1 (0 when they are equal).</summary>
-		public static float InverseLerp(float from_, float to_, float value_)
-		{
-			return from_ == to_ ? 0f : Clamp01((value_ - from_) / (to_ - from_));
-		}
-
 		/// <summary>Hermite ease between from_ and to_, t clamped to 0..1.</summary>
 		public static float SmoothStep(float from_, float to_, float t_)
 		{
 			t_ = Clamp01(t_);
 			t_ = -2f * t_ * t_ * t_ + 3f * t_ * t_;
 			return to_ * t_ + from_ * (1f - t_);
-		}
-
-		public static float MoveTowards(float current_, float target_, float maxDelta_)
-		{
-			if (Math.Abs(target_ - current_) <= maxDelta_) return target_;
-			return current_ + Sign(target_ - current_) * maxDelta_;
 		}
 
 		/// <summary>Equal within a small tolerance relative to the larger of the two.</summary>
@@ -122,13 +66,6 @@ namespace UnityEngine
 		/// <summary>Loops t_ into [0, length_).</summary>
 		public static float Repeat(float t_, float length_) { return t_ - Floor(t_ / length_) * length_; }
 
-		/// <summary>Goes 0 → length_ → 0 as t_ grows.</summary>
-		public static float PingPong(float t_, float length_)
-		{
-			t_ = Repeat(t_, length_ * 2f);
-			return length_ - Math.Abs(t_ - length_);
-		}
-
 		/// <summary>Shortest difference between two angles in degrees, in [-180, 180].</summary>
 		public static float DeltaAngle(float current_, float target_)
 		{
@@ -137,14 +74,6 @@ namespace UnityEngine
 			return delta;
 		}
 
-		public static float SmoothDamp(float current_, float target_, ref float currentVelocity_, float smoothTime_)
-		{
-			return SmoothDamp(current_, target_, ref currentVelocity_, smoothTime_, Infinity, Time.deltaTime);
-		}
-		public static float SmoothDamp(float current_, float target_, ref float currentVelocity_, float smoothTime_, float maxSpeed_)
-		{
-			return SmoothDamp(current_, target_, ref currentVelocity_, smoothTime_, maxSpeed_, Time.deltaTime);
-		}
 		/// <summary>Critically damped spring towards target_ taking about smoothTime_ seconds; never overshoots.</summary>
 		public static float SmoothDamp(float current_, float target_, ref float currentVelocity_, float smoothTime_, float maxSpeed_, float deltaTime_)
 		{
@@ -167,10 +96,6 @@ namespace UnityEngine
 			return output;
 		}
 
-		public static float SmoothDampAngle(float current_, float target_, ref float currentVelocity_, float smoothTime_)
-		{
-			return SmoothDampAngle(current_, target_, ref currentVelocity_, smoothTime_, Infinity, Time.deltaTime);
-		}
 		/// <summary>SmoothDamp for angles in degrees, turning the shortest way round.</summary>
 		public static float SmoothDampAngle(float current_, float target_, ref float currentVelocity_, float smoothTime_, float maxSpeed_, float deltaTime_)
 		{

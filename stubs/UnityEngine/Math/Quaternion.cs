@@ -73,7 +73,7 @@ namespace UnityEngine
 			if (f.sqrMagnitude == 0f) return identity;
 			Vector3 r = Vector3.Cross(upwards_, f);
 			if (r.sqrMagnitude < 1e-12f) return FromToRotation(Vector3.forward, f);
-			r.Normalize();
+			r = r.normalized;
 			Vector3 u = Vector3.Cross(f, r);
 			return FromAxes(r, u, f);
 		}
@@ -147,10 +147,9 @@ namespace UnityEngine
 		}
 
 		/// <summary>Spherical interpolation along the shortest way, t clamped to 0..1.</summary>
-		public static Quaternion Slerp(Quaternion a_, Quaternion b_, float t_) { return SlerpUnclamped(a_, b_, Mathf.Clamp01(t_)); }
-
-		private static Quaternion SlerpUnclamped(Quaternion a_, Quaternion b_, float t_)
+		public static Quaternion Slerp(Quaternion a_, Quaternion b_, float t_)
 		{
+			t_ = Mathf.Clamp01(t_);
 			float dot = Dot(a_, b_);
 			if (dot < 0f)
 			{
@@ -171,14 +170,6 @@ namespace UnityEngine
 				v = (float)(Math.Sin(t_ * theta) / sin);
 			}
 			return Normalize(new Quaternion(a_.x * u + b_.x * v, a_.y * u + b_.y * v, a_.z * u + b_.z * v, a_.w * u + b_.w * v));
-		}
-
-		/// <summary>Turns from_ towards to_ by at most maxDegreesDelta_ degrees.</summary>
-		public static Quaternion RotateTowards(Quaternion from_, Quaternion to_, float maxDegreesDelta_)
-		{
-			float angle = Angle(from_, to_);
-			if (angle == 0f) return to_;
-			return SlerpUnclamped(from_, to_, Math.Min(1f, maxDegreesDelta_ / angle));
 		}
 
 		private static Quaternion Normalize(Quaternion q_)
@@ -210,10 +201,6 @@ namespace UnityEngine
 				(xy + wz) * v_.x + (1f - (xx + zz)) * v_.y + (yz - wx) * v_.z,
 				(xz - wy) * v_.x + (yz + wx) * v_.y + (1f - (xx + yy)) * v_.z);
 		}
-
-		/// <summary>Approximate equality, as Unity: the dot product is above 0.999999.</summary>
-		public static bool operator ==(Quaternion a_, Quaternion b_) { return Dot(a_, b_) > 0.999999f; }
-		public static bool operator !=(Quaternion a_, Quaternion b_) { return !(a_ == b_); }
 
 		public override bool Equals(object other_)
 		{

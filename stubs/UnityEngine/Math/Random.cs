@@ -5,15 +5,10 @@ namespace UnityEngine
 	/// <summary>Unity's global random numbers: Range, value, points in or on the unit sphere and circle.</summary>
 	public static class Random
 	{
-		private static int _seed;
 		private static System.Random _rng = new System.Random(0);
 
-		/// <summary>Setting the seed restarts the sequence.</summary>
-		public static int seed
-		{
-			get { return _seed; }
-			set { _seed = value; _rng = new System.Random(value); }
-		}
+		/// <summary>Restarts the sequence from seed 0, for a test's fresh start.</summary>
+		internal static void Reset() { _rng = new System.Random(0); }
 
 		/// <summary>A float in [0, 1].</summary>
 		public static float value { get { return (float)_rng.NextDouble(); } }

@@ -3,7 +3,7 @@ using System.Globalization;
 
 namespace UnityEngine
 {
-	/// <summary>A four-component vector, as in Unity; converts implicitly to and from Vector3 (w dropped or 0).</summary>
+	/// <summary>A four-component vector, as in Unity; converts implicitly from Vector3 (w 0).</summary>
 	public struct Vector4
 	{
 		public float x;
@@ -13,18 +13,7 @@ namespace UnityEngine
 
 		public Vector4(float x_, float y_, float z_, float w_) { x = x_; y = y_; z = z_; w = w_; }
 
-		public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
-
-		/// <summary>Approximate equality, as Unity: the difference's squared length is below 1e-10.</summary>
-		public static bool operator ==(Vector4 a_, Vector4 b_)
-		{
-			float dx = a_.x - b_.x, dy = a_.y - b_.y, dz = a_.z - b_.z, dw = a_.w - b_.w;
-			return dx * dx + dy * dy + dz * dz + dw * dw < 9.99999944E-11f;
-		}
-		public static bool operator !=(Vector4 a_, Vector4 b_) { return !(a_ == b_); }
-
 		public static implicit operator Vector4(Vector3 v_) { return new Vector4(v_.x, v_.y, v_.z, 0f); }
-		public static implicit operator Vector3(Vector4 v_) { return new Vector3(v_.x, v_.y, v_.z); }
 
 		public override bool Equals(object other_)
 		{
