@@ -231,7 +231,9 @@ public class RALSAVO_ChallengeManager
 
 
 	/// <summary>
-	/// Gives the profile counter the key names (0 for another key).
+	/// Gives the progress the key names, the event being counted included: the level raises the
+	/// killed shadows before asking, the bomb and egg challenges raise their counters after (0 for
+	/// another key).
 	/// </summary>
 	public void
 	ProgressUpdate (string keyName_, out int progressValue_)
@@ -239,8 +241,8 @@ public class RALSAVO_ChallengeManager
 		switch (keyName_)
 		{
 			case "KILLED_SHADOWS":	progressValue_ = CYREVIO_Mgr.Profile.TotalNbOfKilledShadows;	break;
-			case "KILLED_BOMBS":	progressValue_ = CYREVIO_Mgr.Profile.NbUnexplodeLeaderBombs;	break;
-			case "KILLED_EGGS":		progressValue_ = CYREVIO_Mgr.Profile.NbEatenEggs;				break;
+			case "KILLED_BOMBS":	progressValue_ = CYREVIO_Mgr.Profile.NbUnexplodeLeaderBombs + 1;	break;
+			case "KILLED_EGGS":		progressValue_ = CYREVIO_Mgr.Profile.NbEatenEggs + 1;			break;
 			default:				progressValue_ = 0;												break;
 		}
 	}

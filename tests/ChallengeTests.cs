@@ -40,11 +40,11 @@ public class ChallengeTests : GameTest
 		Managers();
 		RALSAVO_GameProfile p = CYREVIO_Mgr.Profile;
 		RALSAVO_ChallengeManager.Challenge challenge = CYREVIO_Mgr.Challenge.Challenges[challenge_];
-		for (int i = 0; i < goal_; i++) challenge.Progress();
+		for (int i = 1; i < goal_; i++) challenge.Progress();
 		Assert.False(Achieved(key_));
 		challenge.Progress();
 		Assert.True(Achieved(key_));
-		Assert.Equal(goal_ + 1, challenge_ == 23 ? p.NbUnexplodeLeaderBombs : p.NbEatenEggs);
+		Assert.Equal(goal_, challenge_ == 23 ? p.NbUnexplodeLeaderBombs : p.NbEatenEggs);
 	}
 
 	[Theory]
@@ -68,6 +68,7 @@ public class ChallengeTests : GameTest
 		Assert.False(Achieved("GAIN_LIGHT_RESOURCES_STEP2"));
 		Assert.True(Achieved("GAIN_ENERGY_RESOURCES"));
 		RunUntil(() => LevelScene.Manager.EnemiesList.Count > 0, 10f);
+		Assert.False(Achieved("KILL_ENEMIES_STEP1"));
 		foreach (RALSAVO_BasicShadow shadow in LevelScene.Manager.EnemiesList.ToArray()) shadow.Kill();
 		RunUntil(() => Achieved(key_), 60f);
 

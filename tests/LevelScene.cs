@@ -592,7 +592,7 @@ public static class LevelScene
 	}
 
 	/// <summary>
-	/// Builds a companion as a player does: its creation-bar button, the pointer on the tile, a click; then
+	/// Builds a companion as a player does: its creation-bar button once enabled, the pointer on the tile, a click; then
 	/// William's lay effect and the build effect send their animation events (the companion grows for 3 s between
 	/// the build effect's two). Returns the built companion, or null when the block is refused (the placement is
 	/// then cancelled with a right click).
@@ -600,6 +600,7 @@ public static class LevelScene
 	public static RALSAVO_BasicCompanion Place(TypeOfCompanion type_, Vector3 at_)
 	{
 		int before = Manager.CompanionsList.Count;
+		GameTest.RunUntil(() => Bar.ButtonsList[(int)type_].controlIsEnabled, 10f);
 		Bar.ButtonsList[(int)type_].ActivateManually();
 		Engine.Step();
 		Point(at_);

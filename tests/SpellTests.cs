@@ -50,22 +50,36 @@ public class SpellTests : GameTest
 		Assert.False(swap.controlIsEnabled);
 	}
 
+	private static void PressFlash()
+	{
+		Engine.PressButton("Flash");
+		Engine.Step();
+		Engine.ReleaseButton("Flash");
+	}
+
 	[Fact]
-	public void FlashHotkeyBurnsTheShadowsOutOfTheFogOnly()
+	public void FlashHotkeyBurnsTheShadowsOutOfTheFogOnlyAndCastsNothingInItsCooldown()
 	{
 		Level();
 		UnitScene.Companion<RALSAVO_BasicCompanion>(TypeOfCompanion.Shooter, Spot);
 		RALSAVO_BasicShadow lit = UnitScene.Giant(Ahead);
 		RALSAVO_BasicShadow hidden = UnitScene.Spawn<RALSAVO_GiantShadow>(TypeOfShadow.Giant, InFog);
 		CYREVIO_Mgr.Profile.SpellsEnabled[(int)TypeOfSpell.Flash] = true;
-		Engine.PressButton("Flash");
-		Engine.Step();
-		Engine.ReleaseButton("Flash");
+		PressFlash();
 		Assert.Equal(90, LevelScene.Manager.Energy);
-		Engine.Run(2.6f);
+		Engine.Run(0.5f);
+		PressFlash();
+		Assert.Equal(90, LevelScene.Manager.Energy);
+		Engine.Run(2.1f);
 		Assert.Equal(70, lit.Life);
 		Assert.Equal(100, hidden.Life);
 		Assert.True(Camera.main.animation.IsPlaying("FLASH"));
+		Engine.Run(2.1f);
+		Assert.Equal(70, lit.Life);
+
+		RunUntil(() => UnitScene.SpellButtons[(int)TypeOfSpell.Flash].controlIsEnabled, 10f);
+		PressFlash();
+		Assert.Equal(80, LevelScene.Manager.Energy);
 	}
 
 	[Fact]

@@ -87,8 +87,8 @@ public abstract class AutoSpriteControlBase : SpriteRoot, IUIObject
 		}
 	}
 
-	/// <summary>Activates the control as a click would, enabled or not.</summary>
-	public void ActivateManually() { Activate(); }
+	/// <summary>Activates the control as a click would; a disabled control is not activated.</summary>
+	public void ActivateManually() { if (m_controlIsEnabled) Activate(); }
 
 	/// <summary>Calls the value-changed delegate and invokes the method by name.</summary>
 	protected virtual void Activate()
