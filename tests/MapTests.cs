@@ -195,18 +195,6 @@ public class MapTests : GameTest
 		Assert.Equal(music_, MusicTrack().clip.name);
 	}
 
-	/// <summary>Drags one piece onto another as EZ GUI sends it: Begin to the dragged piece, Dropped to the one under it.</summary>
-	private static void Drag(GameObject piece_, GameObject onto_)
-	{
-		EZDragDropParams drag = new EZDragDropParams();
-		drag.dragObj = piece_.GetComponent<UIButton>();
-		drag.evt = EZDragDropEvent.Begin;
-		piece_.SendMessage("OnEZDragDrop", drag);
-		drag.evt = EZDragDropEvent.Dropped;
-		onto_.SendMessage("OnEZDragDrop", drag);
-		Engine.Step();
-	}
-
 	[Fact]
 	public void PuzzleSwapsTheDroppedPiecesAndOnceSolvedWinsTheLevelPlaysItsMovieAndGoesBackToTheMap()
 	{
@@ -216,8 +204,9 @@ public class MapTests : GameTest
 		for (int i = 0; i < 3; i++)
 		{
 			pieces[i] = new GameObject("Piece" + i);
-			pieces[i].transform.position = new Vector3(i, 0, 0);
-			pieces[i].AddComponent<UIButton>();
+			pieces[i].transform.position = new Vector3(2 * i, 0, 10);
+			pieces[i].AddComponent<BoxCollider>();
+			pieces[i].AddComponent<UIButton>().isDraggable = true;
 			Program.Set(pieces[i].AddComponent<RALSAVO_PuzzlePicture>(), "_num", nums[i]);
 		}
 		GameObject puzzle = new GameObject("Puzzle");
@@ -233,13 +222,14 @@ public class MapTests : GameTest
 		p.CurrentLevelNum = 2;
 		Engine.Run(3.1f);
 
-		Drag(pieces[0], pieces[0]);
-		Drag(pieces[0], pieces[2]);
-		Assert.Equal(new Vector3(2, 0, 0), pieces[0].transform.position);
-		Assert.Equal(new Vector3(0, 0, 0), pieces[2].transform.position);
+		DragPointer(Camera.main, pieces[0].transform.position, new Vector3(0, 3, 10));
+		Assert.Equal(new Vector3(0, 0, 10), pieces[0].transform.position);
+		DragPointer(Camera.main, pieces[0].transform.position, pieces[2].transform.position);
+		Assert.Equal(new Vector3(4, 0, 10), pieces[0].transform.position);
+		Assert.Equal(new Vector3(0, 0, 10), pieces[2].transform.position);
 		Assert.Equal(LevelState.Inaccessible, p.GetLevelState(LevelType.Bonus, 2));
 
-		Drag(pieces[1], pieces[0]);
+		DragPointer(Camera.main, pieces[1].transform.position, pieces[0].transform.position);
 		Assert.Equal(LevelState.JustWon, p.GetLevelState(LevelType.Bonus, 2));
 		RunUntil(() => CYREVIO_Mgr.Movie.IsPlaying, 2f);
 		RunUntil(() => Engine.LevelRequests.Count > 0, 15f);

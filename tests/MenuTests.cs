@@ -152,14 +152,13 @@ public class MenuTests : MenuTest
 		Press(options.Menu, "OnOptionGammaLeft");
 		Assert.Equal(4, CYREVIO_Mgr.Options.Gamma);
 		Assert.Equal(0.9f, curves.greenChannel.keys[1].value);
-		options.Gamma.Value = 0.76f;
-		Send(options.Gamma, POINTER_INFO.INPUT_EVENT.RELEASE);
-		Assert.Equal(0.8f, options.Gamma.Value);
-		Assert.Equal(0.06f, curves.redChannel.keys[0].value);
-		Assert.Equal(1f, curves.blueChannel.keys[1].value);
-
 		Press(options.Menu, "OnOptionMusicRight");
 		foreach (AudioSource music in CYREVIO_Mgr.Music.Components.GetComponents<AudioSource>()) Assert.Equal(0.6f, music.volume);
+		options.Music.transform.position = new Vector3(0f, 0f, 10f);
+		options.Music.gameObject.AddComponent<BoxCollider>().size = new Vector3(4f, 0.5f, 0.1f);
+		DragPointer(Camera.main, new Vector3(-1f, 0f, 10f), new Vector3(0.92f, 0f, 10f));
+		Assert.Equal(0.7f, CYREVIO_Mgr.Options.MusicVolume);
+		foreach (AudioSource music in CYREVIO_Mgr.Music.Components.GetComponents<AudioSource>()) Assert.Equal(0.7f, music.volume);
 		Press(options.Menu, "OnOptionSoundEffectsLeft");
 		Assert.Equal(0.32f, fx.audio.volume, 3);
 		Press(options.Menu, "OnOptionCameraRight");

@@ -176,6 +176,7 @@ public class UITests : MenuTest
 		button.stateIndices = new int[2, 4] { { 0, -1, -1, -1 }, { -1, 0, -1, -1 } };
 		button.soundOnOver = button.gameObject.AddComponent<AudioSource>();
 		button.soundOnOver.clip = new AudioClip { length = 0.2f };
+		button.soundOnOver.playOnAwake = false;
 		Wake(button);
 		button.controlIsEnabled = false;
 
@@ -186,6 +187,26 @@ public class UITests : MenuTest
 		Engine.Step();
 		Assert.False(normal.IsHidden());
 		Assert.True(over.IsHidden());
+	}
+
+	[Fact]
+	public void PointerComingOverAnEnabledButtonPlaysItsHoverSound()
+	{
+		Program.BuildUI();
+		RALSAVO_UIButton button = Add<RALSAVO_UIButton>(null, "Button");
+		button.transform.position = new Vector3(0f, 0f, 10f);
+		button.gameObject.AddComponent<BoxCollider>();
+		button.soundOnOver = button.gameObject.AddComponent<AudioSource>();
+		button.soundOnOver.clip = new AudioClip { length = 0.2f };
+		button.soundOnOver.playOnAwake = false;
+		Wake(button);
+		Engine.MousePosition = Vector3.zero;
+		Engine.Step();
+		Assert.False(button.soundOnOver.isPlaying);
+
+		Engine.MousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+		Engine.Step();
+		Assert.True(button.soundOnOver.isPlaying);
 	}
 
 	[Fact]

@@ -12,6 +12,8 @@ public abstract class AutoSpriteControlBase : SpriteRoot, IUIObject
 	public int[,] stateIndices;
 	public MonoBehaviour scriptWithMethodToInvoke;
 	public string methodToInvoke = "";
+	/// <summary>Set in a scene: a drag that starts on the control moves it, and drops it on the control under it.</summary>
+	public bool isDraggable;
 
 	protected bool m_controlIsEnabled = true;
 	protected bool deleted;
@@ -149,6 +151,8 @@ public class UIButton : AutoSpriteControlBase
 		switch (ptr.evt)
 		{
 			case POINTER_INFO.INPUT_EVENT.MOVE:
+				// The pointer coming over plays the hover sound.
+				if (m_ctrlState != CONTROL_STATE.OVER && soundOnOver != null) soundOnOver.PlayOneShot(soundOnOver.clip);
 				SetControlState(CONTROL_STATE.OVER);
 				break;
 			case POINTER_INFO.INPUT_EVENT.PRESS:

@@ -1,5 +1,5 @@
 // Stands in for EZ GUI's UIManager: the UI cameras, the input lock and the pointer, cast from the mouse through
-// the UI cameras each frame and sent to the control it hits.
+// the UI cameras each frame and sent to the control it hits; a draggable control follows a drag and is dropped.
 using System;
 using UnityEngine;
 
@@ -27,6 +27,9 @@ public class UIManager : MonoBehaviour
 	private IUIObject _over;
 	private IUIObject _pressed;
 	private Vector3 _lastPos;
+	private AutoSpriteControlBase _dragged;
+	private Vector3 _dragFrom;
+	private Vector3 _grab;
 
 	/// <summary>The scene's UI manager; one is made when there is none.</summary>
 	public static UIManager instance
@@ -76,7 +79,11 @@ public class UIManager : MonoBehaviour
 		bool moved = pos != _lastPos;
 		_lastPos = pos;
 		bool hit;
+		// A dragged control is not cast against, so the pointer finds what lies under it.
+		Collider draggedCollider = _dragged != null ? _dragged.collider : null;
+		if (draggedCollider != null) draggedCollider.enabled = false;
 		IUIObject target = Cast(ref ptr, pos, out hit);
+		if (draggedCollider != null) draggedCollider.enabled = true;
 		if (blockInput) target = null;
 
 		if (_over != null && !ReferenceEquals(_over, target)) Send(_over, ptr, POINTER_INFO.INPUT_EVENT.MOVE_OFF);
@@ -94,10 +101,12 @@ public class UIManager : MonoBehaviour
 			ptr.evt = same ? POINTER_INFO.INPUT_EVENT.TAP : POINTER_INFO.INPUT_EVENT.RELEASE;
 			if (_pressed != null && !same) Send(_pressed, ptr, POINTER_INFO.INPUT_EVENT.RELEASE_OFF);
 			_pressed = null;
+			if (_dragged != null) Drop(target);
 		}
 		else if (moved || entered)
 		{
 			ptr.evt = ptr.active ? POINTER_INFO.INPUT_EVENT.DRAG : POINTER_INFO.INPUT_EVENT.MOVE;
+			if (ptr.active) Drag(ptr.ray);
 		}
 		ptr.targetObj = target;
 		_ptr = ptr;
@@ -105,6 +114,44 @@ public class UIManager : MonoBehaviour
 		if (target != null) Send(target, ptr, ptr.evt);
 		else if (hit) Call(ref _nonUIHit, ptr);
 		Call(ref _ptrListeners, ptr);
+	}
+
+	/// <summary>
+	/// A drag that starts on a draggable control sends it OnEZDragDrop (Begin), then moves it with the pointer in
+	/// its own plane.
+	/// </summary>
+	private void Drag(Ray ray_)
+	{
+		if (_dragged == null)
+		{
+			AutoSpriteControlBase control = _pressed as AutoSpriteControlBase;
+			if (control == null || !control.isDraggable) return;
+			_dragged = control;
+			_dragFrom = control.transform.position;
+			_grab = OnDragPlane(ray_);
+			control.DropHandled = false;
+			control.SendMessage("OnEZDragDrop", new EZDragDropParams { evt = EZDragDropEvent.Begin, dragObj = control });
+		}
+		_dragged.transform.position = _dragFrom + OnDragPlane(ray_) - _grab;
+	}
+
+	/// <summary>Where the ray meets the plane of the dragged control at its start.</summary>
+	private Vector3 OnDragPlane(Ray ray_)
+	{
+		Vector3 normal = _dragged.transform.forward;
+		return ray_.origin + ray_.direction * (Vector3.Dot(_dragFrom - ray_.origin, normal) / Vector3.Dot(ray_.direction, normal));
+	}
+
+	/// <summary>
+	/// The control under the pointer gets OnEZDragDrop (Dropped) with the dragged control; a drop it did not handle
+	/// puts the dragged control back where it began.
+	/// </summary>
+	private void Drop(IUIObject target_)
+	{
+		AutoSpriteControlBase dragged = _dragged;
+		_dragged = null;
+		if (target_ != null) target_.gameObject.SendMessage("OnEZDragDrop", new EZDragDropParams { evt = EZDragDropEvent.Dropped, dragObj = dragged });
+		if (!dragged.DropHandled) dragged.transform.position = _dragFrom;
 	}
 
 	/// <summary>Casts through the cameras in order; the first hit decides (a control, or a non-UI hit).</summary>

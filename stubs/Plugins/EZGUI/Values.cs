@@ -19,8 +19,23 @@ public abstract class UIValueControl : AutoSpriteControlBase
 	}
 }
 
-/// <summary>A slider holding a value from 0 to 1.</summary>
-public class UISlider : UIValueControl { }
+/// <summary>
+/// A slider holding a value from 0 to 1: pressing or dragging on it sets the value from the pointer's place along
+/// its box collider's width (its local x axis), before its input delegates get the event.
+/// </summary>
+public class UISlider : UIValueControl
+{
+	public override void OnInput(ref POINTER_INFO ptr)
+	{
+		BoxCollider box = collider as BoxCollider;
+		bool pressed = ptr.evt == POINTER_INFO.INPUT_EVENT.PRESS || ptr.evt == POINTER_INFO.INPUT_EVENT.DRAG;
+		if (pressed && box != null && !deleted && m_controlIsEnabled && !IsHidden())
+		{
+			Value = transform.InverseTransformPoint(ptr.hitInfo.point).x / box.size.x + 0.5f;
+		}
+		base.OnInput(ref ptr);
+	}
+}
 
 /// <summary>A bar showing a value from 0 to 1.</summary>
 public class UIProgressBar : UIValueControl { }
