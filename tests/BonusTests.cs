@@ -99,9 +99,7 @@ public class BonusTests : GameTest
 		RunUntil(() => open[0].transform.parent.name == "Holder" && open[0].GetComponent<UIStateToggleBtn>().controlIsEnabled, 3f);
 		Assert.Equal("Holder", open[1].transform.parent.name);
 
-		Engine.PressButton("Companion1");
-		Engine.Step();
-		Engine.ReleaseButton("Companion1");
+		Program.Type("Companion1");
 		Engine.Run(1.1f);
 		Assert.False(open[0].GetComponent<UIStateToggleBtn>().controlIsEnabled);
 		Engine.Run(2.6f);

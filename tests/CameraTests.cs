@@ -67,9 +67,7 @@ public class CameraTests : GameTest
 		Hold("Mouse ScrollWheel", 1f, Engine.FrameTime);
 		Engine.Run(2f);
 		Assert.Equal(6.5f, camera.Height, 1);
-		Engine.PressButton("ZoomOut");
-		Engine.Step();
-		Engine.ReleaseButton("ZoomOut");
+		Program.Type("ZoomOut");
 		Engine.Run(2f);
 		Assert.Equal(13f, camera.Height, 1);
 		Vector3 helper = camera.TargetHelper.position;

@@ -37,20 +37,6 @@ public abstract class GameTest : System.IDisposable
 		}
 	}
 
-	/// <summary>Through the camera, presses the left button on one world point, drags to another and releases there.</summary>
-	public static void DragPointer(Camera camera_, Vector3 from_, Vector3 to_)
-	{
-		Vector3[] path = { from_, from_, Vector3.Lerp(from_, to_, 0.5f), to_, to_ };
-		for (int i = 0; i < path.Length; i++)
-		{
-			Vector3 screen = camera_.WorldToScreenPoint(path[i]);
-			Engine.MousePosition = new Vector3(screen.x, screen.y, 0f);
-			if (i == 1) Engine.Press(KeyCode.Mouse0);
-			if (i == 4) Engine.Release(KeyCode.Mouse0);
-			Engine.Step();
-		}
-	}
-
 	/// <summary>Presses a key (or mouse button) for one frame, then releases it the next.</summary>
 	public static void Tap(KeyCode key_)
 	{

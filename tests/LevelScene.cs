@@ -114,6 +114,14 @@ public static class LevelScene
 	/// <summary>An effect prefab whose Animation holds these clips (1 s each), the first as default clip.</summary>
 	public static GameObject Fx(string name_, params string[] clips_) { return GameTest.Animated(name_, true, clips_); }
 
+	/// <summary>An effect prefab playing its clip, with the effect's script.</summary>
+	public static GameObject Fx<T>(string name_, string clip_) where T : Component
+	{
+		GameObject fx = Fx(name_, clip_);
+		fx.AddComponent<T>();
+		return fx;
+	}
+
 	/// <summary>A bonus pack of the challenge mode.</summary>
 	public static RALSAVO_BonusPackManager.BonusPackData Pack(int id_, BonusPackType type_, BonusUnitType unit_, float value_)
 	{
@@ -184,20 +192,14 @@ public static class LevelScene
 		GameObject select = Asset("Select", go, typeof(CapsuleCollider));
 		select.layer = Layer("Select");
 		Get<CapsuleCollider>(select).center = new Vector3(0f, 1f, 0f);
-		GameObject build = Fx("BuildFX", "BUILD");
-		build.AddComponent<RALSAVO_CompanionBuildFX>();
 		RALSAVO_BasicCompanion companion = (RALSAVO_BasicCompanion)go.GetComponent(script_);
 		Program.Set(companion, "_type", type_);
 		Program.Set(companion, "_lightCookie", cookie);
 		Program.Set(companion, "_lightZoneSize", CircularZoneSize.Small);
 		Program.Set(companion, "_maxLifePoints", new int[] { 10, 20, 30 });
-		Program.Set(companion, "_buildFXPrefab", build);
-		GameObject upgrade = Fx("UpgradeFX", "UPGRADE");
-		upgrade.AddComponent<RALSAVO_CompanionUpgradeFX>();
-		Program.Set(companion, "_upgradeFXPrefab", upgrade);
-		GameObject sell = Fx("SellFX", "SELL");
-		sell.AddComponent<RALSAVO_CompanionSellFX>();
-		Program.Set(companion, "_sellFXPrefab", sell);
+		Program.Set(companion, "_buildFXPrefab", Fx<RALSAVO_CompanionBuildFX>("BuildFX", "BUILD"));
+		Program.Set(companion, "_upgradeFXPrefab", Fx<RALSAVO_CompanionUpgradeFX>("UpgradeFX", "UPGRADE"));
+		Program.Set(companion, "_sellFXPrefab", Fx<RALSAVO_CompanionSellFX>("SellFX", "SELL"));
 		Program.Set(companion, "_buildLightFXPrefab", Asset("BuildLight", null, typeof(ParticleEmitter)));
 		if (companion is RALSAVO_Shooter) Program.Set(companion, "_bulletPrefab", Get<RALSAVO_LinearBullet>(Asset("Bullet", null, typeof(RALSAVO_LinearBullet))));
 		return go;
@@ -471,15 +473,9 @@ public static class LevelScene
 		Obj("Skin", william, typeof(SkinnedMeshRenderer));
 		Animated(william, "idle", "inactiveidle", "spell", "building", "happy", "exhausted");
 		William = Get<RALSAVO_WilliamLevel>(william);
-		GameObject lay = Fx("WilliamLayFX", "WILLIAM_POSE_COMPAGNON");
-		lay.AddComponent<RALSAVO_WilliamLayFX>();
-		Program.Set(William, "_williamLayFXPrefab", lay);
-		GameObject teleportOut = Fx("WilliamOut", "WILLIAM_TELEPORT_VFXs");
-		teleportOut.AddComponent<RALSAVO_WilliamTeleportFX>();
-		Program.Set(William, "_williamOutFXPrefab", teleportOut);
-		GameObject teleportIn = Fx("WilliamIn", "WILLIAM_TELEPORT_IN_VFXs");
-		teleportIn.AddComponent<RALSAVO_WilliamTeleportFX>();
-		Program.Set(William, "_williamInFXPrefab", teleportIn);
+		Program.Set(William, "_williamLayFXPrefab", Fx<RALSAVO_WilliamLayFX>("WilliamLayFX", "WILLIAM_POSE_COMPAGNON"));
+		Program.Set(William, "_williamOutFXPrefab", Fx<RALSAVO_WilliamTeleportFX>("WilliamOut", "WILLIAM_TELEPORT_VFXs"));
+		Program.Set(William, "_williamInFXPrefab", Fx<RALSAVO_WilliamTeleportFX>("WilliamIn", "WILLIAM_TELEPORT_IN_VFXs"));
 
 		GameObject pause = Obj("MenuPause", gui, typeof(UIPanel), typeof(EZScreenPlacement), typeof(AudioSource), typeof(UIPanelManager));
 		GameObject levelPause = Asset("LevelPause", null);
@@ -570,6 +566,19 @@ public static class LevelScene
 	{
 		Vector3 screen = Camera.main.WorldToScreenPoint(world_);
 		Engine.MousePosition = new Vector3(screen.x, screen.y, 0f);
+	}
+
+	/// <summary>Presses the left button on one world point (seen by the main camera), drags to another and releases there.</summary>
+	public static void DragPointer(Vector3 from_, Vector3 to_)
+	{
+		Vector3[] path = { from_, from_, Vector3.Lerp(from_, to_, 0.5f), to_, to_ };
+		for (int i = 0; i < path.Length; i++)
+		{
+			Point(path[i]);
+			if (i == 1) Engine.Press(KeyCode.Mouse0);
+			if (i == 4) Engine.Release(KeyCode.Mouse0);
+			Engine.Step();
+		}
 	}
 
 	/// <summary>Puts the pointer on a control of the GUI (seen by the UI camera).</summary>

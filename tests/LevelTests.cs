@@ -159,7 +159,7 @@ public class LevelTests : GameTest
 	{
 		LevelScene.Start(Quiet());
 		CYREVIO_Mgr.Profile.CompanionsLvl[1] = 1;
-		System.Action hotkey = () => { Engine.PressButton("Shooter"); Engine.Step(); Engine.ReleaseButton("Shooter"); Engine.Step(); };
+		System.Action hotkey = () => { Program.Type("Shooter"); Engine.Step(); };
 		hotkey();
 		LevelScene.Point(Block);
 		Engine.Step();

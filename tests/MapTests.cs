@@ -222,14 +222,14 @@ public class MapTests : GameTest
 		p.CurrentLevelNum = 2;
 		Engine.Run(3.1f);
 
-		DragPointer(Camera.main, pieces[0].transform.position, new Vector3(0, 3, 10));
+		LevelScene.DragPointer(pieces[0].transform.position, new Vector3(0, 3, 10));
 		Assert.Equal(new Vector3(0, 0, 10), pieces[0].transform.position);
-		DragPointer(Camera.main, pieces[0].transform.position, pieces[2].transform.position);
+		LevelScene.DragPointer(pieces[0].transform.position, pieces[2].transform.position);
 		Assert.Equal(new Vector3(4, 0, 10), pieces[0].transform.position);
 		Assert.Equal(new Vector3(0, 0, 10), pieces[2].transform.position);
 		Assert.Equal(LevelState.Inaccessible, p.GetLevelState(LevelType.Bonus, 2));
 
-		DragPointer(Camera.main, pieces[1].transform.position, pieces[0].transform.position);
+		LevelScene.DragPointer(pieces[1].transform.position, pieces[0].transform.position);
 		Assert.Equal(LevelState.JustWon, p.GetLevelState(LevelType.Bonus, 2));
 		RunUntil(() => CYREVIO_Mgr.Movie.IsPlaying, 2f);
 		RunUntil(() => Engine.LevelRequests.Count > 0, 15f);

@@ -156,7 +156,7 @@ public class MenuTests : MenuTest
 		foreach (AudioSource music in CYREVIO_Mgr.Music.Components.GetComponents<AudioSource>()) Assert.Equal(0.6f, music.volume);
 		options.Music.transform.position = new Vector3(0f, 0f, 10f);
 		options.Music.gameObject.AddComponent<BoxCollider>().size = new Vector3(4f, 0.5f, 0.1f);
-		DragPointer(Camera.main, new Vector3(-1f, 0f, 10f), new Vector3(0.92f, 0f, 10f));
+		LevelScene.DragPointer(new Vector3(-1f, 0f, 10f), new Vector3(0.92f, 0f, 10f));
 		Assert.Equal(0.7f, CYREVIO_Mgr.Options.MusicVolume);
 		foreach (AudioSource music in CYREVIO_Mgr.Music.Components.GetComponents<AudioSource>()) Assert.Equal(0.7f, music.volume);
 		Press(options.Menu, "OnOptionSoundEffectsLeft");

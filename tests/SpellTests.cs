@@ -50,13 +50,6 @@ public class SpellTests : GameTest
 		Assert.False(swap.controlIsEnabled);
 	}
 
-	private static void PressFlash()
-	{
-		Engine.PressButton("Flash");
-		Engine.Step();
-		Engine.ReleaseButton("Flash");
-	}
-
 	[Fact]
 	public void FlashHotkeyBurnsTheShadowsOutOfTheFogOnlyAndCastsNothingInItsCooldown()
 	{
@@ -65,10 +58,10 @@ public class SpellTests : GameTest
 		RALSAVO_BasicShadow lit = UnitScene.Giant(Ahead);
 		RALSAVO_BasicShadow hidden = UnitScene.Spawn<RALSAVO_GiantShadow>(TypeOfShadow.Giant, InFog);
 		CYREVIO_Mgr.Profile.SpellsEnabled[(int)TypeOfSpell.Flash] = true;
-		PressFlash();
+		Program.Type("Flash");
 		Assert.Equal(90, LevelScene.Manager.Energy);
 		Engine.Run(0.5f);
-		PressFlash();
+		Program.Type("Flash");
 		Assert.Equal(90, LevelScene.Manager.Energy);
 		Engine.Run(2.1f);
 		Assert.Equal(70, lit.Life);
@@ -78,7 +71,7 @@ public class SpellTests : GameTest
 		Assert.Equal(70, lit.Life);
 
 		RunUntil(() => UnitScene.SpellButtons[(int)TypeOfSpell.Flash].controlIsEnabled, 10f);
-		PressFlash();
+		Program.Type("Flash");
 		Assert.Equal(80, LevelScene.Manager.Energy);
 	}
 

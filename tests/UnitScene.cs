@@ -30,13 +30,6 @@ public static class UnitScene
 		return go;
 	}
 
-	private static GameObject FxWith<T>(string name_, string clip_) where T : Component
-	{
-		GameObject fx = LevelScene.Fx(name_, clip_);
-		fx.AddComponent<T>();
-		return fx;
-	}
-
 	/// <summary>Builds the level (with every companion completed), then runs it until the waves are launched.</summary>
 	public static RALSAVO_LevelManager Start(LevelScene.Options options_ = null, Action beforeWake_ = null)
 	{
@@ -183,9 +176,7 @@ public static class UnitScene
 	/// <summary>Gives each companion prefab its animations, its effects and the parts its class reads.</summary>
 	private static void CompleteCompanions()
 	{
-		GameObject death = FxWith<RALSAVO_CompanionDeathFX>("DeathFX", "DEATH");
-		GameObject sell = FxWith<RALSAVO_CompanionSellFX>("SellFX", "SELL");
-		GameObject upgrade = FxWith<RALSAVO_CompanionUpgradeFX>("UpgradeFX", "UPGRADE");
+		GameObject death = LevelScene.Fx<RALSAVO_CompanionDeathFX>("DeathFX", "DEATH");
 		GameObject stun = Emitter("StunFX", null), haze = Emitter("StunHazeFX", null), poison = Emitter("PoisonFX", null);
 		for (int i = 0; i < LevelScene.CompanionPrefabs.Length; i++)
 		{
@@ -195,8 +186,6 @@ public static class UnitScene
 			go.AddComponent<CYREVIO_BasicAnimation>();
 			LevelScene.Animated(go, CompanionClips);
 			Program.Set(c, "_deathFXPrefab", death);
-			Program.Set(c, "_sellFXPrefab", sell);
-			Program.Set(c, "_upgradeFXPrefab", upgrade);
 			Program.Set(c, "_stunFXPrefab", stun);
 			Program.Set(c, "_stunHazeFXPrefab", haze);
 			Program.Set(c, "_poisonFXPrefab", poison);

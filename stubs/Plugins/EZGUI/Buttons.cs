@@ -63,7 +63,7 @@ public abstract class AutoSpriteControlBase : SpriteRoot, IUIObject
 		if (inputDelegate != null) inputDelegate(ref ptr);
 	}
 
-	/// <summary>Shows the layer state a pointer event gives the control; none here.</summary>
+	/// <summary>Shows what a pointer event gives the control (its layer state, a slider's value); none here.</summary>
 	protected virtual void ShowPointerState(POINTER_INFO ptr) { }
 
 	/// <summary>

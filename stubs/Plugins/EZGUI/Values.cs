@@ -25,15 +25,11 @@ public abstract class UIValueControl : AutoSpriteControlBase
 /// </summary>
 public class UISlider : UIValueControl
 {
-	public override void OnInput(ref POINTER_INFO ptr)
+	protected override void ShowPointerState(POINTER_INFO ptr)
 	{
 		BoxCollider box = collider as BoxCollider;
 		bool pressed = ptr.evt == POINTER_INFO.INPUT_EVENT.PRESS || ptr.evt == POINTER_INFO.INPUT_EVENT.DRAG;
-		if (pressed && box != null && !deleted && m_controlIsEnabled && !IsHidden())
-		{
-			Value = transform.InverseTransformPoint(ptr.hitInfo.point).x / box.size.x + 0.5f;
-		}
-		base.OnInput(ref ptr);
+		if (pressed && box != null) Value = transform.InverseTransformPoint(ptr.hitInfo.point).x / box.size.x + 0.5f;
 	}
 }
 
