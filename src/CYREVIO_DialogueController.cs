@@ -151,10 +151,16 @@ public class CYREVIO_DialogueController : MonoBehaviour
 		// Get dial
 		CYREVIO_DialogueInstance dial = _dials[dialName_] as CYREVIO_DialogueInstance;
 
-		// Leaving here skips the restore steps below, so time scale, input lock, muffled music and
-		// camera pause stay as set above.
+		// Leaving here skips the restore steps below, so they are done before leaving.
 		if( dial == null ) {
 			Debug.LogError( "Dialogue " + dialName_ + " introuvable !");
+			StartCoroutine( CYREVIO_Mgr.Music.Muffle( false ) );
+			AudioListener.volume = 1.0f;
+			if( pauseGame_ ) {
+				Time.timeScale = 1.0f;
+			}
+			UIManager.instance.UnlockInput();
+			if( _camera ) _camera.PauseActive = false;
 			yield break;
 		}
 
@@ -219,6 +225,7 @@ public class CYREVIO_DialogueController : MonoBehaviour
 		}
 		
 		// Start acting voice
+		_clip = null;
 		if( CYREVIO_LocalizationManager.CheckIfSoundAvailable( _currentEntry._id ) ) {
 			Debug.Log( "Sound to load : " + _currentEntry._id );
 			// The voice clip's resource name is the entry id in upper case.
@@ -266,9 +273,10 @@ public class CYREVIO_DialogueController : MonoBehaviour
 		// Trouver l'ID dans le Kdl.
 		CYREVIO_KDLEntry kdlEntry = CYREVIO_LocalizationManager.GetEntryFromID( _currentEntry._id );
 
-		// A missing entry is only logged; the next line then reads from a null entry.
+		// A missing entry is logged and the configuration is left as it is.
 		if( kdlEntry == null ) {
 			Debug.LogError( "Attention pas d'entrée pour le dialogue " + _currentEntry._id + " dans le KDL !" );
+			return;
 		}
 		
 		// Changer le texte.
@@ -316,9 +324,8 @@ public class CYREVIO_DialogueController : MonoBehaviour
 		
 		// Turn on corresponding layer.
 		int idx = _expressionTable[character_, expression_];
-		// Only a non-negative index below the layer count lights a layer; -1 would fail on the
-		// array access.
-		if( idx < _portraitButton.layers.Length ) {
+		// Only a non-negative index below the layer count lights a layer; -1 lights none.
+		if( idx >= 0 && idx < _portraitButton.layers.Length ) {
 			_portraitButton.layers[idx].renderer.enabled = true;
 		}
 	}
