@@ -10,7 +10,7 @@ public class CYREVIO_GUISoundManager : MonoBehaviour
 	private GameObject _GUISoundComponents = null;
 	
 	private static CYREVIO_GUISoundManager _instance = null;
-	private AudioSource[] _sources;
+	private AudioSource[] _sources = new AudioSource[0];
 	
 	public static CYREVIO_GUISoundManager Instance {
 		get {
