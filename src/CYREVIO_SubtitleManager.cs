@@ -105,12 +105,22 @@ public class CYREVIO_SubtitleManager : MonoBehaviour
         StartCoroutine(PlaySimpleCoroutine(textId_, duration_, voiced_, offset_));
     }
 
+    /// <summary>
+    /// Stops what plays before the coroutine starts, so that Stop does not end the coroutine
+    /// itself, nor its muffle, when it runs on this manager.
+    /// </summary>
     public IEnumerator PlaySimpleCoroutine(string textId_, float duration_, bool voiced_, TypeOfOffset offset_)
+    {
+        if (CYREVIO_Mgr.Options.Subtitle > 0)
+            Stop();
+        return SimpleSubtitleCoroutine(textId_, duration_, voiced_, offset_);
+    }
+
+    private IEnumerator SimpleSubtitleCoroutine(string textId_, float duration_, bool voiced_, TypeOfOffset offset_)
     {
         if (CYREVIO_Mgr.Options.Subtitle > 0)
         {
             StartCoroutine(CYREVIO_Mgr.Music.Muffle(true));
-            Stop();
 
             _offseter.localPosition = (offset_ == TypeOfOffset.High) ? _highVerticalOffset : _lowVerticalOffset;
 
@@ -256,8 +266,8 @@ public class CYREVIO_SubtitleManager : MonoBehaviour
             }
   
             // _audioClip can still hold a clip from an earlier call even when this subtitle is not
-            // voiced, in which case that clip's length sets the wait.
-            if (_audioClip)
+            // voiced, so the clip length is used only for voiced subtitles.
+            if (_currentSubtitle.IsVoiced && _audioClip)
                 yield return StartCoroutine(CustomWaitForSeconds(_audioClip.length));
             else
                 yield return StartCoroutine(CustomWaitForSeconds(_currentEntry._duration));
@@ -357,6 +367,8 @@ public class CYREVIO_SubtitleManager : MonoBehaviour
     public void Stop()
     {
         StopAllCoroutines();
+        AudioListener.volume = 1.0f;
+        _pause = false;
         _currentSubtitle = null;
     }
 
