@@ -68,6 +68,7 @@ public class CYREVIO_TipsManager : MonoBehaviour
 		if(_savedTextId.Equals(textId_)) return;
 
 		_savedTextId = textId_;
+		_timed = false;
 
 		Vector3 tmpVect;
 		tmpVect =  _description.transform.localPosition;
@@ -96,9 +97,9 @@ public class CYREVIO_TipsManager : MonoBehaviour
 		if (duration_ <= 0) _singleDuration = _defaultDuration;
 		else _singleDuration = duration_;
 
-		_timed = true;
 		_elapsedTime = 0.0f;
 		Show(textId_);
+		_timed = true;
 	}
 
 	public void Show(string titleId_, string textId_, float duration_)
