@@ -127,6 +127,7 @@ public class CYREVIO_VideoPlayer : MonoBehaviour
         if (!mTex.isPlaying)
         {
             Debug.Log("End of Video !");
+            iTween.Stop(this.gameObject);
             close();
         }
         else if (_skipable && Input.GetKeyUp(KeyCode.Escape) || _stop)

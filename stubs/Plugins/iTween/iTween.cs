@@ -117,6 +117,16 @@ public class iTween : MonoBehaviour
 		return texture;
 	}
 
+	/// <summary>Stops and removes every tween the object runs.</summary>
+	public static void Stop(GameObject target_)
+	{
+		foreach (iTween running in target_.GetComponents<iTween>())
+		{
+			running.enabled = false;
+			Destroy(running);
+		}
+	}
+
 	private static iTween Launch(GameObject target_, Kind kind_, Hashtable args_)
 	{
 		if (kind_ != Kind.Value)
