@@ -1276,6 +1276,10 @@ public class RALSAVO_BasicCompanion : MonoBehaviour, RALSAVO_IFogInteractor
 		// Stop other possible ReduceLightZone coroutines
 		StopCoroutine("LightOffBrieflyCoroutine");
 		StopCoroutine("ReduceLightZoneBrieflyCoroutine");
+		// Without a new forced light-off, restore the light from the previous one straight away
+		if (_electricityFX && !forceLightOff_) {
+			StartCoroutine("LightOffBrieflyCoroutine", 0f);
+		}
 
 		// Setting the penalty recomputes the ranges and rescales the light zone.
 		CurrentLightZonePenality = penalityCoeff_;
@@ -1283,6 +1287,9 @@ public class RALSAVO_BasicCompanion : MonoBehaviour, RALSAVO_IFogInteractor
 		if (forceLightOff_) {
 			foreach (Material mat in _mats) {
 				mat.SetFloat("_LUM", RALSAVO_ModeSelector.Instance.LightOffLum);
+			}
+			if (_electricityFX) {
+				Destroy(_electricityFX);
 			}
 			_electricityFX = (GameObject)Instantiate(_lightningFXPrefab, transform.position + new Vector3(0f, 0.3f, 0f), Quaternion.identity);
 			_electricityFX.transform.parent = transform;
