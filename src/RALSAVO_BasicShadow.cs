@@ -426,8 +426,7 @@ public class RALSAVO_BasicShadow : AutonomousVehicle
 
         _skins = GetComponentsInChildren<SkinnedMeshRenderer>();
         
-        // Called before any hit, so _impactParticleEmitters and the effect must exist; without the
-        // light impact prefab this call has no emitters to use.
+        // Called before any hit; without the light impact prefab there is no effect to switch off.
         EnableContinuousDamagesFXAndSound(false);
 
         // Grows from a tenth of its size over _appearanceDelay seconds, then calls
@@ -584,6 +583,10 @@ public class RALSAVO_BasicShadow : AutonomousVehicle
 
     public void EnableContinuousDamagesFXAndSound( bool enable_ )
     {
+        if (!_impactWithLightProjectileFX)
+        {
+            return;
+        }
         foreach (ParticleEmitter em in _impactParticleEmitters)
         {
             em.emit = enable_;
@@ -709,11 +712,10 @@ public class RALSAVO_BasicShadow : AutonomousVehicle
     //Applique le malus de vitesse (currently used in ombre shadow)
     public virtual void SlowDown( float coeff_, float duration_ )
     {
-        StopCoroutine("SlowDownCoroutine");
-        // A weaker slow does not replace a stronger or equal one, but the running timer has
-        // already been stopped, so the current slow stays on with no timer to end it.
+        // A weaker slow does not replace a stronger or equal one; the running timer is kept.
         if (_slowingDownCoeff <= coeff_)
         {
+            StopCoroutine("SlowDownCoroutine");
             _slowingDownCoeff = coeff_;
             SendMessage("ChangeAnimationsSpeed", coeff_, SendMessageOptions.DontRequireReceiver);
 
@@ -727,6 +729,7 @@ public class RALSAVO_BasicShadow : AutonomousVehicle
         _isSlowingDown = true;
         yield return new WaitForSeconds( duration_ );
         _isSlowingDown = false;
+        _slowingDownCoeff = 0.0f;
         SendMessage("RestoreAnimationsSpeed", SendMessageOptions.DontRequireReceiver);
     }
 
@@ -748,6 +751,7 @@ public class RALSAVO_BasicShadow : AutonomousVehicle
         _isAccelerating = true;
         yield return new WaitForSeconds( duration_ );
         _isAccelerating = false;
+        _acceleratingCoeff = 0.0f;
         SendMessage("RestoreAnimationsSpeed", SendMessageOptions.DontRequireReceiver);
     }
 
