@@ -148,7 +148,7 @@ public class RALSAVO_BlizzardSequencer : MonoBehaviour
         int nbToRemove = Mathf.FloorToInt(list.Count * (1 - Mathf.Clamp01(UnityEngine.Random.Range(_randomMinFactor, _randomMaxFactor))));
         for (int i = 0; i < nbToRemove; i++)
         {
-            list.RemoveAt(UnityEngine.Random.Range(0, list.Count - 1));
+            list.RemoveAt(UnityEngine.Random.Range(0, list.Count));
         }
         // The ice sound plays only if at least one companion freezes.
         if( list.Count > 0 )
