@@ -259,10 +259,12 @@ public class RALSAVO_Boss_01 : RALSAVO_BasicBoss
 		while (WaveCounter < _waves.Length)
 		{
 			yield return null;
+			if (WaveCounter >= _waves.Length)
+				break;
 			
 			// A finished looping wave restarts itself; a finished non-looping one advances the
 			// counter.
-			if (_nbKilledShadowsInWave >= _nbShadowsInWave)
+			if (!_startNextWave && _nbKilledShadowsInWave >= _nbShadowsInWave)
 			{
 				if (!_waves[WaveCounter].isLooping)
 				{
@@ -274,14 +276,16 @@ public class RALSAVO_Boss_01 : RALSAVO_BasicBoss
 				}
 			}
 			
+			if (WaveCounter >= _waves.Length)
+				break;
+			
 			// No wave starts during a breath, but the counter may still advance.
 			if (_breathing)
 				continue;
 			
 			if (_startNextWave || _currentWave.Stop)
 			{
-				// The counter may have jumped to _waves.Length or beyond in Life, in which case
-				// this index throws.
+				// The counter may have jumped in Life; it is below _waves.Length here.
 				if (_waves[WaveCounter].isLooping)
 				{
 					Debug.Log("Launch Loop Wave");
