@@ -430,7 +430,7 @@ public class RALSAVO_Boss_02 : RALSAVO_BasicBoss
 		_currentWave.Stop = true;
 
 		// Manage interrupted waves
-		if (_waves[_waveCounter].isLooping)
+		if (_waves[_waveCounter].isLooping && _waveCounter > 0)
 			WaveCounter--;// Will continue same loop if it was a loop
 		else
 			WaveCounter = WaveCounter; // For implicit clarity, will create new wave from new stage
