@@ -63,7 +63,7 @@ public class RALSAVO_BuySpell : MonoBehaviour
 
 		// Owned spells show their link sprite and the bought layer and are always disabled, even
 		// when a shop point is left.
-		if(CYREVIO_Mgr.Profile.SpellsEnabled[(int)_spell])
+		if(CYREVIO_Mgr.Profile && CYREVIO_Mgr.Profile.SpellsEnabled[(int)_spell])
 		{
             _spellLink.Hide(false);
 			_stateToggleButton.SetToggleState("Bought");
