@@ -1133,11 +1133,14 @@ public class RALSAVO_CompanionPanel : MonoBehaviour
     
     /// <summary>
     /// Unselects the current companion and starts HIDING, which lasts 0.2 s before the queue moves
-    /// on. All ground helpers are switched off. _companion must be set when this is called.
+    /// on. All ground helpers are switched off. The companion is unselected only when it is set.
     /// </summary>
     void Hide()
     {
-        _companion.UnSelect();
+        if( null != _companion )
+        {
+            _companion.UnSelect();
+        }
 
         if( _stateList[0] != null )
         {
