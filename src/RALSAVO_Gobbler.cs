@@ -270,6 +270,7 @@ public class RALSAVO_Gobbler : RALSAVO_BasicCompanion
 				else
 				{
 					_canceling = true;
+					StopCoroutine("CatchingCoroutine");
 					StartCoroutine(CloseAndIdleCoroutine());
 				}
 				break;
@@ -325,7 +326,7 @@ public class RALSAVO_Gobbler : RALSAVO_BasicCompanion
 			// Deactivating the prey at once keeps it from acting or being caught again while the
 			// mouth opens.
 			if(!_targetIsBoss) _target.Active = false;
-			StartCoroutine(CatchingCoroutine());
+			StartCoroutine("CatchingCoroutine");
 		}
 	}
 	
@@ -591,9 +592,9 @@ public class RALSAVO_Gobbler : RALSAVO_BasicCompanion
 	
 	public override void OnKilled ()
 	{
-		// If the Gobbler dies holding prey that is still active, the prey is killed too, so it is
-		// not left frozen with Active off.
-		if(_target && !_targetIsBoss && _target.gameObject.active) _target.Kill();
+		// If the Gobbler dies holding prey that is still active or being pulled in, the prey is
+		// killed too, so it is not left frozen with Active off.
+		if(_target && !_targetIsBoss && (_target.gameObject.active || State.SHRINKING == _state)) _target.Kill();
 		base.OnKilled ();
 	}
 }
