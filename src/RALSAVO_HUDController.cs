@@ -73,7 +73,7 @@ public class RALSAVO_HUDController : MonoBehaviour
 	{
 		// The value is formatted with the default float ToString, so 5 shows as "+ 5" and 2.5 as
 		// "+ 2.5".
-		_bonusResourceText.text = "+ " + value_.ToString();
+		_bonusResourceText.Text = "+ " + value_.ToString();
 		
 		_bonusResourceText.enabled = true;
 		_bonusResourcePanel.BringIn();
