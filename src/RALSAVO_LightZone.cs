@@ -76,13 +76,21 @@ public class RALSAVO_LightZone : MonoBehaviour
 
 		if (_currentShadow)
 		{
-			_shadowsList.Remove(_currentShadow);
-			_currentShadow.OutsideFogCount -= 1;
+			if (_shadowsList.Remove(_currentShadow))
+				_currentShadow.OutsideFogCount -= 1;
 	    }
 	}
 
 	protected virtual void OnDisable()
 	{
+		_shadowsList.RemoveAll(isNull);
+
+		foreach (RALSAVO_BasicShadow ralsavo in _shadowsList)
+		{
+			ralsavo.OutsideFogCount -= 1;
+		}
+
+		_shadowsList.Clear();
 	}
 
 	public void ScaleDown()
