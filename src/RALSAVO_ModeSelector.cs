@@ -793,7 +793,7 @@ public class RALSAVO_ModeSelector : MonoBehaviour
         RALSAVO_GridController.Instance.GetGridPositionX4(companion.transform.position, out tilePosX, out tilePosY);
 
         // sell companion
-        RALSAVO_LevelManager.Instance.LightResources += RALSAVO_LevelManager.Instance.Prizes[0];
+        RALSAVO_LevelManager.Instance.LightResources += RALSAVO_LevelManager.Instance.Prizes[(int)companion.Type];
 
         UnityEngine.Object.Destroy(companion.gameObject);
         
