@@ -26,8 +26,8 @@ public class RALSAVO_PenumbraZone : MonoBehaviour
   void OnTriggerExit(Collider other_) {
     RALSAVO_BasicShadow shadow = RALSAVO_BasicShadow.GetShadow(other_.gameObject);
     if (shadow) {
-      _shadowsList.Remove (shadow);
-      shadow.OutsideFogCount--;
+      if (_shadowsList.Remove (shadow))
+        shadow.OutsideFogCount--;
     }
   }
   
