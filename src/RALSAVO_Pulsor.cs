@@ -190,7 +190,8 @@ public class RALSAVO_Pulsor : RALSAVO_BasicCompanion
         yield return new WaitForSeconds(2);
         // The target is checked again after the wait; if it is gone, the unit returns to IDLE
         // without punching.
-        if (_detector.UpdateTarget())
+        _obstaclesList.RemoveAll(isNull);
+        if (_detector.UpdateTarget() || _obstaclesList.Count > 0)
         {
             CYREVIO_Mgr.Sound.Play(_punchAudioClip, audio);
             SendMessage("SetAnimation", "punch_impact");
