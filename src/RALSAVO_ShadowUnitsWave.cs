@@ -173,7 +173,7 @@ public class RALSAVO_ShadowUnitsWave : MonoBehaviour
                 splineNum = UnityEngine.Random.Range(0, _splines.Length);
             }
 
-            Vector3 spawnPosition = GetNormalRandomPosition(_vortexPosition);
+            Vector3 spawnPosition = GetNormalRandomPosition(_vectorPaths[splineNum].FirstPoint);
             int level = _enemies[nbSpawnUnits]._level;
 
             if (_isHardMode)
