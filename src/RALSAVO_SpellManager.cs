@@ -309,9 +309,8 @@ public class RALSAVO_SpellManager : MonoBehaviour
     /// forcer Boulette a attendre avant de pouvoir reinvoquer quelqu'un
     private IEnumerator WaitForWilliamCoroutine()
     {
-        // Assumes RALSAVO_WilliamLevel.Instance exists, unlike PrepareSpell which checks it before
-        // use.
-        while (!RALSAVO_WilliamLevel.Instance.Available)
+        // Like PrepareSpell, does not wait when RALSAVO_WilliamLevel.Instance does not exist.
+        while (RALSAVO_WilliamLevel.Instance && !RALSAVO_WilliamLevel.Instance.Available)
         {
             yield return null;
         }
@@ -348,9 +347,10 @@ public class RALSAVO_SpellManager : MonoBehaviour
                 break;
             case TypeOfSpell.CuddleTreatment:
                 float lifePercent = spell_.effect * 0.01f;
-                // Challenge entries 14 and 15 are reached without a null check on
-                // RALSAVO_ChallengeManager.Instance, unlike the check a few lines above.
-                RALSAVO_ChallengeManager.Instance.Challenges[14].Progress();
+                // Challenge entries 14 and 15 are reached only when
+                // RALSAVO_ChallengeManager.Instance exists, like the check a few lines above.
+                if (RALSAVO_ChallengeManager.Instance)
+                    RALSAVO_ChallengeManager.Instance.Challenges[14].Progress();
                 foreach (RALSAVO_BasicCompanion companion in RALSAVO_LevelManager.Instance.CompanionsList)
                 {
                     if (null != companion)
@@ -375,7 +375,8 @@ public class RALSAVO_SpellManager : MonoBehaviour
                 // CompanionsList.
                 RALSAVO_BasicCompanion[] companionsTab = RALSAVO_LevelManager.Instance.CompanionsList.ToArray();
                 List<RALSAVO_SacrificeSphere> sphereList = new List<RALSAVO_SacrificeSphere>();
-                RALSAVO_ChallengeManager.Instance.Challenges[15].Progress();
+                if (RALSAVO_ChallengeManager.Instance)
+                    RALSAVO_ChallengeManager.Instance.Challenges[15].Progress();
                 for (int i = 0; i < companionsTab.Length; ++i)
                 {
                     if (companionsTab[i] != null && !companionsTab[i].Building)
@@ -576,7 +577,7 @@ public class RALSAVO_SpellManager : MonoBehaviour
         }
         foreach (RALSAVO_BasicCompanion companion in RALSAVO_LevelManager.Instance.CompanionsList)
         {
-            RALSAVO_Collector collector = companion.GetComponent<RALSAVO_Collector>();
+            RALSAVO_Collector collector = companion ? companion.GetComponent<RALSAVO_Collector>() : null;
             if (null != collector)
                 collector.CollectingModifier = 1.0f;
         }
@@ -651,10 +652,10 @@ public class RALSAVO_SpellManager : MonoBehaviour
     private IEnumerator EarthquakeDamageCoroutine(Spell spell_)
     {
         float timer = 0;
-        // Integer damage per second: effect 30 over duration 0 leaves nothing to divide, while
+        // Integer damage per second: effect 30 over duration 0 is dealt whole in one tick, while
         // effect 30 over 4 seconds gives FloorToInt(7.5) = 7 per tick. Fractions are dropped, so
         // the total dealt can be below effect.
-        int damageTick = Mathf.FloorToInt(spell_.effect / spell_.duration);
+        int damageTick = spell_.duration > 0 ? Mathf.FloorToInt(spell_.effect / spell_.duration) : spell_.effect;
         // The test uses <= with one-second steps, so duration 4 runs ticks at 1, 2, 3, 4 and 5
         // seconds: one more tick than whole seconds of duration.
         while (timer <= spell_.duration)
