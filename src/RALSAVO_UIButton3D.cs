@@ -11,7 +11,7 @@ public class RALSAVO_UIButton3D : UIButton3D
         if (deleted)
             return;
 
-        if (_delegateEvenIfDisabled && inputDelegate != null)
+        if (_delegateEvenIfDisabled && !controlIsEnabled && inputDelegate != null)
 			inputDelegate(ref ptr);
 		
 		base.OnInput(ref ptr);
