@@ -128,8 +128,8 @@ public class RALSAVO_UIOverlayTrigger : MonoBehaviour
         else if (_pause)
         {
             _pause = false;
-            // Flags the overlay for redisplay on the next NO_CHANGE input.
-            _pauseOverlayDisplay = true;
+            // Flags an overlay hidden by the pause for redisplay on the next NO_CHANGE input.
+            _pauseOverlayDisplay = _overlayDisplayed;
         }
 
     }
