@@ -23,10 +23,11 @@ public class Testblend : MonoBehaviour {
 		yield return new WaitForSeconds(3.0f);
 		this.animation.CrossFade("out") ;
 		
-		// Queues walk once every frame forever.
+		// Queues walk once.
 		while(true)
 		{
 			yield return StartCoroutine(UpdateBis()) ;
+			yield break ;
 		}
 	}
 	
