@@ -1070,9 +1070,8 @@ public class VolumeFogEffect : PostEffectsBase
 			if (MaterialComposeFog == null)
 				MaterialComposeFog = CreateMaterial("Norvevik/Fog Compose");
 
-			// MaterialMixTemporalAndImmediate and MaterialRenderProjectorCircle are not part of
-			// this check, so either can be null while the effect stays enabled.
-			return MaterialClearTexture != null && MaterialRenderLightZone != null && MaterialRenderSplinePath != null && MaterialTemporalAdaptation != null && MaterialRenderFog != null && MaterialComposeFog != null;
+			// Every material must exist, otherwise the effect is disabled.
+			return MaterialClearTexture != null && MaterialRenderLightZone != null && MaterialRenderSplinePath != null && MaterialRenderProjectorCircle != null && MaterialTemporalAdaptation != null && MaterialMixTemporalAndImmediate != null && MaterialRenderFog != null && MaterialComposeFog != null;
 		}
 
         protected void DestroyMaterials()
@@ -1253,7 +1252,8 @@ public class VolumeFogEffect : PostEffectsBase
 
             // Count is read before the removals; if anything was removed, the flag above already
             // forces index 0.
-            NotifyDynamicLightsDirty(bNeedsFullRebuild ? 0 : Count);
+            if (bNeedsFullRebuild || !m_bDynamicFogDirty)
+                NotifyDynamicLightsDirty(bNeedsFullRebuild ? 0 : Count);
         }
 
         protected void NewWave( AntaresBezierCurve[] splines_, bool clearFirst_ )
