@@ -50,7 +50,7 @@ public class RALSAVO_BonusIncLabel : MonoBehaviour
 
 	private void ShowCounter(float value_)
 	{
-		_sprText.text = "+ " + value_.ToString();
+		_sprText.Text = "+ " + value_.ToString();
 		_sprText.enabled = true;
 		StartCoroutine(CounterAnimationCoroutine());
 	}

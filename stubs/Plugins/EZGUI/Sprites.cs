@@ -58,8 +58,6 @@ public class SpriteText : MonoBehaviour, IUseCamera
 		}
 	}
 
-	public string text { get { return Text; } set { Text = value; } }
-
 	/// <summary>The localization id of the text; setting a non-empty one sets the text.</summary>
 	public string textId
 	{
