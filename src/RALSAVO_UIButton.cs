@@ -28,9 +28,9 @@ public class RALSAVO_UIButton : UIButton
         if (deleted)
             return;
 
-        // The delegate runs before the base handler and even when the control is disabled; with
-        // the flag off, only the base handler's own dispatch applies.
-        if (_delegateEvenIfDisabled && inputDelegate != null)
+        // The delegate runs here only while the control is disabled, when the base handler does
+        // not call it; with the flag off, only the base handler's own dispatch applies.
+        if (_delegateEvenIfDisabled && !m_controlIsEnabled && inputDelegate != null)
 			inputDelegate(ref ptr);
 		
 		base.OnInput(ref ptr);
