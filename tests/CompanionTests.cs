@@ -140,6 +140,13 @@ public class CompanionTests : GameTest
 		RunUntil(() => shadow == null, 3f);
 		RunUntil(() => gobbler.animation.IsPlaying("chewM"), 2f);
 		Assert.Equal(1, LevelScene.Manager.NbKilledShadows);
+
+		// Killed while its tongue pulls a prey in, it kills the prey too, also when it goes at once (no death effect).
+		RALSAVO_BasicShadow prey = UnitScene.Giant(Ahead);
+		RunUntil(() => !prey.gameObject.active, 13f);
+		Program.Set(gobbler, "_deathFXPrefab", null);
+		gobbler.Life -= 1000;
+		RunUntil(() => prey == null, 1f);
 	}
 
 	[Fact]
@@ -198,6 +205,15 @@ public class CompanionTests : GameTest
 		UnitScene.Event(puncher, "PunchEndAnimationEvent");
 		Engine.Run(2.1f);
 		Assert.Equal(2f, shadow.MaxSpeed, 3);
+
+		// A slow that the running one refuses leaves its timer; once it ends, a smaller one takes.
+		shadow.SlowDown(0.7f, 1f);
+		shadow.SlowDown(0.5f, 1f);
+		Engine.Run(1.1f);
+		Assert.Equal(2f, shadow.MaxSpeed, 3);
+		shadow.SlowDown(0.5f, 1f);
+		Engine.Step();
+		Assert.Equal(2f * 0.5f, shadow.MaxSpeed, 3);
 	}
 
 	[Fact]

@@ -62,6 +62,13 @@ public class MediaTests : GameTest
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(1f, AudioListener.volume);
 		Assert.False(UIManager.instance.blockInput);
+
+		// A dialogue the scene does not hold gives everything back at once.
+		CYREVIO_Mgr.Dialogue.StartCoroutine(CYREVIO_Mgr.Dialogue.PlayDial("Dial_None", true));
+		Engine.Step();
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(1f, AudioListener.volume);
+		Assert.False(UIManager.instance.blockInput);
 	}
 
 	private static SpriteText SubtitleLabel()
@@ -95,6 +102,13 @@ public class MediaTests : GameTest
 		Engine.Run(4.8f);
 		Assert.True(MusicTrack().volume < musicVolume);
 		Engine.Run(0.8f);
+		Assert.Equal(musicVolume, MusicTrack().volume);
+
+		// Played by PlaySimple, it gives the music back when it ends too.
+		CYREVIO_Mgr.Subtitle.PlaySimple("CINE_ID001", 2f, false, TypeOfOffset.High);
+		Engine.Run(1f);
+		Assert.True(MusicTrack().volume < musicVolume);
+		Engine.Run(1.6f);
 		Assert.Equal(musicVolume, MusicTrack().volume);
 	}
 

@@ -161,6 +161,11 @@ public class UITests : MenuTest
 		Send(control, POINTER_INFO.INPUT_EVENT.MOVE);
 		Assert.Equal(1, calls);
 		Assert.Equal(overColumn_ < 0, over.IsHidden());
+
+		// Enabled, it gets the event once.
+		control.controlIsEnabled = true;
+		Send(control, POINTER_INFO.INPUT_EVENT.MOVE);
+		Assert.Equal(2, calls);
 	}
 
 	[Fact]
