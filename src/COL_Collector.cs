@@ -278,7 +278,7 @@ public class RALSAVO_Collector : RALSAVO_BasicCompanion
 	void IncResourcesEvent()
 	{
 		RALSAVO_HUDController.Instance.LightResources += _collecting;
-		this.SendMessage("ShowCounter", (int)_collecting, SendMessageOptions.DontRequireReceiver);
+		this.SendMessage("ShowCounter", _collecting, SendMessageOptions.DontRequireReceiver);
 		ActiveCollectFX(false);
 		_collectStarted = false;
 		this.SendMessage("SetAnimation", "idle");

@@ -570,23 +570,23 @@ public class CYREVIO_CameraTD : MonoBehaviour
 			float axis = Input.GetAxis("Horizontal");
 			// Right or left input takes priority over the opposite side. Edge scrolling triggers
 			// within _scrollEdge of the screen width, for example the outer 1% on each side.
-			if ((double)axis > 0.0 || (float)Input.mousePosition.x >= (float)Screen.width * (1f - _scrollEdge))
+			if (axis > 0.0 || Input.mousePosition.x >= Screen.width * (1f - _scrollEdge))
 			{
 				flag = true;
 				vector = Vector3.right;
 			}
-			else if ((double)axis < 0.0 || (float)Input.mousePosition.x <= (float)Screen.width * _scrollEdge)
+			else if (axis < 0.0 || Input.mousePosition.x <= Screen.width * _scrollEdge)
 			{
 				flag = true;
 				vector = -Vector3.right;
 			}
 			axis = Input.GetAxis("Vertical");
-			if ((double)axis > 0.0 || (float)Input.mousePosition.y >= (float)Screen.height * (1f - _scrollEdge))
+			if (axis > 0.0 || Input.mousePosition.y >= Screen.height * (1f - _scrollEdge))
 			{
 				flag2 = true;
 				vector2 = Vector3.forward;
 			}
-			else if ((double)axis < 0.0 || (float)Input.mousePosition.y <= (float)Screen.height * _scrollEdge)
+			else if (axis < 0.0 || Input.mousePosition.y <= Screen.height * _scrollEdge)
 			{
 				flag2 = true;
 				vector2 = -Vector3.forward;

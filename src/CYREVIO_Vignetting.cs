@@ -33,7 +33,7 @@ public class CYREVIO_Vignetting : MonoBehaviour
         _halfDuration = _flashDuration * 0.5f;
 
         // Maps 0..255 to a 0..1 alpha; 128 gives about 0.5.
-        _alphaThreshold = Mathf.Clamp01((float)_maxAlpha / 255.0f);
+        _alphaThreshold = Mathf.Clamp01(_maxAlpha / 255.0f);
 
         _color = guiTexture.color;
         _color.a = 0.0f;

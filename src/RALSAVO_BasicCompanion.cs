@@ -760,7 +760,7 @@ public class RALSAVO_BasicCompanion : MonoBehaviour, RALSAVO_IFogInteractor
 			RALSAVO_CompanionPanel.Instance.MaxLife = _maxLifePoints[_level + 1];
 		}
 		// Rectify life according to new level
-		Life = Mathf.FloorToInt((float) Life * (float) _maxLifePoints[_level + 1] / _maxLifePoints[_level]);
+		Life = Mathf.FloorToInt((float) Life * _maxLifePoints[_level + 1] / _maxLifePoints[_level]);
 		
 		// Changing level
 		Level++;

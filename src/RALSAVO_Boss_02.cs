@@ -484,7 +484,7 @@ public class RALSAVO_Boss_02 : RALSAVO_BasicBoss
 
 		CurrentActiveVortex = GetRandomVortex();
 		transform.position = CurrentActiveVortex.transform.position;
-		transform.rotation = Quaternion.Euler(_vortexInfos[(int)_vortexNum].rotation);
+		transform.rotation = Quaternion.Euler(_vortexInfos[_vortexNum].rotation);
 
 		// Kill all companions in zoneRadius before widening
 		Collider[] colls = Physics.OverlapSphere(transform.position, _stages[_stageCounter].scale * _zoneBaseRadius, 1 << LayerMask.NameToLayer("Select"));

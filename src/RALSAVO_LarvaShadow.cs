@@ -29,7 +29,7 @@ public class RALSAVO_LarvaShadow : MonoBehaviour
 	
 	void Awake() 
 	{
-		_trail = GetComponentInChildren<TrailRenderer>() as TrailRenderer;
+		_trail = GetComponentInChildren<TrailRenderer>();
 		_trail.enabled  = false;
 	}
 

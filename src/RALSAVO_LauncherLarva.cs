@@ -31,7 +31,7 @@ public class RALSAVO_LauncherLarva : MonoBehaviour
 	void Awake() 
 	{
 		_available						= true;
-		_trail							= GetComponentInChildren<TrailRenderer>() as TrailRenderer;
+		_trail							= GetComponentInChildren<TrailRenderer>();
 		_trail.enabled					= false;
 	}
 

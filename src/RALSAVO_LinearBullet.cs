@@ -27,7 +27,7 @@ public class RALSAVO_LinearBullet : MonoBehaviour {
 	void Awake() 
 	{
 		_available						= true;
-		_trail							= GetComponentInChildren<TrailRenderer>() as TrailRenderer;
+		_trail							= GetComponentInChildren<TrailRenderer>();
 	}
 
 	public void Launch(MonoBehaviour target_)

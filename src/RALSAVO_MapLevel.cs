@@ -184,7 +184,7 @@ public class RALSAVO_MapLevel : MonoBehaviour {
 
         _vortexMap = (GameObject)Instantiate(_vortexMapPrefab, transform.position, transform.rotation);
         _vortexMap.animation.Play("VORTEX_MAP_IN");
-        (_vortexMap.transform as Transform).parent = transform;
+        _vortexMap.transform.parent = transform;
     }
 
     protected void MemoryMapBlueIn(){
@@ -195,7 +195,7 @@ public class RALSAVO_MapLevel : MonoBehaviour {
 
         _memoryMapBlue = (GameObject)Instantiate(_memoryMapBluePrefab, transform.position, transform.rotation);
         _memoryMapBlue.animation.Play("SOUVENIR_MAP_IN");
-        (_memoryMapBlue.transform as Transform).parent = transform;
+        _memoryMapBlue.transform.parent = transform;
     }
 
     protected void MemoryMapYellowIn(){
@@ -209,7 +209,7 @@ public class RALSAVO_MapLevel : MonoBehaviour {
 
         _memoryMapYellow = (GameObject)Instantiate(_memoryMapYellowPrefab, transform.position, transform.rotation);
         _memoryMapYellow.animation.Play("SOUVENIR_MAP_IN");
-        (_memoryMapYellow.transform as Transform).parent = transform;
+        _memoryMapYellow.transform.parent = transform;
     }
 
     protected void VortexToMemoryBlue(){
@@ -229,7 +229,7 @@ public class RALSAVO_MapLevel : MonoBehaviour {
 
         _vortexMap = (GameObject)Instantiate(_vortexMapPrefab, transform.position, transform.rotation);
         _vortexMap.animation.Play("VORTEX_MAP_IN");
-        (_vortexMap.transform as Transform).parent = transform;
+        _vortexMap.transform.parent = transform;
     }
 
     protected void Bonus_VortexToMemoryYellow(){
@@ -239,7 +239,7 @@ public class RALSAVO_MapLevel : MonoBehaviour {
 
         _memoryMapYellow = (GameObject)Instantiate(_memoryMapYellowPrefab, transform.position, transform.rotation);
         _memoryMapYellow.animation.Play("SOUVENIR_MAP_IN");
-        (_memoryMapYellow.transform as Transform).parent = transform;
+        _memoryMapYellow.transform.parent = transform;
     }
 
     // Now the graphs management is different because Bonus vortex and memory are on the same spot

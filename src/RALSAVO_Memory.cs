@@ -163,8 +163,8 @@ public class RALSAVO_Memory : MonoBehaviour, RALSAVO_IFogInteractor
 		
 		// Needs at least two AudioSources: the first plays impacts, the second plays death.
 		AudioSource[] audios 	= GetComponents<AudioSource>();
-		_audioSourceImpacts 		= audios[0] as AudioSource;
-		_audioSourceDeath 		= audios[1] as AudioSource;
+		_audioSourceImpacts 		= audios[0];
+		_audioSourceDeath 		= audios[1];
 		
 		_light = GetComponentInChildren<Light>();
 		
@@ -183,7 +183,7 @@ public class RALSAVO_Memory : MonoBehaviour, RALSAVO_IFogInteractor
 		// ecrit les degats dans le souvenir
 		RALSAVO_BasicShadow script = other.GetComponent<RALSAVO_BasicShadow>();
 		// The other collider must carry a RALSAVO_BasicShadow, or this line throws.
-		Int32 dommages = (Int32) script.LevelProperties._memoryDamage;
+		Int32 dommages = script.LevelProperties._memoryDamage;
 		Life -= dommages;
 		
 		// appel le gameobject pour les effets sur les demons
