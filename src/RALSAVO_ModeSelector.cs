@@ -575,9 +575,9 @@ public class RALSAVO_ModeSelector : MonoBehaviour
 
       Vector3 hitBasedPos;
 
-      // Type 0 places on collector tiles near the hit point. Every other type snaps to the x4
+      // The collector places on collector tiles near the hit point. Every other type snaps to the x4
       // grid.
-      if ((int)_companion == 0) {
+      if (_companion == TypeOfCompanion.Collecteur) {
         hitBasedPos = RALSAVO_GridController.Instance.GetFreeCollectPositionAround(_eachFrameHit.point, out realTilePosX, out realTilePosY);
       } else {
         hitBasedPos = RALSAVO_GridController.Instance.GetGridPositionX4(_eachFrameHit.point, out realTilePosX, out realTilePosY);
@@ -595,12 +595,12 @@ public class RALSAVO_ModeSelector : MonoBehaviour
       _sonarHelperProjector.material.color = _unavailableColor;
 
       // if site is suitable
-      if ((int)hitState != 0 && hitState != TileState.Busy) {     
+      if (hitState != TileState.Unavailable && hitState != TileState.Busy) {     
         if (!RALSAVO_LevelManager.Instance.FogEnable || RALSAVO_LevelManager.Instance.InLightZone(hitBasedPos))
         {
-          // Type 0 needs a Collector tile. Every other type needs a Free or Amplifier tile.
-          if (((int)_companion != 0 && (hitState == TileState.Free || hitState == TileState.Amplifier))
-              || ((int)_companion == 0 && hitState == TileState.Collector)) {
+          // The collector needs a Collector tile. Every other type needs a Free or Amplifier tile.
+          if ((_companion != TypeOfCompanion.Collecteur && (hitState == TileState.Free || hitState == TileState.Amplifier))
+              || (_companion == TypeOfCompanion.Collecteur && hitState == TileState.Collector)) {
             // projectors are activated
             
             // set projectors on by default
