@@ -391,7 +391,7 @@ public class RALSAVO_CompanionPanel : MonoBehaviour
         if( _inAutoState )
         {
             // Hovering the cursor over the shown companion keeps it from auto hiding.
-            PingOn( CYREVIO_Mgr.Cursor.PointedCompanion ); // Fix 37133 - Use cursor mouse over instead of raycast as vortexes do not collide the mouse ray
+            PingOn( CYREVIO_Mgr.Cursor.PointedCompanion ); // Use cursor mouse over instead of raycast as vortexes do not collide the mouse ray
 
             _timer -= Time.deltaTime;
 
@@ -445,7 +445,7 @@ public class RALSAVO_CompanionPanel : MonoBehaviour
             _currentScreenPos           = _mainCamera.WorldToScreenPoint(lCompanionPosition);
             transform.position          = _guiCamera.ScreenToWorldPoint( _currentScreenPos ) + _companion.PanelPositionOffset;
 
-            // Seems to be used to translate the companion plane ( and not clip the far Z, cf : Fix 41444 )
+            // Seems to be used to translate the companion plane ( and not clip the far Z )
             transform.localPosition     = new Vector3(transform.localPosition.x,transform.localPosition.y,_guiZOffset);
 
             // While selected, the range helper is shown again each frame whenever the companion
@@ -470,7 +470,7 @@ public class RALSAVO_CompanionPanel : MonoBehaviour
                 if( _autoHiding )
                 {
                     Plane[] planes = GeometryUtility.CalculateFrustumPlanes(Camera.main);
-                    if(!GeometryUtility.TestPlanesAABB(planes, _companion.GetComponentInChildren<Collider> ().bounds)) // 38952
+                    if(!GeometryUtility.TestPlanesAABB(planes, _companion.GetComponentInChildren<Collider> ().bounds))
                     {
                         Hide();
                     }
