@@ -205,8 +205,8 @@ public class RALSAVO_GameManager : MonoBehaviour
 			if (_pause)
 			{
 				pauseEndTime += Time.realtimeSinceStartup - lastRealTime;
-				lastRealTime = Time.realtimeSinceStartup;
 			}
+			lastRealTime = Time.realtimeSinceStartup;
 
 			yield return null;
 		}

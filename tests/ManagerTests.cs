@@ -1,3 +1,4 @@
+using System.Collections;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -40,6 +41,26 @@ public class ManagerTests : GameTest
 		Engine.Run(0.6f);
 		Assert.Equal(0f, track.volume);
 		Assert.False(track.isPlaying);
+	}
+
+	private static IEnumerator Then(IEnumerator wait_, System.Action done_)
+	{
+		yield return CYREVIO_Mgr.Game.StartCoroutine(wait_);
+		done_();
+	}
+
+	[Fact]
+	public void GameWaitLastsItsDelayPlusTheTimeSpentPaused()
+	{
+		Managers();
+		float end = 0f;
+		CYREVIO_Mgr.Game.StartCoroutine(Then(CYREVIO_Mgr.Game.CustomWaitForSeconds(3f), () => end = Time.realtimeSinceStartup));
+		Engine.Run(2f);
+		CYREVIO_Mgr.Game.StartCoroutine(CYREVIO_Mgr.Game.EnablePause(true));
+		Engine.Run(1f);
+		CYREVIO_Mgr.Game.StartCoroutine(CYREVIO_Mgr.Game.EnablePause(false));
+		RunUntil(() => end > 0f, 5f);
+		Assert.InRange(end, 3.9f, 4.1f);
 	}
 
 	[Fact]
