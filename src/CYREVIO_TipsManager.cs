@@ -63,9 +63,8 @@ public class CYREVIO_TipsManager : MonoBehaviour
 
 	public void Show(string textId_)
 	{
-		// Showing the same id twice in a row is ignored even after the tip was hidden, so the same
-		// tip cannot be shown again until another id has been shown.
-		if(_savedTextId.Equals(textId_)) return;
+		// Showing the visible tip again is ignored; once hidden, the same tip can be shown again.
+		if(_enable && _savedTextId.Equals(textId_)) return;
 
 		_savedTextId = textId_;
 		_timed = false;

@@ -115,13 +115,17 @@ public class UITests : MenuTest
 		Assert.True(Logged("[panel out] Tips"));
 		Log.GetStringBuilder().Clear();
 		CYREVIO_Mgr.Tips.Show("MENU_ID009");
-		Assert.False(Logged("[panel in] Tips"));
+		Assert.True(Logged("[panel in] Tips"));
 
 		CYREVIO_Mgr.Tips.Show("MENU_ID010", 1f);
 		Assert.Equal("No", description.Text);
 		Assert.Equal("", title.Text);
 		Engine.Run(1.1f);
 		Assert.True(Logged("[panel out] Tips"));
+		Log.GetStringBuilder().Clear();
+		CYREVIO_Mgr.Tips.Show("MENU_ID010", 1f);
+		Assert.True(Logged("[panel in] Tips"));
+		Engine.Run(1.1f);
 
 		Log.GetStringBuilder().Clear();
 		CYREVIO_Mgr.Tips.Show("MENU_ID044", "MENU_ID069", 0f);
