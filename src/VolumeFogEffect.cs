@@ -969,9 +969,9 @@ public class VolumeFogEffect : PostEffectsBase
                 throw new Exception("Notified of a spline removal but spline was never added in the first place !");
 
             int SplineID = m_Spline2ID[_Spline];
-            // IDs grow without limit while m_SplineColors holds MAX_SPLINES_COUNT (16) entries, so
-            // a spline ID of 16 or more exceeds the array bounds here.
-            m_SplineColors[SplineID] = _Color;
+            // Like the shader's colour slots below, m_SplineColors (MAX_SPLINES_COUNT entries) is
+            // zero-based while IDs start at 1.
+            m_SplineColors[SplineID-1] = _Color;
 
             if (MaterialTemporalAdaptation)
             {

@@ -454,6 +454,12 @@ public class LevelTests : GameTest
 		Assert.False(fog.EnableFogTemporalAdatation);
 		LevelScene.Manager.FogEnable = true;
 		Assert.True(fog.EnableFogTemporalAdatation);
+
+		// Each new path takes the next of the sixteen colour slots.
+		Dictionary<AntaresBezierCurve, int> paths = Field<Dictionary<AntaresBezierCurve, int>>(fog, "m_Spline2ID");
+		while (paths.Count < 16)
+			LevelScene.Sequencer.LaunchEventWaveActivated(new[] { Object.Instantiate(LevelScene.Spline.GetComponent<AntaresBezierCurve>()) as AntaresBezierCurve }, false);
+		Assert.Equal(fog.SplinePathColor, Field<Material>(fog, "MaterialTemporalAdaptation").GetColor("_SplineColor15"));
 	}
 
 	[Fact]
